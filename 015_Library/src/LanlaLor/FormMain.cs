@@ -253,7 +253,16 @@ namespace LanlaLor
 
             if (TimerMain.Enabled == false)
             {
-                Invoke();
+                try
+                {
+                    Invoke();
+                }
+                catch (Exception ex)
+                {
+                    // Mono does not route an exception escaping a timer tick to Application.ThreadException.
+                    UnhandledThreadException(this, new System.Threading.ThreadExceptionEventArgs(ex));
+                    return;
+                }
                 Close();
             }
         }
@@ -543,9 +552,7 @@ namespace LanlaLor
 
                                 RegistryUpdate();
 
-                                System.Type[] appTypeArray = new System.Type[] { typeof(string), typeof(string), typeof(System.Windows.Window), typeof(bool) };
-                                System.Reflection.MethodInfo appMethodInvoke = appType.GetMethod("Invoke", appTypeArray);
-                                appParams = new object[] { FormPath, FormName, Library.UIThunk.FormToWindow(this), StoreLocal };
+                                System.Reflection.MethodInfo appMethodInvoke = WindowInvoke(appType, out appParams);
 
                                 Hide();
 
@@ -633,9 +640,7 @@ namespace LanlaLor
 
                                 RegistryUpdate();
 
-                                System.Type[] appTypeArray = new System.Type[] { typeof(string), typeof(string), typeof(System.Windows.Window), typeof(bool) };
-                                System.Reflection.MethodInfo appMethodInvoke = appType.GetMethod("Invoke", appTypeArray);
-                                appParams = new object[] { FormPath, FormName, Library.UIThunk.FormToWindow(this), StoreLocal };
+                                System.Reflection.MethodInfo appMethodInvoke = WindowInvoke(appType, out appParams);
 
                                 Hide();
 
@@ -723,9 +728,7 @@ namespace LanlaLor
 
                                 RegistryUpdate();
 
-                                System.Type[] appTypeArray = new System.Type[] { typeof(string), typeof(string), typeof(System.Windows.Window), typeof(bool) };
-                                System.Reflection.MethodInfo appMethodInvoke = appType.GetMethod("Invoke", appTypeArray);
-                                appParams = new object[] { FormPath, FormName, Library.UIThunk.FormToWindow(this), StoreLocal };
+                                System.Reflection.MethodInfo appMethodInvoke = WindowInvoke(appType, out appParams);
 
                                 Hide();
 
@@ -751,6 +754,15 @@ namespace LanlaLor
                         }
                 }
             }
+        }
+
+        // Kept apart from Invoke: a runtime without WPF fails a whole method that names a WPF type.
+        private System.Reflection.MethodInfo WindowInvoke(System.Type appType, out object[] appParams)
+        {
+            System.Type[] appTypeArray = new System.Type[] { typeof(string), typeof(string), typeof(System.Windows.Window), typeof(bool) };
+            System.Reflection.MethodInfo appMethodInvoke = appType.GetMethod("Invoke", appTypeArray);
+            appParams = new object[] { FormPath, FormName, Library.UIThunk.FormToWindow(this), StoreLocal };
+            return appMethodInvoke;
         }
 
         private void RegistryUpdate()

@@ -1,0 +1,20 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace Suite.Tests
+{
+    /// <summary>Where the build put the program (the folder every loader reads from).</summary>
+    static class ProgramFolder
+    {
+        public static readonly string Path = typeof(ProgramFolder).Assembly
+            .GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "ProgramDir").Value;
+
+        public static string TempDir()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+}
