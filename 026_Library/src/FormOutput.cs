@@ -203,7 +203,9 @@ namespace Library
 		this.TableMess.Size = new System.Drawing.Size(52, 16);
 		this.TableMess.TabIndex = 3;
 		this.TableMess.Table =
-		   new StringTable(resources.GetString("TableMess.Table"));
+		   new StringTable(
+		      "<StringTable><AskHeading Text=\"Question\" /><AskOverwrite Text=\"The file already exists. Replace it?\" /><AskRemoveSig Text=\"Remove this signature?\" /><ErrExport Text=\"The pages could not be exported.\" /><ErrHeading Text=\"Error\" /><ErrOutput Text=\"There are no pages to output.\" /><ErrPrinter Text=\"The pages could not be printed.\" /></StringTable>"
+		   );
 		this.TableMess.TabStop = false;
 		this.TableMess.Visible = false;
 		// 

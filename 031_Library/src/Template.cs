@@ -236,6 +236,59 @@ namespace Library
 			string[] entries = entry.Split('|');
 			for (int i = 0; i < entries.Length; i++) Table.Add(entries[i]);
 		}
+		// Expand the table named caption: "$#table caption head $#entry row $#endentry foot
+		// $#endtable" becomes head, the row once per table entry with ~1, ~2... replaced by the
+		// entry's ItemNumber separated fields, then foot. Other tables are left as they are.
+		public void DoTable(string caption)
+		{
+			byte[] temp = new byte[Data.Length + Bump];
+			int tpos = 0;
+			int dpos = 0;
+			while (dpos < Data.Length)
+			{
+				if (TestForString(Data, dpos, TableStart))
+				{
+					int head = dpos + TableStart.Length;
+					string name = StringIn(Data, ref head);
+					if (head < Data.Length && Data[head] == ' ') head++;
+					int entry = FindString(Data, head, EntryStart);
+					int entry_stop = entry < 0 ? -1 : FindString(Data, entry, EntryStop);
+					int stop = entry_stop < 0 ? -1 : FindString(Data, entry_stop, TableStop);
+					if (stop >= 0 && string.Compare(name, caption, true) == 0)
+					{
+						int row = entry + EntryStart.Length;
+						int foot = entry_stop + EntryStop.Length;
+						temp = BytesOut(temp, ref tpos, Data, head, entry);
+						foreach (string item in Table)
+						{
+							string[] fields = item.Split(ItemNumber);
+							for (int p = row; p < entry_stop; p++)
+							{
+								if (Data[p] == ItemNumber && Data[p - 1] != '\\' && p + 1 < entry_stop && IsNumeric(Data[p + 1]))
+								{
+									int n = 0;
+									while (p + 1 < entry_stop && IsNumeric(Data[p + 1])) n = n * 10 + (Data[++p] - '0');
+									string field = n >= 1 && n <= fields.Length ? fields[n - 1] : string.Empty;
+									temp = BufferBump(temp, tpos, field.Length);
+									StringOut(temp, ref tpos, field);
+								}
+								else
+								{
+									temp = BufferBump(temp, tpos, 1);
+									temp[tpos++] = Data[p];
+								}
+							}
+						}
+						temp = BytesOut(temp, ref tpos, Data, foot, stop);
+						dpos = stop + TableStop.Length;
+						continue;
+					}
+				}
+				temp = BufferBump(temp, tpos, 1);
+				temp[tpos++] = Data[dpos++];
+			}
+			Data = BufferNew(temp, tpos);
+		}
 		// Get a tag from the template
 		public byte[] GetTag(string tag)
 		{
@@ -1787,6 +1840,19 @@ namespace Library
 				}
 			}
 			return result;
+		}
+		// Position of text at or after dpos, -1 when absent
+		private int FindString(byte[] data, int dpos, string text)
+		{
+			for (; dpos < data.Length; dpos++) if (TestForString(data, dpos, text)) return dpos;
+			return -1;
+		}
+		// Copy data[from..to) to the growing buffer
+		private byte[] BytesOut(byte[] temp, ref int tlen, byte[] data, int from, int to)
+		{
+			temp = BufferBump(temp, tlen, to - from);
+			for (int i = from; i < to; i++) temp[tlen++] = data[i];
+			return temp;
 		}
 		// Get new buffer from portion of old one
 		private byte[] BufferNew(byte[] data, int dlen)

@@ -1,0 +1,12 @@
+namespace Library
+{
+public class UtilSwap
+	{
+	public static void Swap(ref int a, ref int b)
+		{
+		int t = a;
+		a = b;
+		b = t;
+		}
+	}
+}
