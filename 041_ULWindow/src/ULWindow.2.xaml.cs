@@ -112,14 +112,14 @@ namespace ULWindow
 					switch (AppUpdate.UpdateTest(UpdateDelay, UpdateLast, UpdateDue))
 					{
 						// The update menu item and its separator are removed only when UpdateTest
-						// gives Invalid.
-						case UpdateAction.Invalid:
+						// gives Disable.
+						case UpdateAction.Disable:
 							MainFile.Items.Remove(MainFileUpdate);
 							MainFile.Items.Remove(MainFileLine2);
 							break;
-						case UpdateAction.None:
+						case UpdateAction.Ignore:
 							break;
-						case UpdateAction.Ask:
+						case UpdateAction.Invoke:
 							// 0 is stored before asking, so a declined or failed update leaves 0
 							// recorded. Only a successful update stores the current ticks.
 							UpdateLast = 0;
@@ -166,7 +166,7 @@ namespace ULWindow
 										{
 											UpdateLast = -1;
 										}
-										if (AppUpdate.UpdateTest(UpdateDelay, UpdateLast, UpdateDue) == UpdateAction.Ask)
+										if (AppUpdate.UpdateTest(UpdateDelay, UpdateLast, UpdateDue) == UpdateAction.Invoke)
 										{
 											UpdateLast = 0;
 											AppUpdate.LastSet(ServiceGate, UpdateBuild, UpdateLast);
@@ -194,7 +194,7 @@ namespace ULWindow
 								{
 									UpdateLast = -1;
 								}
-								if (AppUpdate.UpdateTest(UpdateDelay, UpdateLast, UpdateDue) == UpdateAction.Ask)
+								if (AppUpdate.UpdateTest(UpdateDelay, UpdateLast, UpdateDue) == UpdateAction.Invoke)
 								{
 									if (AppUpdate.UpdateAsk(the_owner, GetLangElement(), GetFontScale(), p_setup, true) == true)
 									{

@@ -33,6 +33,7 @@ namespace Library {
 		ReadOnly = 0,
 		Write = 1,
 		WriteCreate = 2,
+		WriteOnly = Write,
 		}
 	public enum WorkRegState : int {
 		Close = 0,
@@ -42,5 +43,6 @@ namespace Library {
 	public enum WorkRegType : int {
 		User = 0,
 		Machine = 1,
+		IgnoreUpgrade = User,
 		}
 	}
