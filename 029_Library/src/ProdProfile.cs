@@ -1,6 +1,4 @@
 using System;
-using LibFileHead;
-using LibProxy;
 
 namespace Library
 {

@@ -667,7 +667,7 @@ namespace ULCalc
 						k = "Face("+IndexerClass[Class]+").";
 						if (!Profile.Exists(k + "Root"))
 						{
-							k = "Face()";
+							k = "Face().";
 						} // End of if statement
 					} // End of if statement
 				} // End of if statement
