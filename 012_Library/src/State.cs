@@ -47,25 +47,8 @@ namespace Library {
       return b_ret;
     }    // Changed
 
-    /// <summary>
-    /// Gets the state's index.
-    /// </summary>
-    /// <param name="drop">The drop.</param>
-    /// <param name="s_code">the state code.</param>
-    /// <returns>The index of the state, or -1.</returns>
-    public int GetStateIndex(System.Windows.Controls.ComboBox drop, string s_code) {
-      int n_ret = -1;
-      for (int n_item = drop.Items.Count, j = 0; j < n_item; j++) {
-        // Every item in the drop must be a StateItem, or this cast throws. The first match wins,
-        // so with duplicate codes only the earlier index is found.
-        if (((StateItem)drop.Items[j]).IsEqual(s_code)) {
-          n_ret = j;
-          break;
-        }
-      }
-      return n_ret;
-    }    // GetStateIndex
-
+    // The WinForms overloads stand before the WPF ones: Mono matches a call against the overloads
+    // in order, and reading a WPF signature fails where WPF is missing.
     /// <summary>
     /// Gets the state's index.
     /// </summary>
@@ -86,15 +69,33 @@ namespace Library {
     }    // GetStateIndex
 
     /// <summary>
+    /// Gets the state's index.
+    /// </summary>
+    /// <param name="drop">The drop.</param>
+    /// <param name="s_code">the state code.</param>
+    /// <returns>The index of the state, or -1.</returns>
+    public int GetStateIndex(System.Windows.Controls.ComboBox drop, string s_code) {
+      int n_ret = -1;
+      for (int n_item = drop.Items.Count, j = 0; j < n_item; j++) {
+        // Every item in the drop must be a StateItem, or this cast throws. The first match wins,
+        // so with duplicate codes only the earlier index is found.
+        if (((StateItem)drop.Items[j]).IsEqual(s_code)) {
+          n_ret = j;
+          break;
+        }
+      }
+      return n_ret;
+    }    // GetStateIndex
+
+    /// <summary>
     /// Gets the state item.
     /// </summary>
     /// <param name="drop">The drop.</param>
     /// <param name="s_code">the state's code.</param>
     /// <returns>The state item.</returns>
-    public StateItem GetStateItem(System.Windows.Controls.ComboBox drop, string s_code) {
+    public StateItem GetStateItem(System.Windows.Forms.ComboBox drop, string s_code) {
       int n_item = GetStateIndex(drop, s_code);
       if (n_item==-1) {
-        // Default starts as an empty string, and it only matches an item whose code is also empty.
         n_item = GetStateIndex(drop, Default);
         if (n_item==-1) {
           n_item = 0;
@@ -111,9 +112,10 @@ namespace Library {
     /// <param name="drop">The drop.</param>
     /// <param name="s_code">the state's code.</param>
     /// <returns>The state item.</returns>
-    public StateItem GetStateItem(System.Windows.Forms.ComboBox drop, string s_code) {
+    public StateItem GetStateItem(System.Windows.Controls.ComboBox drop, string s_code) {
       int n_item = GetStateIndex(drop, s_code);
       if (n_item==-1) {
+        // Default starts as an empty string, and it only matches an item whose code is also empty.
         n_item = GetStateIndex(drop, Default);
         if (n_item==-1) {
           n_item = 0;
@@ -305,7 +307,7 @@ namespace Library {
     /// Fills the drop with the states.
     /// </summary>
     /// <param name="drop">The drop.</param>
-    public void DropFill(System.Windows.Controls.ComboBox drop) {
+    public void DropFill(System.Windows.Forms.ComboBox drop) {
       for (int n_item = States.Count, j = 0; j < n_item; j++) {
         // Items are appended after whatever the drop already holds, so calling this twice lists
         // every state twice. The drop holds these same objects, not copies.
@@ -317,7 +319,7 @@ namespace Library {
     /// Fills the drop with the states.
     /// </summary>
     /// <param name="drop">The drop.</param>
-    public void DropFill(System.Windows.Forms.ComboBox drop) {
+    public void DropFill(System.Windows.Controls.ComboBox drop) {
       for (int n_item = States.Count, j = 0; j < n_item; j++) {
         // Items are appended after whatever the drop already holds, so calling this twice lists
         // every state twice. The drop holds these same objects, not copies.

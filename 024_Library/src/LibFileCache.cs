@@ -121,7 +121,7 @@ namespace Library
         public FileTemp( string gate, string build )
         {
             // テンポラリフォルダ
-            path = WorkPath.FolderBuild( WorkPathType.Current, gate, build ) + "Temp" + Path.DirectorySeparatorChar;
+            path = WorkPath.FolderBuild( WorkPathType.Local, gate, build ) + "Temp" + Path.DirectorySeparatorChar;
             Directory.CreateDirectory( path );
         }
 
