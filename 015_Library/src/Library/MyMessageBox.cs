@@ -1,0 +1,20 @@
+/*
+ * Shows the Library's message box (FormMessageBox) over a form, scaled by the caller's grow rate
+ * and with its button texts taken from the caller's language document.
+ */
+using System.Windows.Forms;
+using System.Xml;
+
+namespace Library
+{
+    public class MyMessageBox
+    {
+        public static DialogResult Show(Form owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, float grow_rate, XmlElement lang)
+        {
+            using (FormMessageBox f = new FormMessageBox(text, caption, buttons, icon, grow_rate, lang))
+            {
+                return f.ShowDialog(owner);
+            }
+        }
+    }
+}

@@ -1,0 +1,50 @@
+/*
+ * The README's example: one button for each Library control or dialog that no other part of the
+ * suite opens. "mono Example.exe <Name>" opens one of them straight away.
+ */
+using System;
+using System.Windows.Forms;
+using Library;
+
+namespace Example
+{
+    class FormExample : Form
+    {
+        FlowLayoutPanel panel = new FlowLayoutPanel();
+        CtrlLangDocument lang = new CtrlLangDocument();
+
+        FormExample()
+        {
+            Text = "Library example";
+            ClientSize = new System.Drawing.Size(360, 240);
+            panel.Dock = DockStyle.Fill;
+            Controls.Add(panel);
+            lang.Add(typeof(FormMessageBox));
+            Add("MessageBox", delegate {
+                DialogResult r = MyMessageBox.Show(this, "Save the changes to the illustration?", "Example",
+                    MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, 1F, lang.Document.DocumentElement);
+                Text = "Answer: " + r;
+            });
+        }
+
+        void Add(string name, EventHandler click)
+        {
+            Button b = new Button();
+            b.Name = name;
+            b.Text = name;
+            b.AutoSize = true;
+            b.Click += click;
+            panel.Controls.Add(b);
+        }
+
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            FormExample f = new FormExample();
+            if (args.Length > 0)
+                f.Shown += delegate { ((Button)f.panel.Controls[args[0]]).PerformClick(); };
+            Application.Run(f);
+        }
+    }
+}
