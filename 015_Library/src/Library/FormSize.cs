@@ -55,10 +55,12 @@ namespace Library {
             switch (XMode) {
                 case FormSizeMode.Min:  s.Width = (int)((float)s_min.Width *XFactor); break;
                 case FormSizeMode.Max:  s.Width = (int)((float)s_max.Width*XFactor); break;
+                case FormSizeMode.Ratio:  s.Width = s_min.Width + (int)((float)(s_max.Width - s_min.Width)*XFactor); break;
             }
             switch (YMode) {
                 case FormSizeMode.Min:  s.Height = (int)((float)s_min.Height*YFactor); break;
                 case FormSizeMode.Max:  s.Height = (int)((float)s_max.Height*YFactor); break;
+                case FormSizeMode.Ratio:  s.Height = s_min.Height + (int)((float)(s_max.Height - s_min.Height)*YFactor); break;
             }
             // A Ratio of zero disables aspect fitting; any other value is a width/height ratio for
             // the area inside the frame and caption.

@@ -3,6 +3,8 @@ namespace Library {
 	public enum FormSizeMode : int {
 		Min = 0,
 		Max = 1,
+		// The factor is the share of the way from the minimum size to the maximum.
+		Ratio = 2,
 		}
 	public enum MyImageFormat : int {
 		BMP = 0,
