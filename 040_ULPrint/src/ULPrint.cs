@@ -115,7 +115,7 @@ public class ULPrint:Library.ProdPrint
 
     // Compose date from DataIn
 
-    DateTime DateProp=DataIn.GetDateTime("DateOfProposal");
+    DateTime DateProp=DataIn.GetDateTime("DateProposal");
 
     // Pick up critical strings from Profile and Data
 
@@ -261,7 +261,7 @@ public class ULPrint:Library.ProdPrint
     ));
 
     Conditional(myLayout,"$APhone",DataPerson.GetString("AgentPhone"));
-    Conditional(myLayout,"$AEMail",DataPerson.GetString("AgentEmail"));
+    Conditional(myLayout,"$AEMail",DataPerson.GetString("AgentEMail"));
     Conditional(myLayout,"$ALicense",DataPerson.GetString("AgentLicense"));
 
     // Company
