@@ -583,11 +583,20 @@ public class Canvas
 				//
 				// Printer Resolution
 				//
-				Graphics gpixel				= p.CreateMeasurementGraphics();
-				gpixel.PageUnit				= GraphicsUnit.Pixel;
-				device.paper.ppi.Width		= (int)gpixel.DpiX;
-				device.paper.ppi.Height		= (int)gpixel.DpiY;
-				gpixel.Dispose();
+				try
+					{
+					Graphics gpixel				= p.CreateMeasurementGraphics();
+					gpixel.PageUnit				= GraphicsUnit.Pixel;
+					device.paper.ppi.Width		= (int)gpixel.DpiX;
+					device.paper.ppi.Height		= (int)gpixel.DpiY;
+					gpixel.Dispose();
+					}
+				catch (NotImplementedException)
+					{
+					// Mono has no measurement graphics; its print pages are drawn in points
+					device.paper.ppi.Width		= 72;
+					device.paper.ppi.Height		= 72;
+					}
 				}
 			else
 				{
@@ -3052,7 +3061,9 @@ public class Canvas
 		g.SmoothingMode         = SmoothingMode.AntiAlias; 
 		g.InterpolationMode     = InterpolationMode.HighQualityBilinear;
 		g.TextRenderingHint     = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit; 
-		g.PageUnit              = GraphicsUnit.Pixel;
+		// Mono draws print text in points whatever the unit, so there the page goes in points
+		// (72 per inch, see Reset)
+		g.PageUnit              = Type.GetType("Mono.Runtime") != null ? GraphicsUnit.Point : GraphicsUnit.Pixel;
 		//
 		int xpixel              = (area.area.Width  * px) / 1440;
 		int ypixel              = (area.area.Height * py) / 1440;
@@ -3064,6 +3075,12 @@ public class Canvas
 			}
 		int visibleX            = (int)g.VisibleClipBounds.Width;
 		int visibleY            = (int)g.VisibleClipBounds.Height;
+		if (visibleX == 0 && visibleY == 0)
+			{
+			// Mono's print graphics report no clip: the whole paper is visible
+			visibleX            = deviceX;
+			visibleY            = deviceY;
+			}
 		int pdrawX              = 0;
 		int pdrawY              = 0;
 		switch (print_pos)
