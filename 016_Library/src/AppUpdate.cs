@@ -459,7 +459,7 @@ Library
 
 				//	Start updater program
 
-				ns_Diagnostics.Process.Start(UpdaterName, MyConvert.ToString(the_timeout) + " " + the_url + " " + the_gate + " " + the_key + " " + the_group + @"\" + BuildName + " " + the_swap);				
+				ns_Diagnostics.Process.Start(UpdaterName, MyConvert.ToString(the_timeout) + " " + the_url + " " + the_gate + " " + the_key + " \"" + the_group + @"\" + BuildName + "\" " + the_swap);				
 			}
 			catch (Exception E)
 			{

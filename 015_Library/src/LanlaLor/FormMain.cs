@@ -1041,7 +1041,7 @@ namespace LanlaLor
                 System.Diagnostics.Process.Start
                     (
                     strProgram,
-                    Library.MyConvert.ToString(service_timeout) + " " + service_url + " " + service_gate + " " + service_key + " " + update_group + "\\" + update_build);
+                    Library.MyConvert.ToString(service_timeout) + " " + service_url + " " + service_gate + " " + service_key + " \"" + update_group + "\\" + update_build + "\"");
             }
             catch
             {
