@@ -178,6 +178,7 @@ namespace Suite.Tests
             key.Key.SetValue("UpdateLast", "unlock");
             key.Close();
             Assert.Equal(-1, AppUpdate.LastGet(gate, "ULWindow"));
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\" + WorkReg.PathToRoot() + @"\" + gate);
         }
     }
 }

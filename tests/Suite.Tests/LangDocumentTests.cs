@@ -1,0 +1,32 @@
+using System.Reflection;
+using System.Xml;
+using Library;
+using Xunit;
+
+namespace Suite.Tests
+{
+    public class LangDocumentTests
+    {
+        [Fact]
+        public void UpdateAskCarriesTheProxyDialogsTextsBothWays()
+        {
+            ServiceStandIn.RunWithin(30, () =>
+            {
+                XmlDocument doc = LangManager.NewDocument;
+                new FormUpdateAsk(doc.DocumentElement);
+                XmlElement setup = (XmlElement)doc.SelectSingleNode("/Language/FormUpdateAsk/LangDocument/FormSetupUser");
+                Assert.Equal("Proxy Server", setup.GetAttribute("Text"));
+                Assert.Equal("Connect through a proxy server", setup["CheckProxy"].GetAttribute("Text"));
+
+                setup.SetAttribute("Text", "Proxyserver");
+                FormUpdateAsk ask = new FormUpdateAsk(1f, new ProxySetup(), false);
+                LangManager.PullControl(doc.DocumentElement, ask);
+                CtrlLangDocument held = (CtrlLangDocument)typeof(FormUpdateAsk).GetField("LangDocument", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ask);
+
+                FormSetupUser shown = new FormSetupUser(1f, new ProxyParamUser());
+                LangManager.PullControl(held.Document.DocumentElement, shown);
+                Assert.Equal("Proxyserver", shown.Text);
+            });
+        }
+    }
+}
