@@ -177,13 +177,13 @@ namespace Suite.Tests
             din["TargType"] = 0;   // surrender value
             din["TargAge"] = -20;  // at age 65
             din["TargAmount"] = 100000m;
+            din["MP"] = -1m;       // every year takes the premium searched for
 
             Packet o = Calc(person, din, "Find");
             decimal mp = o.GetDecimal("MP", 45);
             Assert.True(mp > 0);
             Assert.Equal(mp, o.GetDecimal("MP", 99));
 
-            din.DropArray("MP");
             din["MP"] = mp;
             decimal sv = Calc(person, din, "Values").GetDecimal("ISV", 64);
             Assert.InRange(sv, 100000m, 100000m + 12 * 1.05m * 30);
