@@ -16,9 +16,18 @@ namespace Example
         FormExample()
         {
             Text = "Library example";
-            ClientSize = new System.Drawing.Size(360, 240);
-            panel.Dock = DockStyle.Fill;
+            StartPosition = FormStartPosition.Manual;
+            Location = new System.Drawing.Point(0, 0);
+            ClientSize = new System.Drawing.Size(640, 480);
+            panel.SetBounds(0, 0, 640, 64);
             Controls.Add(panel);
+
+            CtrlDate date = new CtrlDate();
+            date.SetBounds(8, 72, 160, 24);
+            date.MinDate = new DateTime(2000, 1, 1);
+            date.MaxDate = new DateTime(2030, 12, 31);
+            date.Value = new DateTime(2026, 12, 18);
+            Controls.Add(date);
             lang.Add(typeof(FormMessageBox));
             Add("MessageBox", delegate {
                 DialogResult r = MyMessageBox.Show(this, "Save the changes to the illustration?", "Example",
