@@ -273,9 +273,6 @@ namespace Library {
 			if(the_parent != null) the_parent.NewCheck(n);
 		}
 	}
-	// call-back signatures used by the root
-	public delegate void CtrlTreeRootAction();
-	public delegate void CtrlTreeRootNotify(CtrlTreeNode n);
 	// top level of structural containment
 	public class CtrlTreeRoot : CtrlTreeBase {
 		public static int IndentMin = 16;

@@ -28,6 +28,22 @@ namespace Example
             date.MaxDate = new DateTime(2030, 12, 31);
             date.Value = new DateTime(2026, 12, 18);
             Controls.Add(date);
+
+            CtrlTree tree = new CtrlTree();
+            tree.SetBounds(8, 104, 200, 160);
+            tree.TipActive = true;
+            tree.HotTracking = true;
+            tree.ShowLines = true;
+            CtrlTreeNode clients = new CtrlTreeNode("Clients");
+            clients.NodeAdd(new CtrlTreeNode("Ann Smith"));
+            clients.NodeAdd(new CtrlTreeNode("Bob Jones"));
+            clients.IsExpanded = true;
+            tree.Root.NodeAdd(clients);
+            CtrlTreeNode plans = new CtrlTreeNode("Plans");
+            plans.NodeAdd(new CtrlTreeNode("Universal life"));
+            plans.MyTip = "~Font,Sans,14,true,false,false~Plans~CRLF~~Font,Sans,12,false,true,false~open to list them";
+            tree.Root.NodeAdd(plans);
+            Controls.Add(tree);
             lang.Add(typeof(FormMessageBox));
             Add("MessageBox", delegate {
                 DialogResult r = MyMessageBox.Show(this, "Save the changes to the illustration?", "Example",
