@@ -50,6 +50,17 @@ namespace Example
                     MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, 1F, lang.Document.DocumentElement);
                 Text = "Answer: " + r;
             });
+            Add("CCCResponse", delegate { CCCResponse(); });
+        }
+
+        void CCCResponse()
+        {
+            using (FormCCCResponse f = new FormCCCResponse(1F))
+            {
+                f.TheResponse = "  1 Response code            1\r\n  4 Response reason text     This transaction has been approved.\r\n"
+                    + "  7 Transaction ID           2149186775\r\n 10 Amount                   125.00\r\n";
+                f.ShowDialog(this);
+            }
         }
 
         void Add(string name, EventHandler click)
