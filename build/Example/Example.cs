@@ -16,15 +16,51 @@ namespace Example
         FormExample()
         {
             Text = "Library example";
-            ClientSize = new System.Drawing.Size(360, 240);
-            panel.Dock = DockStyle.Fill;
+            StartPosition = FormStartPosition.Manual;
+            Location = new System.Drawing.Point(0, 0);
+            ClientSize = new System.Drawing.Size(640, 480);
+            panel.SetBounds(0, 0, 640, 64);
             Controls.Add(panel);
+
+            CtrlDate date = new CtrlDate();
+            date.SetBounds(8, 72, 160, 24);
+            date.MinDate = new DateTime(2000, 1, 1);
+            date.MaxDate = new DateTime(2030, 12, 31);
+            date.Value = new DateTime(2026, 12, 18);
+            Controls.Add(date);
+
+            CtrlTree tree = new CtrlTree();
+            tree.SetBounds(8, 104, 200, 160);
+            tree.TipActive = true;
+            tree.HotTracking = true;
+            tree.ShowLines = true;
+            CtrlTreeNode clients = new CtrlTreeNode("Clients");
+            clients.NodeAdd(new CtrlTreeNode("Ann Smith"));
+            clients.NodeAdd(new CtrlTreeNode("Bob Jones"));
+            clients.IsExpanded = true;
+            tree.Root.NodeAdd(clients);
+            CtrlTreeNode plans = new CtrlTreeNode("Plans");
+            plans.NodeAdd(new CtrlTreeNode("Universal life"));
+            plans.MyTip = "~Font,Sans,14,true,false,false~Plans~CRLF~~Font,Sans,12,false,true,false~open to list them";
+            tree.Root.NodeAdd(plans);
+            Controls.Add(tree);
             lang.Add(typeof(FormMessageBox));
             Add("MessageBox", delegate {
                 DialogResult r = MyMessageBox.Show(this, "Save the changes to the illustration?", "Example",
                     MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, 1F, lang.Document.DocumentElement);
                 Text = "Answer: " + r;
             });
+            Add("CCCResponse", delegate { CCCResponse(); });
+        }
+
+        void CCCResponse()
+        {
+            using (FormCCCResponse f = new FormCCCResponse(1F))
+            {
+                f.TheResponse = "  1 Response code            1\r\n  4 Response reason text     This transaction has been approved.\r\n"
+                    + "  7 Transaction ID           2149186775\r\n 10 Amount                   125.00\r\n";
+                f.ShowDialog(this);
+            }
         }
 
         void Add(string name, EventHandler click)
