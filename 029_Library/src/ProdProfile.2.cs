@@ -1,7 +1,10 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
+using System.Windows;
+using System.Windows.Forms;
 using System.Xml;
 
 namespace Library
@@ -233,6 +236,48 @@ namespace Library
 				{
 					MarkupIn(loader.LoadString(netres + "|" + entry.Name), "Profile");
 				}
+			}
+		}
+
+		/// <summary>
+		/// Merges the profiles the service hands out for the gate (Product/ObjectProfile).
+		/// </summary>
+		public void LoadService(Window owner, ProxySetup proxy_setup, string the_url, int the_timeout, string the_gate, string the_key)
+		{
+			LoadServiceForm(UIThunk.WindowToForm(owner), proxy_setup, the_url, the_timeout, the_gate, the_key);
+		}
+
+		/// <summary>
+		/// LoadService for a WinForms owner (its own name, so that Mono binds it without WPF).
+		/// </summary>
+		public void LoadServiceForm(Form owner, ProxySetup proxy_setup, string the_url, int the_timeout, string the_gate, string the_key)
+		{
+			try
+			{
+				string the_param = MyXMLText.Collapse(
+					"<Data>" +
+					"\r\n\t<Gate Data=\"" + the_gate + "\" />" +
+					"\r\n\t<Service Data=\"Product\" />" +
+					"\r\n\t<Command Data=\"ObjectProfile\" />" +
+					"\r\n</Data>\r\n");
+				string the_hash = Convert.ToBase64String(
+					new MD5CryptoServiceProvider().ComputeHash(
+						new UTF8Encoding().GetBytes(the_param + the_key)));
+				XmlDocument xml_doc = new XmlDocument();
+				ManagerObj web_serv = proxy_setup.GetManager();
+				web_serv.Parent = owner;
+				web_serv.Url = the_url;
+				web_serv.Timeout = the_timeout;
+				xml_doc.LoadXml(web_serv.Service(the_param, the_hash));
+				if (xml_doc["Data"]["Error"] != null)
+				{
+					throw new Exception(xml_doc["Data"]["Error"].GetAttribute("Data"));
+				}
+				MarkupIn(xml_doc["Data"]["Profile"].OuterXml, "Profile");
+			}
+			catch (Exception x)
+			{
+				throw new Exception("ProdProfile.LoadService - " + x.Message);
 			}
 		}
 

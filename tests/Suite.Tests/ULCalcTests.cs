@@ -276,6 +276,31 @@ namespace Suite.Tests
             Assert.StartsWith("ProdCalcLoad.Invoke - Cannot load file", x.Message);
         }
 
+        [Fact]
+        public void ServiceRunsTheCalculatorOnTheServerSide()
+        {
+            Packet person = Person(45, 0, "TX");
+            Packet local = Calc(person, In(1, 250000m, 3), "Guidelines");
+            using (ServiceStandIn service = new ServiceStandIn())
+            {
+                ProdProfile p = new ProdProfile();
+                Packet remote = new Packet();
+                Exception refused = null;
+                ServiceStandIn.RunWithin(60, () =>
+                {
+                    p.LoadServiceForm(null, new ProxySetup(), service.Url, 30000, "SSL", "SSL");
+                    ProdCalcLoad.ServiceForm(null, new ProxySetup(), service.Url, 30000, "SSL", "SSL", "UL1", person, In(1, 250000m, 3), remote, "Guidelines");
+                    refused = Record.Exception(() => ProdCalcLoad.ServiceForm(null, new ProxySetup(), service.Url, 30000, "SSL", "SSL", "UL9", person, In(1, 250000m, 3), new Packet(), "Guidelines"));
+                });
+                p.Root = "Product(UL1)";
+                Assert.Equal("ULCalc", p.GetString("ObjCalc"));
+                Assert.Equal(local.GetDecimal("TMP"), remote.GetDecimal("TMP"));
+                Assert.Equal(local.GetDecimal("GSP"), remote.GetDecimal("GSP"));
+                Assert.Equal(45, remote["AgeStart"]);
+                Assert.Equal("ProdCalcLoad.Service - Product \"UL9\" not found", refused.Message);
+            }
+        }
+
         // ULCalc shows its error in a message box before it throws; this closes the box and
         // returns what ProdCalcLoad threw.
         static Exception CalcError(Packet person, Packet din, string action)
