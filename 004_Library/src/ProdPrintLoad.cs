@@ -126,13 +126,13 @@ namespace Library {
 
       Form owner_form = UIThunk.WindowToForm(owner);
 
-      Service(owner_form, proxy_setup, the_url, the_timeout,
+      ServiceForm(owner_form, proxy_setup, the_url, the_timeout,
         the_gate, the_key, the_product, the_type,
         DataPerson, DataIn, DataOut, DataOption, TheCanvas);
     }
 
     /// <summary>
-    /// Service method
+    /// Service method for a WinForms owner (its own name, so that Mono binds it without WPF)
     /// </summary>
     /// <param name="owner"></param>
     /// <param name="proxy_setup"></param>
@@ -147,7 +147,7 @@ namespace Library {
     /// <param name="DataOut"></param>
     /// <param name="DataOption"></param>
     /// <param name="TheCanvas"></param>
-    public static void Service(
+    public static void ServiceForm(
       Form owner,
       ProxySetup proxy_setup,
       string the_url,
