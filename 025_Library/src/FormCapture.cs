@@ -120,6 +120,9 @@ namespace Library {
 			this.AcceptButton = this.PushOK;
 			this.AutoScaleMode = AutoScaleMode.None;
 			this.CancelButton = this.PushCancel;
+			// The caption comes before the size: Mono sizes a form without a control box and
+			// without a caption text as one without a title bar, and keeps that size.
+			this.Text = "Video Capture";
 			this.ClientSize = new Size(214, 208);
 			this.ControlBox = false;
 			this.Controls.Add(this.LangDocument);
@@ -135,7 +138,6 @@ namespace Library {
 			this.ShowIcon = false;
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.Manual;
-			this.Text = "Video Capture";
 			this.Load += new System.EventHandler(this.FormCapture_Load);
 			this.FormClosing += new FormClosingEventHandler(this.FormCapture_FormClosing);
 			this.MenuMain.ResumeLayout(false);

@@ -51,6 +51,7 @@ namespace Example
                 Text = "Answer: " + r;
             });
             Add("CCCResponse", delegate { CCCResponse(); });
+            Add("Capture", delegate { Capture(); });
         }
 
         void CCCResponse()
@@ -60,6 +61,16 @@ namespace Example
                 f.TheResponse = "  1 Response code            1\r\n  4 Response reason text     This transaction has been approved.\r\n"
                     + "  7 Transaction ID           2149186775\r\n 10 Amount                   125.00\r\n";
                 f.ShowDialog(this);
+            }
+        }
+
+        void Capture()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ExamplePhoto.bmp");
+            using (FormCapture f = new FormCapture(file))
+            {
+                if (f.ShowDialog(this) == DialogResult.OK)
+                    Text = "Photo: " + file;
             }
         }
 
