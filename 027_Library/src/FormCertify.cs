@@ -92,6 +92,9 @@ private void InitializeComponent()									// form items
 	this.AcceptButton = this.PushOK;
 	this.AutoScaleMode = AutoScaleMode.None;						
 	this.CancelButton = this.PushCancel;
+	// The caption comes before the size: Mono sizes a form without a control box and without a
+	// caption text as one without a title bar, and keeps that size.
+	this.Text = "Signature";
 	this.ClientSize = new System.Drawing.Size(186,112);
 	this.ControlBox = false;
 	this.Controls.Add(this.RadioSigYes);
@@ -106,7 +109,6 @@ private void InitializeComponent()									// form items
 	this.ShowIcon = false;
 	this.ShowInTaskbar = false;
 	this.StartPosition = FormStartPosition.Manual;
-	this.Text = "Signature";
 	this.Load += new EventHandler(this.FormCertify_Load);
 	this.FormClosing += new FormClosingEventHandler(this.FormCertify_FormClosing);
 	this.ResumeLayout(false);

@@ -76,7 +76,6 @@ protected override void Dispose( bool disposing )
 
 private void InitializeComponent()									// form items
 	{
-        System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormSignature));
         this.PushCancel = new System.Windows.Forms.Button();
         this.PushOK = new System.Windows.Forms.Button();
         this.MenuMain = new System.Windows.Forms.MenuStrip();
@@ -156,7 +155,9 @@ private void InitializeComponent()									// form items
         this.TableMess.Name = "TableMess";
         this.TableMess.Size = new System.Drawing.Size(52, 16);
         this.TableMess.TabIndex = 4;
-        this.TableMess.Table = new Library.StringTable(resources.GetString("TableMess.Table"));
+        this.TableMess.Table = new Library.StringTable(
+            "<StringTable><ErrDevice Text=\"No signature tablet found.\" /><ErrHeading Text=\"Error\" /><ErrOpen Text=\"Cannot open the signature tablet.\" /><HintCapture Text=\"Choose a tablet from the Device menu.\" /></StringTable>"
+        );
         this.TableMess.TabStop = false;
         this.TableMess.Visible = false;
         // 
@@ -174,6 +175,9 @@ private void InitializeComponent()									// form items
         this.AcceptButton = this.PushOK;
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
         this.CancelButton = this.PushCancel;
+        // The caption comes before the size: Mono sizes a form without a control box and
+        // without a caption text as one without a title bar, and keeps that size.
+        this.Text = "Signature Capture";
         this.ClientSize = new System.Drawing.Size(262, 248);
         this.ControlBox = false;
         this.Controls.Add(this.LangDocument);
@@ -190,7 +194,6 @@ private void InitializeComponent()									// form items
         this.ShowIcon = false;
         this.ShowInTaskbar = false;
         this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
-        this.Text = "Signature Capture";
         this.Load += new System.EventHandler(this.FormSignature_Load);
         this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormSignature_FormClosing);
         this.MenuMain.ResumeLayout(false);

@@ -12,6 +12,7 @@ namespace Example
     {
         FlowLayoutPanel panel = new FlowLayoutPanel();
         CtrlLangDocument lang = new CtrlLangDocument();
+        PictureBox picture = new PictureBox();
 
         FormExample()
         {
@@ -44,6 +45,11 @@ namespace Example
             plans.MyTip = "~Font,Sans,14,true,false,false~Plans~CRLF~~Font,Sans,12,false,true,false~open to list them";
             tree.Root.NodeAdd(plans);
             Controls.Add(tree);
+
+            picture.SetBounds(220, 72, 400, 200);
+            picture.BorderStyle = BorderStyle.FixedSingle;
+            picture.SizeMode = PictureBoxSizeMode.Zoom;
+            Controls.Add(picture);
             lang.Add(typeof(FormMessageBox));
             Add("MessageBox", delegate {
                 DialogResult r = MyMessageBox.Show(this, "Save the changes to the illustration?", "Example",
@@ -52,6 +58,8 @@ namespace Example
             });
             Add("CCCResponse", delegate { CCCResponse(); });
             Add("Capture", delegate { Capture(); });
+            Add("Signature", delegate { Signature(); });
+            Add("Certify", delegate { Certify(); });
         }
 
         void CCCResponse()
@@ -70,7 +78,33 @@ namespace Example
             using (FormCapture f = new FormCapture(file))
             {
                 if (f.ShowDialog(this) == DialogResult.OK)
+                {
                     Text = "Photo: " + file;
+                    using (System.Drawing.Image i = System.Drawing.Image.FromFile(file))
+                        picture.Image = new System.Drawing.Bitmap(i);
+                }
+            }
+        }
+
+        void Signature()
+        {
+            using (FormSignature f = new FormSignature())
+            {
+                if (f.CanOpen(this) && f.ShowDialog(this) == DialogResult.OK)
+                {
+                    Text = "Signature: " + f.Signature.Width + " x " + f.Signature.Height;
+                    picture.Image = new System.Drawing.Bitmap(f.Signature);
+                }
+            }
+        }
+
+        void Certify()
+        {
+            using (FormCertify f = new FormCertify())
+            {
+                f.TheState = 1;
+                if (f.ShowDialog(this) == DialogResult.OK)
+                    Text = "Signature state: " + f.TheState;
             }
         }
 
