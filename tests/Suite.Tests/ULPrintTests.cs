@@ -52,7 +52,7 @@ namespace Suite.Tests
             return new Packet[] { person, din, dout };
         }
 
-        static Packet Options(int cover, int ledger, int graph)
+        internal static Packet Options(int cover, int ledger, int graph)
         {
             Packet o = new Packet();
             o["PageCover"] = cover;

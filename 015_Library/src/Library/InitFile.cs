@@ -808,7 +808,7 @@ namespace Library {
             } else {
                 // Example: "C:\\cfg\\main.ini" gives key "main". A dot only in a folder name does
                 // not count, because p2 <= p1 falls back to the end of the string.
-                int  p1 = fname.LastIndexOf('\\');
+                int  p1 = fname.LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar });
                 int  p2 = fname.LastIndexOf('.');
                 if (p2 <= p1) {
                     p2 = fname.Length;
@@ -900,7 +900,7 @@ namespace Library {
                 fs.Write(bb, 0, n);
                 fs.Close();
             } else {
-                int  p1 = fname.LastIndexOf('\\');
+                int  p1 = fname.LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar });
                 int  p2 = fname.LastIndexOf('.');
                 if (p2 <= p1) {
                     p2 = fname.Length;
