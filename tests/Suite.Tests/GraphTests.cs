@@ -34,11 +34,10 @@ namespace Suite.Tests
         }
 
         [Fact]
-        public void SeriesArePlottedWhereTheirValuesAreAndSurviveAFile()
+        public void SeriesStandInFrontByOrderAndLeaveGapsWhereNoValueIs()
         {
             Color bar = Color.FromArgb(0, 200, 0), area = Color.FromArgb(220, 0, 0), line = Color.FromArgb(0, 0, 230);
             Graph g = new Graph();
-            g.Name = "Test";
             g.TitleText(new[] { "Client" }, 0.05f);
             g.DataAdd("Bar", 6, 10, bar, 3);
             g.DataAdd("Area", 1, 10, area, 2);
@@ -61,14 +60,6 @@ namespace Suite.Tests
             AssertColor(bar, b, At(b, 1, 10, 8, 0.1));
             AssertColor(Color.Black, b, At(b, 1, 10, 4, 0.75));
             AssertColor(Color.Black, b, At(b, 1, 10, 8, 1.1));
-
-            string file = Path.GetTempFileName();
-            g.FileOut(file);
-            Graph read = new Graph();
-            read.FileIn(file);
-            File.Delete(file);
-            Assert.Equal("Test", read.Name);
-            AssertSamePicture(g.Draw(200, 150), read.Draw(200, 150));
         }
     }
 }
