@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -91,6 +92,102 @@ namespace Suite.Tests
             Assert.Matches(@"Pages:\s+4\s", CanvasTests.Run("pdfinfo", "\"" + printed + "\""));
             Assert.Contains("Jane Q Doe", CanvasTests.Run("pdftotext", "-f 3 -l 3 \"" + printed + "\" -"));
             File.Delete(printed);
+        }
+
+        static void XDo(string arguments)
+        {
+            CanvasTests.Run("xdotool", arguments);
+        }
+
+        [Fact]
+        public void ClickingTheSignatureSpotSignsThePage()
+        {
+            Canvas canvas = ULPrintTests.Print(ULPrintTests.Case(), ULPrintTests.Options(0, 1, 0));
+            Assert.False(canvas.GetSigCap("Client").signed);
+            int before = -1, after = -1;
+            Exception failed = null;
+
+            ServiceStandIn.RunWithin(120, () =>
+            {
+                FormOutput form = new FormOutput(FormOutputMode.ShowAsWindow);
+                form.TheCanvas = canvas;
+                CtrlPreview preview = form.Controls.OfType<CtrlPreview>().First();
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+                int step = 0;
+                Rectangle spot = Rectangle.Empty;
+                Point corner = Point.Empty;
+                timer.Interval = 400;
+                timer.Tick += (s, e) =>
+                {
+                    try
+                    {
+                        step++;
+                        FormSignature dialog = Application.OpenForms.OfType<FormSignature>().FirstOrDefault();
+                        if (step == 1)
+                        {
+                            // where the page shows the spot: the zone of page 1 below its title
+                            CanvasSigTag tag = canvas.GetSigTag("Client");
+                            Size page = canvas.GetPageSize(1);
+                            Bitmap shown = preview[0];
+                            int left = Math.Max(12, (preview.ClientSize.Width - shown.Width) / 2);
+                            int top = 12 + preview.TitleFont.Height + 4;
+                            spot = new Rectangle(left + tag.pos.X * shown.Width / page.Width,
+                                top + tag.pos.Y * shown.Height / page.Height,
+                                tag.size.Width * shown.Width / page.Width, tag.size.Height * shown.Height / page.Height);
+                            preview.AutoScrollPosition = new Point(0, spot.Y - 50);
+                            corner = new Point(left, top);
+                            before = CanvasTests.DarkPixels(Crop(preview[0], spot, corner));
+                        }
+                        else if (step == 2)
+                        {
+                            Point p = preview.PointToScreen(new Point(spot.X + spot.Width / 2,
+                                spot.Y + spot.Height / 2 + preview.AutoScrollPosition.Y));
+                            XDo("mousemove " + p.X + " " + p.Y + " click 1");
+                        }
+                        else if (dialog != null && dialog.Visible && step < 20)
+                        {
+                            // a zigzag on the capture area, then OK
+                            Control pad = dialog.Controls.OfType<Label>().First();
+                            Point a = pad.PointToScreen(new Point(pad.Width / 5, pad.Height / 2));
+                            string moves = "mousemove " + a.X + " " + a.Y + " mousedown 1";
+                            for (int i = 1; i <= 6; i++)
+                                moves += " sleep 0.05 mousemove " + (a.X + i * pad.Width / 10) + " " + (a.Y + (i % 2 == 0 ? 0 : -pad.Height / 4));
+                            XDo(moves + " sleep 0.05 mouseup 1");
+                            step = 20;
+                        }
+                        else if (dialog != null && dialog.Visible)
+                        {
+                            ((Button)dialog.AcceptButton).PerformClick();
+                        }
+                        else if (step > 20)
+                        {
+                            after = CanvasTests.DarkPixels(Crop(preview[0], spot, corner));
+                            timer.Stop();
+                            form.Close();
+                        }
+                    }
+                    catch (Exception x)
+                    {
+                        failed = x;
+                        timer.Stop();
+                        form.Close();
+                    }
+                };
+                timer.Start();
+                Application.Run(form);
+                timer.Dispose();
+            });
+
+            Assert.Null(failed);
+            Assert.True(canvas.GetSigCap("Client").signed);
+            Assert.Equal(0, before);
+            Assert.True(after > 0, "no signature drawn on the page");
+        }
+
+        // The spot's part of the page bitmap (spot in preview coordinates, the page's corner at corner)
+        static Bitmap Crop(Bitmap page, Rectangle spot, Point corner)
+        {
+            return page.Clone(new Rectangle(spot.X - corner.X, spot.Y - corner.Y, spot.Width, spot.Height), page.PixelFormat);
         }
     }
 }
