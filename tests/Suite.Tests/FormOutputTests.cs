@@ -21,13 +21,16 @@ namespace Suite.Tests
         }
 
         [Fact]
-        public void PreviewShowsThePagesAndPrintLandsOnThePdfPrinter()
+        public void PreviewShowsThePagesAndPrintAndExportWriteThem()
         {
             Canvas canvas = ULPrintTests.Print(ULPrintTests.Case(), ULPrintTests.Options(1, 1, 1));
             string[] before = Directory.Exists(PrintedDir) ? Directory.GetFiles(PrintedDir) : new string[0];
             int shown = -1;
             string printer = null;
             Exception failed = null;
+            string dir = ProgramFolder.TempDir();
+            string exported = Path.Combine(dir, "case.PDF");
+            bool typed = false;
 
             ServiceStandIn.RunWithin(120, () =>
             {
@@ -51,13 +54,23 @@ namespace Suite.Tests
                             {
                                 file.DropDownItems["MainFilePrint"].PerformClick();
                                 // back here once the printer dialog has closed and the job is sent
+                                ToolStripMenuItem export = (ToolStripMenuItem)file.DropDownItems["MainFileExport"];
+                                export.DropDownItems["MainFileExportPDF"].PerformClick();
                                 form.Close();
                             });
                         }
                         else
                         {
                             FormPrinter dialog = Application.OpenForms.OfType<FormPrinter>().FirstOrDefault();
-                            if (dialog != null && dialog.Visible)
+                            Form save = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && !(f is FormPrinter));
+                            if (save != null && !typed)
+                            {
+                                // the file dialog starts in its file name box
+                                CanvasTests.Run("xdotool", "type --delay 10 \"" + exported + "\"");
+                                CanvasTests.Run("xdotool", "key Return");
+                                typed = true;
+                            }
+                            else if (dialog != null && dialog.Visible)
                             {
                                 ComboBox combo = dialog.Controls.OfType<ComboBox>().First();
                                 printer = (string)combo.SelectedItem;
@@ -92,6 +105,9 @@ namespace Suite.Tests
             Assert.Matches(@"Pages:\s+4\s", CanvasTests.Run("pdfinfo", "\"" + printed + "\""));
             Assert.Contains("Jane Q Doe", CanvasTests.Run("pdftotext", "-f 3 -l 3 \"" + printed + "\" -"));
             File.Delete(printed);
+            Assert.Matches(@"Pages:\s+4\s", CanvasTests.Run("pdfinfo", "\"" + exported + "\""));
+            Assert.Contains("Jane Q Doe", CanvasTests.Run("pdftotext", "-f 3 -l 3 \"" + exported + "\" -"));
+            Directory.Delete(dir, true);
         }
 
         static void XDo(string arguments)
