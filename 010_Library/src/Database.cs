@@ -1,11 +1,25 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Data.OleDb;
-using System.Data.SqlClient;
+// Local mode runs on SQLite (Mono.Data.Sqlite) and Server mode on MariaDB (MySqlConnector): the
+// provider names below stand for those engines' classes.
+using OleDbConnection     = Mono.Data.Sqlite.SqliteConnection;
+using OleDbTransaction    = Mono.Data.Sqlite.SqliteTransaction;
+using OleDbCommand        = Mono.Data.Sqlite.SqliteCommand;
+using OleDbDataAdapter    = Mono.Data.Sqlite.SqliteDataAdapter;
+using OleDbCommandBuilder = Mono.Data.Sqlite.SqliteCommandBuilder;
+using OleDbDataReader     = Mono.Data.Sqlite.SqliteDataReader;
+using SqlConnection       = MySqlConnector.MySqlConnection;
+using SqlTransaction      = MySqlConnector.MySqlTransaction;
+using SqlCommand          = MySqlConnector.MySqlCommand;
+using SqlDataAdapter      = MySqlConnector.MySqlDataAdapter;
+using SqlCommandBuilder   = MySqlConnector.MySqlCommandBuilder;
+using SqlDataReader       = MySqlConnector.MySqlDataReader;
+using SqlConnectionStringBuilder = MySqlConnector.MySqlConnectionStringBuilder;
 using System.Text;
 using System.IO;
 using System.Security.Cryptography;
+using System.Text.RegularExpressions;
 
 namespace Library
 {
@@ -89,35 +103,8 @@ namespace Library
 								{
 									ResLoad rl = new ResLoad();
 									rl.Extract(file + @"|Database.MDB", an);
-									if(this.my_password.Trim().Length > 0)
-									{
-										OleDbConnection oCon = new OleDbConnection(ConnectString(
-											DataModeStore.Local,
-											DataModeAccess.Exclusive,
-											this.my_server,
-											this.my_database,
-											this.my_user,
-											this.my_password
-											));
-										oCon.Open();
-										OleDbTransaction oTr = oCon.BeginTransaction();
-										try
-										{
-											string o_cmd = @"ALTER DATABASE PASSWORD ";
-											o_cmd += this.my_password;
-											o_cmd += @" NULL";
-											OleDbCommand oCmd = new OleDbCommand(o_cmd, oCon, oTr);
-											oCmd.ExecuteNonQuery();
-											oTr.Commit();
-											oCon.Close();
-										}
-										catch(Exception)
-										{
-											oTr.Rollback();
-											oCon.Close();
-											throw;
-										}
-									}
+									// SQLite has no database password (Jet's ALTER DATABASE PASSWORD): the
+									// copied template stays as it is.
 								}
 								else
 								{
@@ -136,7 +123,7 @@ namespace Library
 							DataModeStore.Server,
 							DataModeAccess.ReadWrite,
 							this.my_server,
-							"master",
+							"information_schema",
 							this.my_user,
 							this.my_password
 							));
@@ -144,7 +131,7 @@ namespace Library
 						try
 						{
 							SqlCommand sCmd_1 = new SqlCommand(
-								"SELECT * FROM SYSDATABASES",
+								"SELECT SCHEMA_NAME AS name FROM INFORMATION_SCHEMA.SCHEMATA",
 								sCon_1
 								);
 							SqlDataReader dr_1 = sCmd_1.ExecuteReader();
@@ -177,7 +164,7 @@ namespace Library
 								{
 									try
 									{
-										string sCmd_db = @"CREATE DATABASE [" + this.my_database.Replace("]", "]]") + "]";
+										string sCmd_db = @"CREATE DATABASE `" + this.my_database.Replace("`", "``") + "`";
 										SqlCommand sCmd_2 = new SqlCommand(sCmd_db, sCon_1);
 										sCmd_2.ExecuteNonQuery();
 									}
@@ -226,7 +213,7 @@ namespace Library
 						oCon.Open();
 						try
 						{
-							DataTable dt = oCon.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[]{});
+							DataTable dt = oCon.GetSchema("Tables");
 							int in_type = 0;
 							int in_name = 0;
 							int i = 0;
@@ -246,7 +233,7 @@ namespace Library
 							i = 0;
 							for(; i < dt.Rows.Count; i++)
 							{
-								if(dt.Rows[i].ItemArray[in_type].ToString() == "TABLE")
+								if(string.Compare(dt.Rows[i].ItemArray[in_type].ToString(), "TABLE", true) == 0)
 								{
 									ontn.Add(dt.Rows[i].ItemArray[in_name].ToString());
 								}
@@ -331,7 +318,7 @@ namespace Library
 						sCon.Open();
 						try
 						{
-							DataTable st = sCon.GetSchema("Tables");
+							DataTable st = sCon.GetSchema("Tables", new string[] { null, this.my_database });
 							ArrayList snyn = new ArrayList();
 							int i = 0;
 							for(; i < st.Rows.Count; i++)
@@ -449,7 +436,7 @@ namespace Library
 								{
 									if(can_create)
 									{
-										OleDbCommand oCmd_c = new OleDbCommand(t.Schema, oCon, oTr);
+										OleDbCommand oCmd_c = new OleDbCommand(EngineDDL(t.Schema), oCon, oTr);
 										oCmd_c.ExecuteNonQuery();
 									}
 									else
@@ -497,7 +484,7 @@ namespace Library
 													f.MyName      +
 													" " +
 													f.Schema      ;
-												OleDbCommand oCmd_enc = new OleDbCommand(ddl_cmd, oCon, oTr);
+												OleDbCommand oCmd_enc = new OleDbCommand(EngineDDL(ddl_cmd), oCon, oTr);
 												oCmd_enc.ExecuteNonQuery();
 											}
 											else
@@ -549,7 +536,7 @@ namespace Library
 								{
 									if(can_create)
 									{
-										SqlCommand sCmd_c = new SqlCommand(t.Schema, sCon, sTr);
+										SqlCommand sCmd_c = new SqlCommand(EngineDDL(t.Schema), sCon, sTr);
 										sCmd_c.ExecuteNonQuery();
 									}
 									else
@@ -599,7 +586,7 @@ namespace Library
 													f.MyName      +
 													" " +
 													f.Schema      ;
-												SqlCommand sCmd_enc = new SqlCommand(ddl_cmd, sCon, sTr);
+												SqlCommand sCmd_enc = new SqlCommand(EngineDDL(ddl_cmd), sCon, sTr);
 												sCmd_enc.ExecuteNonQuery();
 											}
 											else
@@ -2705,32 +2692,49 @@ namespace Library
 					string xmode = string.Empty;
 					switch(the_mode_access)
 					{
-						case DataModeAccess.Read:      xmode =  "1"; break;
-						case DataModeAccess.ReadWrite: xmode =  "3"; break;
-						case DataModeAccess.Exclusive: xmode = "12"; break;
+						case DataModeAccess.Read:      xmode = "True"; break;
+						case DataModeAccess.ReadWrite: xmode = "False"; break;
+						case DataModeAccess.Exclusive: xmode = "False"; break;
 					}
 					cs =
-						@"Provider=" +
-						"Microsoft.Jet.OLEDB." +
-						"4.0" +
-						"; Data Source=" +
+						@"Data Source=" +
 						xfile +
-						"; Mode=" +
+						"; Read Only=" +
 						xmode +
-						"; Jet OLEDB:Database Password=" +
-						the_password +
 						";";
 					break;
 				case DataModeStore.Server:
 					SqlConnectionStringBuilder sqlcsb = new SqlConnectionStringBuilder();
-					sqlcsb.DataSource = the_server;
-					sqlcsb.InitialCatalog = the_database;
+					sqlcsb.Server = the_server;
+					sqlcsb.Database = the_database;
 					sqlcsb.UserID = the_user;
 					sqlcsb.Password = the_password;
 					cs = sqlcsb.ToString();
 					break;
 			}
 			return cs;
+		}
+
+		// The tables write Jet and SQL Server DDL; SQLite and MariaDB take it with these words
+		// changed.
+		private string EngineDDL(string ddl)
+		{
+			if(this.mode_store == DataModeStore.Local)
+			{
+				// SQLite has no ALTER COLUMN: the column is made anew with its type and the data
+				// copied over.
+				Match m = Regex.Match(ddl, @"^ALTER TABLE (\S+) ALTER COLUMN (\S+) (.+)$");
+				if(m.Success)
+				{
+					string tn = m.Groups[1].Value, fn = m.Groups[2].Value, fn_new = fn + "_New";
+					return "ALTER TABLE " + tn + " ADD " + fn_new + " " + m.Groups[3].Value + "; " +
+						"UPDATE " + tn + " SET " + fn_new + " = " + fn + "; " +
+						"ALTER TABLE " + tn + " DROP COLUMN " + fn + "; " +
+						"ALTER TABLE " + tn + " RENAME COLUMN " + fn_new + " TO " + fn;
+				}
+				return ddl.Replace("IDENTITY PRIMARY KEY", "PRIMARY KEY AUTOINCREMENT");
+			}
+			return ddl.Replace("IDENTITY", "AUTO_INCREMENT").Replace("NTEXT", "LONGTEXT").Replace("DATETIME", "DATETIME(3)").Replace("ALTER COLUMN", "MODIFY COLUMN");
 		}
 
 		private string WhereClause(string w, string where)

@@ -1,10 +1,3 @@
-#region Using directives
-
-using DrawEngine.Interface;
-using DrawEngine.Library;
-
-#endregion
-
 namespace Library
 {
 	/// <summary>

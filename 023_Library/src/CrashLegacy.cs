@@ -102,10 +102,10 @@ namespace Library
 							switch (t.list.Get(@"Data", @"0", @"Integer").GetInt32())
 							{
 								case 0:
-									mode_resolve = CrashModeResolve.KeepThisChanges;
+									mode_resolve = CrashModeResolve.KeepMy;
 								break;
 								case 1:
-									mode_resolve = CrashModeResolve.KeepThatChanges;
+									mode_resolve = CrashModeResolve.KeepOther;
 								break;
 							}
 						break;

@@ -168,10 +168,10 @@ namespace Library
 			// leaves mode_resolve as it was.
 			switch (TheCrash.mode_resolve)
 			{
-				case CrashModeResolve.KeepThisChanges:
+				case CrashModeResolve.KeepMy:
 					RadioKeepMy.Checked = true;
 				break;
-				case CrashModeResolve.KeepThatChanges:
+				case CrashModeResolve.KeepOther:
 					RadioKeepOther.Checked = true;
 				break;
 			}
@@ -181,8 +181,8 @@ namespace Library
 		{
 			// The choice is written into the shared CrashLegacy instead of being returned, so the
 			// caller must read TheCrash after ShowDialog.
-			if (RadioKeepMy.Checked) TheCrash.mode_resolve = CrashModeResolve.KeepThisChanges;
-			if (RadioKeepOther.Checked) TheCrash.mode_resolve = CrashModeResolve.KeepThatChanges;
+			if (RadioKeepMy.Checked) TheCrash.mode_resolve = CrashModeResolve.KeepMy;
+			if (RadioKeepOther.Checked) TheCrash.mode_resolve = CrashModeResolve.KeepOther;
 
 			// Save position.
 			Init.FormSave(this);

@@ -153,7 +153,7 @@ namespace Library
 			// Internal.
 			switch (m)
 			{
-				case TableModeMarkup.Real:
+				case TableModeMarkup.Data:
 					s = s + "\t" + @"<Record Data=""" + MyConvert.ToString(rnum) + @"""/>" + "\r\n";
 					if (date_add.Ticks > 0) { s = s + "\t" + @"<DateAdd Data=""" + DateToText(date_add) + @"""/>" + "\r\n"; }
 					else { s = s + "\t" + @"<DateAdd/>" + "\r\n"; }
@@ -163,7 +163,7 @@ namespace Library
 					else { s = s + "\t" + @"<DateDelete/>" + "\r\n"; }
 					s = s + "\t" + @"<IsDeleted Data=""" + MyConvert.ToString(is_deleted) + @"""/>" + "\r\n";
 				break;
-				case TableModeMarkup.Blank:
+				case TableModeMarkup.Schema:
 				break;
 			}
 
@@ -405,7 +405,7 @@ namespace Library
 					string name = s.name;
 					switch (state.mode)
 					{
-						case TableModeMarkup.Real:
+						case TableModeMarkup.Data:
 							// In Real mode a start tag opens a text-bearing field, and a second
 							// start tag before its stop tag is an error. Content is kept only for
 							// a known FieldText field.
@@ -420,7 +420,7 @@ namespace Library
 								}
 							}
 						break;
-						case TableModeMarkup.Blank:
+						case TableModeMarkup.Schema:
 							throw new Exception(@"Library.TableLegacy - Markup error {Unexpected element """ + name + @"""}");
 					}
 				}
@@ -430,7 +430,7 @@ namespace Library
 					string name = t.name;
 					switch (state.mode)
 					{
-						case TableModeMarkup.Real:
+						case TableModeMarkup.Data:
 							// An empty tag inside an open text element is an error.
 							if (state.text) throw new Exception(@"Library.TableLegacy - Markup error {Unexpected element """ + name + @"""}");
 							switch (name)
@@ -466,7 +466,7 @@ namespace Library
 								else { f.MyData = null; }
 							}
 						break;
-						case TableModeMarkup.Blank:
+						case TableModeMarkup.Schema:
 							// In Blank mode each empty tag defines a new field. A repeated name is
 							// an error, and so is any start tag.
 							if (FieldTest(name)) throw new Exception(@"Library.TableLegacy - Markup error {Duplicate field name """ + name + @"""}");
@@ -492,13 +492,13 @@ namespace Library
 				{
 					switch (state.mode)
 					{
-						case TableModeMarkup.Real:
+						case TableModeMarkup.Data:
 							// In Real mode the first stop tag closes the open text element, and
 							// only a stop tag with no text element open closes the root.
 							if (state.text) { state.text = false; }
 							else { state.open = false; }
 						break;
-						case TableModeMarkup.Blank:
+						case TableModeMarkup.Schema:
 							state.open = false;
 						break;
 					}
