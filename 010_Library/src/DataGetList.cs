@@ -73,7 +73,7 @@ namespace Library
 			this.GridList.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
 				| System.Windows.Forms.AnchorStyles.Left) 
 				| System.Windows.Forms.AnchorStyles.Right));
-			this.GridList.AutoSelect = LedgerAutoSelect.Cell;
+			this.GridList.AutoSelect = LedgerAutoSelect.None;
 			this.GridList.CanScrollH = true;
 			this.GridList.CanScrollV = true;
 			this.GridList.CellAlignX = 0;
@@ -81,7 +81,7 @@ namespace Library
 			this.GridList.Effects = false;
 			this.GridList.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			this.GridList.FootnoteSize = 0;
-			this.GridList.GridLines = LedgerGridLines.NoLines;
+			this.GridList.GridLines = LedgerGridLines.None;
 			this.GridList.HeadingSize = 0;
 			this.GridList.HotTracking = false;
 			this.GridList.Location = new System.Drawing.Point(4, 4);

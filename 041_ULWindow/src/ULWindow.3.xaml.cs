@@ -676,7 +676,7 @@ namespace ULWindow
 			LedgerAIR.Suspend();
 			LedgerAIR.Reset();
 			LedgerAIR.Effects = true;
-			LedgerAIR.AutoSelect = LedgerAutoSelect.X_Full;
+			LedgerAIR.AutoSelect = LedgerAutoSelect.X;
 			float font_scale = GetFontScale();
 			LedgerAIR.FontName = LedgerAIR.Font.Name;
 			LedgerAIR.FontSize = (int)(LedgerAIR.Font.Size * font_scale * 1.50F);
