@@ -102,7 +102,9 @@ namespace Library
 			this.TableMess.Name = "TableMess";
 			this.TableMess.Size = new System.Drawing.Size(48, 16);
 			this.TableMess.TabIndex = 2;
-			this.TableMess.Table = new StringTable(resources.GetString("TableMess.Table"));
+			this.TableMess.Table = new StringTable(
+				"<StringTable><GridDescription Text=\"Record\" /><GridKeepThat Text=\"Keep other changes\" /><GridKeepThis Text=\"Keep my changes\" /><GridResolution Text=\"Resolution\" /><LinkView Text=\"View\" /></StringTable>"
+			);
 			this.TableMess.TabStop = false;
 			this.TableMess.Visible = false;
 			// 
