@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Windows.Forms;
 using Library;
 using MySqlConnector;
 using Xunit;
@@ -208,6 +209,57 @@ namespace Suite.Tests
             gone.Record = 12345;
             e = Assert.Throws<Exception>(() => db.Read(gone));
             Assert.Contains("Cannot find record", e.Message);
+        }
+
+        [Fact]
+        public void TheConflictDialogsGiveBackTheUsersChoice()
+        {
+            Database db = Open(DataModeStore.Local);
+            db.Validate(true);
+            TableLegacy t = Client(20);
+            db.Schema(t, true);
+            t["NameLast"].MyData = "Grey";
+            db.Insert(t, null);
+            TableLegacy mine = Fetch(db, t, t.Record), theirs = Fetch(db, t, t.Record);
+            Assert.Null(db.Write(theirs, null, 0));
+            CrashLegacy crash = (CrashLegacy)db.Write(mine, null, 0);
+
+            FormCrashList form = new FormCrashList(1f, new ArrayList { new CrashListItem("Client Grey", crash) });
+            string before = null, after = null, keep_other = null;
+            Exception failed = null;
+            // The list's link opens the keep-mine-or-theirs dialog, where the user picks theirs.
+            form.CrashListView = item =>
+            {
+                FormCrashLegacy dialog = new FormCrashLegacy(1f, (CrashLegacy)item.the_crash);
+                dialog.Shown += (s, e) =>
+                {
+                    RadioButton other = (RadioButton)dialog.Controls["RadioKeepOther"];
+                    keep_other = other.Text;
+                    other.Checked = true;
+                    ((Button)dialog.Controls["PushOK"]).PerformClick();
+                };
+                dialog.ShowDialog(form);
+            };
+            form.Shown += (s, e) =>
+            {
+                try
+                {
+                    CtrlLedger grid = (CtrlLedger)form.Controls["GridList"];
+                    before = grid[2, 2];
+                    var click = typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    int x = grid.XAuto(1) + 16 + grid.XAuto(2) + 16 + 4, y = grid.YAuto(1) + 4;
+                    click.Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+                    after = grid[2, 2];
+                }
+                catch (Exception x) { failed = x; }
+                ((Button)form.Controls["PushOK"]).PerformClick();
+            };
+            Assert.Equal(DialogResult.OK, form.ShowDialog());
+            Assert.Null(failed);
+            Assert.Equal("Keep my changes", before);
+            Assert.Equal(CrashModeResolve.KeepOther, crash.mode_resolve);
+            Assert.Equal("Keep other changes", after);
+            Assert.StartsWith("Keep other changes made " + theirs.DateEdit.ToString("M/d/yyyy"), keep_other);
         }
     }
 }
