@@ -261,5 +261,24 @@ namespace Suite.Tests
             Assert.Equal("Keep other changes", after);
             Assert.StartsWith("Keep other changes made " + theirs.DateEdit.ToString("M/d/yyyy"), keep_other);
         }
+
+        [Fact]
+        public void AQueryDropsExcludedFieldsAndEmptiesAStoredFormDownToItsLayout()
+        {
+            Database db = Open(DataModeStore.Local);
+            db.Validate(true);
+            TableLegacy t = Client(20);
+            db.Schema(t, true);
+            t["NameLast"].MyData = "Grey";
+            t["Age"].MyData = 50;
+            t["Note"].MyData = "<Form Page=\"1\"><Field Name=\"Income\">52000</Field><Field Name=\"Sign\"><![CDATA[J. Grey]]></Field></Form>";
+            db.Insert(t, null);
+
+            QueryItem q = new QueryItem(t, t.WhereAll, new[] { "Note!", "Age" });
+            TableLegacy read = (TableLegacy)Assert.Single(db.Query(new ArrayList { q }));
+            Assert.Equal("<Form Page=\"1\"><Field Name=\"Income\"></Field><Field Name=\"Sign\"></Field></Form>", read["Note"].MyData);
+            Assert.Null(read["Age"].MyData);
+            Assert.Equal("Grey", read["NameLast"].MyData);
+        }
     }
 }
