@@ -133,6 +133,17 @@ namespace Suite.Tests
             Assert.Null(db.Undelete(mine, null, 0));
             Assert.False(Fetch(db, t2, first).IsDeleted);
 
+            // Update writes the fields but keeps DateEdit; Log only moves DateEdit, which Sync
+            // then reports to anyone holding the older one.
+            mine["Age"].MyData = 48;
+            Assert.Null(db.Update(mine, null, 0));
+            TableLegacy updated = Fetch(db, t2, first);
+            Assert.Equal(48L, updated["Age"].MyData);
+            Assert.Null(db.Sync(updated));
+            db.Log(mine, null);
+            Assert.IsType<CrashLegacy>(db.Sync(updated));
+            Assert.Null(db.Sync(Fetch(db, t2, first)));
+
             ArrayList found = db.Query(t2, t2.WhereAll + " AND Age > 40", "NameLast");
             Assert.Single(found);
             Assert.Equal(first, ((TableLegacy)found[0]).Record);
@@ -144,7 +155,7 @@ namespace Suite.Tests
             Assert.Equal(first.ToString(), row[0]);
             Assert.Equal("Ann", row[1]);
             Assert.Equal((string)mine["NameLast"].MyData, System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(row[2])));
-            Assert.Equal(Table.GetCRC32("47").ToString(), row[3]);
+            Assert.Equal(Table.GetCRC32("48").ToString(), row[3]);
 
             ArrayList tables = db.GetSchema(new TableLegacy());
             Table schema = (Table)Assert.Single(tables);
