@@ -2,6 +2,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 
+// The tests share the registry, the current folder and the screen: run them one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Suite.Tests
 {
     /// <summary>Where the build put the program (the folder every loader reads from).</summary>
