@@ -217,13 +217,87 @@ namespace Suite.Tests
         }
 
         [Fact]
+        public void MaximumPremiumCoversTheFoundAmount()
+        {
+            Packet person = Person(45, 0, "TX");
+            Packet din = In(1, 250000m, 3);
+            din["MP"] = -1m;       // every year pays the guideline level premium
+            din["FindType"] = 1;
+            din["FindBasis"] = 1;
+            din["TargType"] = 1;   // account value
+            din["TargAge"] = 65;
+            din["TargAmount"] = 100000m;
+
+            decimal face = Calc(person, din, "AmountWhereMaxCoversFind").GetDecimal("DBA", 45);
+            Assert.True(face > 50000m, "face " + face);
+
+            Packet at = In(1, face, 3);
+            Packet g = WithGuidelines(person, at);
+            at["MP"] = g.GetDecimal("GMP");
+            Assert.InRange(Calc(person, at, "Values").GetDecimal("IAV", 64), 99000m, 101000m);
+        }
+
+        [Fact]
+        public void RidersAddTheirCharges()
+        {
+            Packet person = Person(45, 0, "TX");
+            Packet din = In(1, 250000m, 3);
+            Packet plain = Calc(person, din, "Guidelines");
+            din["HasW"] = true;
+            din["WMode"] = 1;      // waiver of a monthly benefit
+            din["WBenefit"] = 500m;
+            din["HasDBR"] = true;
+            din["DBRBenefit"] = 50000m;
+            din["HasADB"] = true;
+            din["ADBAmount"] = 100000m;
+            din["HasCR"] = true;
+            din["CRUnits"] = 5;
+            din["CRYears"] = 10;
+            din["HasTR"] = true;
+            din["TRProduct"] = "T10";
+            din["TRAmount"] = 100000m;
+            din["TRYears"] = 10;
+            Packet air = new Packet();
+            air["Product"] = "T20";
+            air["Age"] = 42;
+            air["Sex"] = 1;
+            air["Class"] = 2;
+            air["Amount"] = 200000m;
+            air["Years"] = 20;
+            din["AIR", 0] = air;
+
+            Packet o = Calc(person, din, "Guidelines");
+            Packet cor = o.GetPacket("ICOR");
+            foreach (string k in new string[] { "WOP", "DBR", "ADB", "CR", "TR" })
+                Assert.True(cor.GetDecimal(k) > 0, k);
+            Assert.True(cor.GetDecimal("AIR", 0) > 0);
+            Assert.Equal(plain.GetDecimal("MAP") + cor.GetDecimal("Total"), o.GetDecimal("MAP"));
+
+            din["MP"] = o.GetDecimal("TMP");
+            WithGuidelines(person, din);
+            Packet v = Calc(person, din, "Values");
+            Assert.Equal(250000m + 100000m, v.GetDecimal("IDB", 54));
+            Assert.Equal(250000m, v.GetDecimal("IDB", 55));
+
+            // The waiver of charges instead adds a share of every monthly deduction.
+            Packet woc = In(1, 250000m, 3);
+            woc["HasW"] = true;
+            woc["WMode"] = 0;
+            Assert.True(Calc(person, woc, "Guidelines").GetPacket("IWOC").GetDecimal("COI") > 0);
+        }
+
+        [Fact]
         public void GuidelineFindGivesTheFaceThatAdmitsThePremium()
         {
             Packet person = Person(45, 0, "TX");
             Packet din = In(1, 250000m, 3);
             din["Premium"] = 60000m;
 
-            decimal face = Calc(person, din, "GuidelineFind").GetDecimal("DBA", 45);
+            int progress = -1;
+            Packet found = new Packet();
+            ProdCalcLoad.Invoke(ProgramFolder.Path, "ULCalc", Profile(), person, din, found, "GuidelineFind", p => progress = p);
+            Assert.Equal(100, progress);
+            decimal face = found.GetDecimal("DBA", 45);
             Assert.True(face > 250000m, "face " + face);
 
             Packet at = In(1, face, 3);
