@@ -61,6 +61,7 @@ namespace Suite.Tests
             Assert.Equal(0.005, Math.Round(Financial.I(fv, 0, 100, 120, false), 6));
             Assert.Equal(0.005, Math.Round(Financial.I(fv, pv, 0, 120, false), 6));
             Assert.True(Financial.I(50, 0, 100, 12, false) < 0);
+            Assert.Equal(0, Financial.I(12000, 0, 100, 120, false));
         }
     }
 }

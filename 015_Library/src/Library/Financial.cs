@@ -12,13 +12,18 @@ namespace Library
     {
         /// <summary>
         /// Rate per period at which pv paid now and pmt paid each period grow to fv after n
-        /// periods (-1 when nothing is left).
+        /// periods (-1 when nothing is left, 0 when exactly what was paid is left: Mono's Rate
+        /// finds no answer there).
         /// </summary>
         public static double I(double fv, double pv, double pmt, double n, bool due)
         {
             if (fv <= 0)
             {
                 return -1;
+            }
+            if (fv == pv + pmt * n)
+            {
+                return 0;
             }
             return Microsoft.VisualBasic.Financial.Rate(n, -pmt, -pv, fv, Mode(due), 0.1);
         }
