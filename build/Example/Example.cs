@@ -50,6 +50,19 @@ namespace Example
             picture.BorderStyle = BorderStyle.FixedSingle;
             picture.SizeMode = PictureBoxSizeMode.Zoom;
             Controls.Add(picture);
+
+            CtrlEditOutlay outlay = new CtrlEditOutlay();
+            outlay.SetBounds(220, 280, 400, 190);
+            outlay.Reset(45, 99);
+            outlay.Add("Amount", 1, 0, 0m, 1000000m);
+            System.Collections.ArrayList keys = new System.Collections.ArrayList();
+            keys.Add("Level\t1");
+            keys.Add("Increasing\t2");
+            outlay.Add(new string[] { "Death", "benefit" }, 0, 0, 1m, 2m, keys);
+            outlay.Put(0, 45, 64, 250000m);
+            outlay.Put(1, 45, 99, 1m);
+            outlay.Put(1, 55, 99, 2m);
+            Controls.Add(outlay);
             lang.Add(typeof(FormMessageBox));
             Add("MessageBox", delegate {
                 DialogResult r = MyMessageBox.Show(this, "Save the changes to the illustration?", "Example",
@@ -122,6 +135,7 @@ namespace Example
         static void Main(string[] args)
         {
             Application.EnableVisualStyles();
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
             FormExample f = new FormExample();
             if (args.Length > 0)
                 f.Shown += delegate { ((Button)f.panel.Controls[args[0]]).PerformClick(); };
