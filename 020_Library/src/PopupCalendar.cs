@@ -31,6 +31,21 @@ public class PopupCalendar : Form
     this.MouseDown += new MouseEventHandler (this.Popup_MouseDown);
     this.Deactivate += new EventHandler (this.Popup_Deactivate);
     this.Paint += new PaintEventHandler (this.Popup_Paint);
+    this.Shown += new EventHandler (this.Popup_Shown);
+  }
+
+  /// <summary>
+  /// A pop-up tool window that stays on top, so no window manager frames it.
+  /// </summary>
+  protected override CreateParams CreateParams
+  {
+    get
+      {
+	CreateParams cp = base.CreateParams;
+	cp.Style = unchecked ((int) 0x80000000);	/* WS_POPUP */
+	cp.ExStyle |= 0x80 | 0x08;			/* WS_EX_TOOLWINDOW, WS_EX_TOPMOST */
+	return (cp);
+      }
   }
 
   /// <summary>
@@ -157,8 +172,21 @@ public class PopupCalendar : Form
     sf.Dispose ();
   }
 
+  /// <summary>
+  /// The calendar takes the mouse, so that a click outside it reaches it too.
+  /// </summary>
+  private void Popup_Shown (Object sender, EventArgs e)
+  {
+    this.Capture = true;
+  }
+
   private void Popup_MouseDown (Object sender, MouseEventArgs e)
   {
+    if (!this.ClientRectangle.Contains (e.Location))
+      {
+	this.Close (DialogResult.Cancel);
+	return;
+      }
     int col = (e.X - 1) / cell.Width;
     int row = (e.Y - 1) / cell.Height;
     if (col < 0 || col > 6)
@@ -214,7 +242,7 @@ public class PopupCalendar : Form
   }
 
   /// <summary>
-  /// A click outside the calendar takes the focus away and closes it like Escape.
+  /// A click outside the calendar, or another window taking the focus, closes it like Escape.
   /// </summary>
   private void Popup_Deactivate (Object sender, EventArgs e)
   {
