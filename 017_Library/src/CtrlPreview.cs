@@ -47,7 +47,7 @@ public class CtrlPreview : ScrollableControl
 		AutoScroll = true;
 		BackColor = SystemColors.AppWorkspace;
 		SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer |
-			ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
+			ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
 		}
 
 	public Font TitleFont
@@ -181,6 +181,8 @@ public class CtrlPreview : ScrollableControl
 	protected override void OnMouseClick(MouseEventArgs e)
 		{
 		base.OnMouseClick(e);
+		// focused, the wheel pages through
+		Focus();
 		Point p = new Point(e.X - AutoScrollPosition.X, e.Y - AutoScrollPosition.Y);
 		foreach (Spot s in spots)
 			{
