@@ -181,8 +181,6 @@ public class CtrlPreview : ScrollableControl
 	protected override void OnMouseClick(MouseEventArgs e)
 		{
 		base.OnMouseClick(e);
-		// focused, the wheel pages through
-		Focus();
 		Point p = new Point(e.X - AutoScrollPosition.X, e.Y - AutoScrollPosition.Y);
 		foreach (Spot s in spots)
 			{
@@ -193,6 +191,8 @@ public class CtrlPreview : ScrollableControl
 				return;
 				}
 			}
+		// focused, the wheel pages through
+		Focus();
 		}
 	}
 }

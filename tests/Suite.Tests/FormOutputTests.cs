@@ -129,16 +129,16 @@ namespace Suite.Tests
                 form.TheCanvas = canvas;
                 CtrlPreview preview = form.Controls.OfType<CtrlPreview>().First();
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-                int step = 0;
+                int step = 0, waited = 0;
                 Rectangle spot = Rectangle.Empty;
                 Point corner = Point.Empty;
-                timer.Interval = 400;
+                timer.Interval = 300;
                 timer.Tick += (s, e) =>
                 {
                     try
                     {
                         step++;
-                        FormSignature dialog = Application.OpenForms.OfType<FormSignature>().FirstOrDefault();
+                        FormSignature dialog = Application.OpenForms.OfType<FormSignature>().FirstOrDefault(f => f.Visible);
                         if (step == 1)
                         {
                             // where the page shows the spot: the zone of page 1 below its title
@@ -154,32 +154,33 @@ namespace Suite.Tests
                             corner = new Point(left, top);
                             before = CanvasTests.DarkPixels(Crop(preview[0], spot, corner));
                         }
-                        else if (step == 2)
+                        else if (dialog == null && (canvas.GetSigCap("Client").signed || step > 150))
                         {
+                            after = CanvasTests.DarkPixels(Crop(preview[0], spot, corner));
+                            timer.Stop();
+                            form.Close();
+                        }
+                        else if (dialog == null && step % 4 == 2)
+                        {
+                            // the spot (again, should the click or the pen's strokes have been lost)
                             Point p = preview.PointToScreen(new Point(spot.X + spot.Width / 2,
                                 spot.Y + spot.Height / 2 + preview.AutoScrollPosition.Y));
                             XDo("mousemove " + p.X + " " + p.Y + " click 1");
+                            waited = 0;
                         }
-                        else if (dialog != null && dialog.Visible && step < 20)
+                        else if (dialog != null && ++waited == 2)
                         {
-                            // a zigzag on the capture area, then OK
+                            // a zigzag on the capture area, once the dialog has its place
                             Control pad = dialog.Controls.OfType<Label>().First();
                             Point a = pad.PointToScreen(new Point(pad.Width / 5, pad.Height / 2));
                             string moves = "mousemove " + a.X + " " + a.Y + " mousedown 1";
                             for (int i = 1; i <= 6; i++)
                                 moves += " sleep 0.05 mousemove " + (a.X + i * pad.Width / 10) + " " + (a.Y + (i % 2 == 0 ? 0 : -pad.Height / 4));
                             XDo(moves + " sleep 0.05 mouseup 1");
-                            step = 20;
                         }
-                        else if (dialog != null && dialog.Visible)
+                        else if (dialog != null && waited == 4)
                         {
                             ((Button)dialog.AcceptButton).PerformClick();
-                        }
-                        else if (step > 20)
-                        {
-                            after = CanvasTests.DarkPixels(Crop(preview[0], spot, corner));
-                            timer.Stop();
-                            form.Close();
                         }
                     }
                     catch (Exception x)
