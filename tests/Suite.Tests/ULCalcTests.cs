@@ -217,13 +217,87 @@ namespace Suite.Tests
         }
 
         [Fact]
+        public void MaximumPremiumCoversTheFoundAmount()
+        {
+            Packet person = Person(45, 0, "TX");
+            Packet din = In(1, 250000m, 3);
+            din["MP"] = -1m;       // every year pays the guideline level premium
+            din["FindType"] = 1;
+            din["FindBasis"] = 1;
+            din["TargType"] = 1;   // account value
+            din["TargAge"] = 65;
+            din["TargAmount"] = 100000m;
+
+            decimal face = Calc(person, din, "AmountWhereMaxCoversFind").GetDecimal("DBA", 45);
+            Assert.True(face > 50000m, "face " + face);
+
+            Packet at = In(1, face, 3);
+            Packet g = WithGuidelines(person, at);
+            at["MP"] = g.GetDecimal("GMP");
+            Assert.InRange(Calc(person, at, "Values").GetDecimal("IAV", 64), 99000m, 101000m);
+        }
+
+        [Fact]
+        public void RidersAddTheirCharges()
+        {
+            Packet person = Person(45, 0, "TX");
+            Packet din = In(1, 250000m, 3);
+            Packet plain = Calc(person, din, "Guidelines");
+            din["HasW"] = true;
+            din["WMode"] = 1;      // waiver of a monthly benefit
+            din["WBenefit"] = 500m;
+            din["HasDBR"] = true;
+            din["DBRBenefit"] = 50000m;
+            din["HasADB"] = true;
+            din["ADBAmount"] = 100000m;
+            din["HasCR"] = true;
+            din["CRUnits"] = 5;
+            din["CRYears"] = 10;
+            din["HasTR"] = true;
+            din["TRProduct"] = "T10";
+            din["TRAmount"] = 100000m;
+            din["TRYears"] = 10;
+            Packet air = new Packet();
+            air["Product"] = "T20";
+            air["Age"] = 42;
+            air["Sex"] = 1;
+            air["Class"] = 2;
+            air["Amount"] = 200000m;
+            air["Years"] = 20;
+            din["AIR", 0] = air;
+
+            Packet o = Calc(person, din, "Guidelines");
+            Packet cor = o.GetPacket("ICOR");
+            foreach (string k in new string[] { "WOP", "DBR", "ADB", "CR", "TR" })
+                Assert.True(cor.GetDecimal(k) > 0, k);
+            Assert.True(cor.GetDecimal("AIR", 0) > 0);
+            Assert.Equal(plain.GetDecimal("MAP") + cor.GetDecimal("Total"), o.GetDecimal("MAP"));
+
+            din["MP"] = o.GetDecimal("TMP");
+            WithGuidelines(person, din);
+            Packet v = Calc(person, din, "Values");
+            Assert.Equal(250000m + 100000m, v.GetDecimal("IDB", 54));
+            Assert.Equal(250000m, v.GetDecimal("IDB", 55));
+
+            // The waiver of charges instead adds a share of every monthly deduction.
+            Packet woc = In(1, 250000m, 3);
+            woc["HasW"] = true;
+            woc["WMode"] = 0;
+            Assert.True(Calc(person, woc, "Guidelines").GetPacket("IWOC").GetDecimal("COI") > 0);
+        }
+
+        [Fact]
         public void GuidelineFindGivesTheFaceThatAdmitsThePremium()
         {
             Packet person = Person(45, 0, "TX");
             Packet din = In(1, 250000m, 3);
             din["Premium"] = 60000m;
 
-            decimal face = Calc(person, din, "GuidelineFind").GetDecimal("DBA", 45);
+            int progress = -1;
+            Packet found = new Packet();
+            ProdCalcLoad.Invoke(ProgramFolder.Path, "ULCalc", Profile(), person, din, found, "GuidelineFind", p => progress = p);
+            Assert.Equal(100, progress);
+            decimal face = found.GetDecimal("DBA", 45);
             Assert.True(face > 250000m, "face " + face);
 
             Packet at = In(1, face, 3);
@@ -274,6 +348,31 @@ namespace Suite.Tests
             Exception x = Assert.Throws<Exception>(() =>
                 ProdCalcLoad.Invoke(ProgramFolder.Path, "Missing", Profile(), Person(45, 0, "TX"), din, new Packet(), "Values"));
             Assert.StartsWith("ProdCalcLoad.Invoke - Cannot load file", x.Message);
+        }
+
+        [Fact]
+        public void ServiceRunsTheCalculatorOnTheServerSide()
+        {
+            Packet person = Person(45, 0, "TX");
+            Packet local = Calc(person, In(1, 250000m, 3), "Guidelines");
+            using (ServiceStandIn service = new ServiceStandIn())
+            {
+                ProdProfile p = new ProdProfile();
+                Packet remote = new Packet();
+                Exception refused = null;
+                ServiceStandIn.RunWithin(60, () =>
+                {
+                    p.LoadServiceForm(null, new ProxySetup(), service.Url, 30000, "SSL", "SSL");
+                    ProdCalcLoad.ServiceForm(null, new ProxySetup(), service.Url, 30000, "SSL", "SSL", "UL1", person, In(1, 250000m, 3), remote, "Guidelines");
+                    refused = Record.Exception(() => ProdCalcLoad.ServiceForm(null, new ProxySetup(), service.Url, 30000, "SSL", "SSL", "UL9", person, In(1, 250000m, 3), new Packet(), "Guidelines"));
+                });
+                p.Root = "Product(UL1)";
+                Assert.Equal("ULCalc", p.GetString("ObjCalc"));
+                Assert.Equal(local.GetDecimal("TMP"), remote.GetDecimal("TMP"));
+                Assert.Equal(local.GetDecimal("GSP"), remote.GetDecimal("GSP"));
+                Assert.Equal(45, remote["AgeStart"]);
+                Assert.Equal("ProdCalcLoad.Service - Product \"UL9\" not found", refused.Message);
+            }
         }
 
         // ULCalc shows its error in a message box before it throws; this closes the box and
