@@ -93,11 +93,15 @@ namespace Library
 			string the_url,int the_timeout,string the_gate,string the_key,string the_product,
 			Packet DataPerson,Packet DataIn,Packet DataOut,Packet DataOption,Graph TheGraph)
 		{
-			Service(UIThunk.WindowToForm(Parent),proxy_setup,the_url,the_timeout,the_gate,the_key,
+			ServiceForm(UIThunk.WindowToForm(Parent),proxy_setup,the_url,the_timeout,the_gate,the_key,
 				the_product,DataPerson,DataIn,DataOut,DataOption,TheGraph);
 		}
 
-		public static void Service(Form Parent,ProxySetup proxy_setup,
+		/// <summary>
+		/// The Service route for WinForms callers (its own name: under Mono a call that has to
+		/// choose between this and the Window overload loads the WPF assemblies)
+		/// </summary>
+		public static void ServiceForm(Form Parent,ProxySetup proxy_setup,
 			string the_url,int the_timeout,string the_gate,string the_key,string the_product,
 			Packet DataPerson,Packet DataIn,Packet DataOut,Packet DataOption,Graph TheGraph)
 		{

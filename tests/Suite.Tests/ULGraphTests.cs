@@ -177,5 +177,31 @@ namespace Suite.Tests
             x = Assert.Throws<Exception>(() => ProdGraphLoad.Invoke(ProgramFolder.Path, "ULCalc", Profile(), person, din, dout, new Packet(), new Graph()));
             Assert.Contains("was not derived from Library.ProdGraph", x.Message);
         }
+
+        [Fact]
+        public void ServiceDrawsTheChartOnTheServerSide()
+        {
+            Packet person = Person(), din = new Packet();
+            Packet dout = Values(person, din);
+            Packet option = new Packet();
+            option["Graph"] = "DeathBenefit";
+            option["Theme"] = 1;
+            Graph local = Chart(person, din, dout, "DeathBenefit", 1, null);
+            Graph remote = new Graph();
+            Exception refused = null;
+            using (ServiceStandIn service = new ServiceStandIn())
+            {
+                ServiceStandIn.RunWithin(60, () =>
+                {
+                    ProdGraphLoad.ServiceForm(null, new ProxySetup(), service.Url, 30000, "SSL", "SSL", "UL1", person, din, dout, option, remote);
+                    option["Graph"] = "Ledger";
+                    refused = Record.Exception(() => ProdGraphLoad.ServiceForm(null, new ProxySetup(), service.Url, 30000, "SSL", "SSL", "UL1", person, din, dout, option, new Graph()));
+                });
+            }
+            Assert.Equal("DeathBenefit", remote.Name);
+            GraphTests.AssertSamePicture(local.Draw(200, 150), remote.Draw(200, 150));
+            Assert.StartsWith("ProdGraphLoad.Service - ProdGraphLoad.Invoke - Error in class \"ULGraph\"", refused.Message);
+            Assert.EndsWith("{Graph \"Ledger\" not available}", refused.Message);
+        }
     }
 }
