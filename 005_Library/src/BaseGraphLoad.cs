@@ -13,6 +13,16 @@ namespace Library
 		public static void Invoke(string a_dir,string a_name,Packet DataPerson,
 			Packet DataIn,Packet DataOut,Packet DataOption,Graph TheGraph)
 		{
+			Invoke("BaseGraph",a_dir,a_name,
+				new object[]{DataPerson,DataIn,DataOut,DataOption,TheGraph});
+		}
+
+		/// <summary>
+		/// Loads the plug-in class a_name from a_dir, checks that it derives from Library.a_base
+		/// and calls its DoGraph with a_parameter (ProdGraphLoad comes here with "ProdGraph")
+		/// </summary>
+		internal static void Invoke(string a_base,string a_dir,string a_name,object[] a_parameter)
+		{
 			string the_error_msg=string.Empty;
 			string path_name=a_dir+a_name+".DLL";
 			string a_item=a_name+"."+a_name;
@@ -35,7 +45,7 @@ namespace Library
 				}
 				else
 				{
-					if(my_type.BaseType.FullName=="Library.BaseGraph")
+					if(my_type.BaseType.FullName=="Library."+a_base)
 					{
 						FieldInfo	VNum=my_type.GetField("VNum");
 						FieldInfo	Comment=my_type.GetField("Comment");
@@ -51,7 +61,6 @@ namespace Library
 							{
 								try
 								{
-									object[] a_parameter={DataPerson,DataIn,DataOut,DataOption,TheGraph};
 									my_method.Invoke(my_object,a_parameter);
 								}
 								catch(Exception e)
@@ -72,7 +81,7 @@ namespace Library
 					}
 					else the_error_msg=
 						"Class \""+a_name
-						+"\" was not derived from Library.BaseGraph";
+						+"\" was not derived from Library."+a_base;
 				}
 			}
 			catch(Exception e)
@@ -85,14 +94,26 @@ namespace Library
 				new ResolveEventHandler(my_resolver.EventHandler);
 
 			if(the_error_msg.Length!=0) throw new Exception(
-				"BaseGraphLoad.Invoke - "+the_error_msg);
+				a_base+"Load.Invoke - "+the_error_msg);
 		}
 
 		public static void Service(Form Parent,ProxySetup proxy_setup,
 			string the_url,int the_timeout,string the_gate,string the_key,string the_tool,
 			Packet DataPerson,Packet DataIn,Packet DataOut,Packet DataOption,Graph TheGraph)
 		{
-			string the_target="Base";
+			Service("BaseGraph","Base","Tool",Parent,proxy_setup,the_url,the_timeout,the_gate,the_key,
+				the_tool,DataPerson,DataIn,DataOut,DataOption,TheGraph);
+		}
+
+		/// <summary>
+		/// Asks the_target/ObjectGraph of the service for the graph of the plug-in that the
+		/// parameter the_item (Tool or Product) names and reads the file it sends into TheGraph
+		/// </summary>
+		internal static void Service(string a_base,string the_target,string the_item,
+			Form Parent,ProxySetup proxy_setup,
+			string the_url,int the_timeout,string the_gate,string the_key,string the_tool,
+			Packet DataPerson,Packet DataIn,Packet DataOut,Packet DataOption,Graph TheGraph)
+		{
 			string the_service="ObjectGraph";
 
 			try
@@ -102,7 +123,7 @@ namespace Library
 					+"\r\n\t<Service Data=\"" + the_target + "\" />"
 					+"\r\n\t<Command Data=\"" + the_service + "\" />"
 					+"\r\n\t<Parameter>"
-					+"\r\n\t\t<Tool Data=\"" + the_tool + "\" />"
+					+"\r\n\t\t<"+the_item+" Data=\"" + the_tool + "\" />"
 					+"\r\n\t\t<Personal>"
 					+"\r\n"+DataPerson.MarkupOut(false)
 					+"\t\t</Personal>"
@@ -160,7 +181,7 @@ namespace Library
 			}
 			catch(Exception e)
 			{
-				throw new Exception("BaseGraphLoad.Service - "+e.Message);
+				throw new Exception(a_base+"Load.Service - "+e.Message);
 			}
 		}
 	}
