@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Windows.Forms;
 using Library;
 using Xunit;
 
@@ -60,6 +61,56 @@ namespace Suite.Tests
             AssertColor(bar, b, At(b, 1, 10, 8, 0.1));
             AssertColor(Color.Black, b, At(b, 1, 10, 4, 0.75));
             AssertColor(Color.Black, b, At(b, 1, 10, 8, 1.1));
+        }
+
+        static void Mouse(Control c, string name, int x, int y)
+        {
+            typeof(Control).GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+        }
+
+        /// <summary>Shows the viewer, drags from the title's centre by (dx, dy), then presses the button.</summary>
+        static DialogResult View(Graph g, InitFile parent, int dx, int dy, string push)
+        {
+            DialogResult result = DialogResult.None;
+            ServiceStandIn.RunWithin(30, () =>
+            {
+                FormGraphView form = new FormGraphView();
+                form.Init.Parent = parent;
+                form.TheGraph = g;
+                form.Shown += (s, e) =>
+                {
+                    Control picture = form.Controls["PictureGraph"];
+                    RectangleF t = g.TitleArea;
+                    int x = (int)((t.X + t.Width / 2) * picture.Width), y = (int)((t.Y + t.Height / 2) * picture.Height);
+                    Mouse(picture, "OnMouseDown", x, y);
+                    Mouse(picture, "OnMouseMove", x + dx, y + dy);
+                    Mouse(picture, "OnMouseUp", x + dx, y + dy);
+                    ((Button)form.Controls["PanelPush"].Controls[push]).PerformClick();
+                };
+                result = form.ShowDialog();
+            });
+            return result;
+        }
+
+        [Fact]
+        public void ViewerMovesTheTitleAndSaysOkOnlyForAChangedLayout()
+        {
+            Graph g = new Graph();
+            g.TitleText(new[] { "Client" }, 0.05f);
+            g.DataAdd("Area", 1, 10, Color.Red, 2);
+            g.AutoColumn();
+            g.AutoRow();
+            InitFile parent = new InitFile();
+
+            Assert.Equal(DialogResult.Cancel, View(g, parent, 40, 30, "PushCancel"));
+            Assert.Equal("0.5,0.05,0.8,0.1", g.Layout);
+            Assert.Equal(DialogResult.Cancel, View(g, parent, 0, 0, "PushOK"));
+            Assert.Equal(DialogResult.OK, View(g, parent, 40, 30, "PushOK"));
+            Assert.NotEqual(0.5f, g.TitleX);
+            Assert.True(g.TitleX > 0.5f && g.TitleY > 0.05f && g.LegendX == 0.8f, g.Layout);
+            // The window's place is kept in the caller's settings.
+            Assert.Contains("WinSize", parent.TokenGet("FormGraphView"));
         }
     }
 }
