@@ -1,0 +1,131 @@
+/*
+ * The README's example: one button for each Library control or dialog that no other part of the
+ * suite opens. "mono Example.exe <Name>" opens one of them straight away.
+ */
+using System;
+using System.Windows.Forms;
+using Library;
+
+namespace Example
+{
+    class FormExample : Form
+    {
+        FlowLayoutPanel panel = new FlowLayoutPanel();
+        CtrlLangDocument lang = new CtrlLangDocument();
+        PictureBox picture = new PictureBox();
+
+        FormExample()
+        {
+            Text = "Library example";
+            StartPosition = FormStartPosition.Manual;
+            Location = new System.Drawing.Point(0, 0);
+            ClientSize = new System.Drawing.Size(640, 480);
+            panel.SetBounds(0, 0, 640, 64);
+            Controls.Add(panel);
+
+            CtrlDate date = new CtrlDate();
+            date.SetBounds(8, 72, 160, 24);
+            date.MinDate = new DateTime(2000, 1, 1);
+            date.MaxDate = new DateTime(2030, 12, 31);
+            date.Value = new DateTime(2026, 12, 18);
+            Controls.Add(date);
+
+            CtrlTree tree = new CtrlTree();
+            tree.SetBounds(8, 104, 200, 160);
+            tree.TipActive = true;
+            tree.HotTracking = true;
+            tree.ShowLines = true;
+            CtrlTreeNode clients = new CtrlTreeNode("Clients");
+            clients.NodeAdd(new CtrlTreeNode("Ann Smith"));
+            clients.NodeAdd(new CtrlTreeNode("Bob Jones"));
+            clients.IsExpanded = true;
+            tree.Root.NodeAdd(clients);
+            CtrlTreeNode plans = new CtrlTreeNode("Plans");
+            plans.NodeAdd(new CtrlTreeNode("Universal life"));
+            plans.MyTip = "~Font,Sans,14,true,false,false~Plans~CRLF~~Font,Sans,12,false,true,false~open to list them";
+            tree.Root.NodeAdd(plans);
+            Controls.Add(tree);
+
+            picture.SetBounds(220, 72, 400, 200);
+            picture.BorderStyle = BorderStyle.FixedSingle;
+            picture.SizeMode = PictureBoxSizeMode.Zoom;
+            Controls.Add(picture);
+            lang.Add(typeof(FormMessageBox));
+            Add("MessageBox", delegate {
+                DialogResult r = MyMessageBox.Show(this, "Save the changes to the illustration?", "Example",
+                    MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, 1F, lang.Document.DocumentElement);
+                Text = "Answer: " + r;
+            });
+            Add("CCCResponse", delegate { CCCResponse(); });
+            Add("Capture", delegate { Capture(); });
+            Add("Signature", delegate { Signature(); });
+            Add("Certify", delegate { Certify(); });
+        }
+
+        void CCCResponse()
+        {
+            using (FormCCCResponse f = new FormCCCResponse(1F))
+            {
+                f.TheResponse = "  1 Response code            1\r\n  4 Response reason text     This transaction has been approved.\r\n"
+                    + "  7 Transaction ID           2149186775\r\n 10 Amount                   125.00\r\n";
+                f.ShowDialog(this);
+            }
+        }
+
+        void Capture()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ExamplePhoto.bmp");
+            using (FormCapture f = new FormCapture(file))
+            {
+                if (f.ShowDialog(this) == DialogResult.OK)
+                {
+                    Text = "Photo: " + file;
+                    using (System.Drawing.Image i = System.Drawing.Image.FromFile(file))
+                        picture.Image = new System.Drawing.Bitmap(i);
+                }
+            }
+        }
+
+        void Signature()
+        {
+            using (FormSignature f = new FormSignature())
+            {
+                if (f.CanOpen(this) && f.ShowDialog(this) == DialogResult.OK)
+                {
+                    Text = "Signature: " + f.Signature.Width + " x " + f.Signature.Height;
+                    picture.Image = new System.Drawing.Bitmap(f.Signature);
+                }
+            }
+        }
+
+        void Certify()
+        {
+            using (FormCertify f = new FormCertify())
+            {
+                f.TheState = 1;
+                if (f.ShowDialog(this) == DialogResult.OK)
+                    Text = "Signature state: " + f.TheState;
+            }
+        }
+
+        void Add(string name, EventHandler click)
+        {
+            Button b = new Button();
+            b.Name = name;
+            b.Text = name;
+            b.AutoSize = true;
+            b.Click += click;
+            panel.Controls.Add(b);
+        }
+
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            FormExample f = new FormExample();
+            if (args.Length > 0)
+                f.Shown += delegate { ((Button)f.panel.Controls[args[0]]).PerformClick(); };
+            Application.Run(f);
+        }
+    }
+}
