@@ -58,7 +58,6 @@ namespace DataNetCommon
 		/// </summary>
 		private void InitializeComponent ()
 		{
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager (typeof (FormCreditCard));
 			this.PushCancel = new System.Windows.Forms.Button ();
 			this.PushOK = new System.Windows.Forms.Button ();
 			this.LangDocument = new Library.CtrlLangDocument ();
@@ -198,9 +197,9 @@ namespace DataNetCommon
 			this.TableMess.Name = "TableMess";
 			this.TableMess.Size = new System.Drawing.Size (52,16);
 			this.TableMess.TabIndex = 13;
-			// The message table is loaded from resources; the test methods look up keys such as
+			// The message table; the test methods look up keys such as
 			// ErrHeading and ErrCardNumber in it.
-			this.TableMess.Table = new Library.StringTable (resources.GetString ("TableMess.Table"));
+			this.TableMess.Table = new Library.StringTable ("<StringTable><ErrCardholder Text=\"Enter the billing name and address.\" /><ErrCardName Text=\"Enter the name on the card.\" /><ErrCardNumber Text=\"Enter the card number.\" /><ErrCardSecurity Text=\"Enter the security code.\" /><ErrHeading Text=\"Error\" /><ErrNumberFormat Text=\"The card number may hold only digits, spaces and dashes.\" /><ErrNumberValid Text=\"The card number is not valid for this card type.\" /><ErrSecurityFormat Text=\"The security code may hold only digits.\" /><ErrSecurityValid Text=\"The security code is not valid for this card type.\" /></StringTable>");
 			this.TableMess.TabStop = false;
 			this.TableMess.Visible = false;
 			// 

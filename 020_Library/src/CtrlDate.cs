@@ -17,9 +17,10 @@ namespace Library
 
 /// <summary>
 /// Chooses what GetPattern returns: the culture's short or long date pattern, or CustomPattern,
-/// which falls back to the short pattern when it is blank.
+/// which falls back to the short pattern when it is blank. Wide is the short pattern with two-digit
+/// days and months and a four-digit year, so every date takes the same width.
 /// </summary>
-public enum CtrlDateStyle { Short, Long, Custom };
+public enum CtrlDateStyle { Short, Long, Custom, Wide };
 
 public class CtrlDate : Control
 {
@@ -655,6 +656,15 @@ public class CtrlDate : Control
 	  pat = this.custom_pattern;
 	else
 	  pat = this.form_info.ShortDatePattern;
+	break;
+      case CtrlDateStyle.Wide:
+	pat = System.Text.RegularExpressions.Regex.Replace (this.form_info.ShortDatePattern, "d+|M+|y+",
+	  delegate (System.Text.RegularExpressions.Match m) {
+	    string p = m.Value;
+	    if (p[0] == 'y')
+	      return "yyyy";
+	    return (p.Length < 2) ? p + p : p;
+	  });
 	break;
       }
 
