@@ -307,5 +307,78 @@ namespace Suite.Tests
             Assert.Equal(new byte[] { 8, 9 }, back.GetPacket("DataPreview").GetFile("Graphs", 1));
             Assert.Equal(markup.Substring(markup.IndexOf("<FormType")), TableIll.Markup(back, "UL").Substring(markup.IndexOf("<FormType")));
         }
+            [Fact]
+        public void AnApplicationRecordGoesIntoAPacketAndOutAsImportMarkup()
+        {
+            TableBasic t = new TableBasic("Application");
+            foreach (string name in new[] { "CurrencyCode", "FormName", "FormTitle", "ContractType" })
+                t.FieldAdd(new FieldString(name, 64));
+            t.FieldAdd(new FieldText("FormData"));
+            t.FieldAdd(new FieldInteger("LockState", 0, 9));
+            t["FormTitle"].MyData = "Application \"A\"";
+            t["FormData"].MyData = "<Form>é</Form>";
+            t["LockState"].MyData = 2;
+
+            Packet p = new Packet();
+            TableApp.Pull(p, t);
+            Assert.Equal(2L, p["LockState"]);
+            string markup = TableApp.Markup(p, "UL");
+            Assert.Contains("<FormTitle Data=\"Application &quot;A&quot;\" />", markup);
+            Assert.Contains("<LockState Data=\"2\" />", markup);
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(markup);
+            Assert.Equal("<Form>é</Form>", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(doc.DocumentElement["FormData"].InnerText.Trim())));
+
+            t["FormData"].MyData = null;
+            p = new Packet();
+            TableApp.Pull(p, t);
+            Assert.DoesNotContain("FormData", TableApp.Markup(p, "UL"));
+        }
+
+        [Fact]
+        public void ABasicRecordIsKeyedByItsGuidAndARowChangedSinceItWasReadIsAConflict()
+        {
+            string archive = Path.Combine(Path.GetDirectoryName(typeof(Database).Assembly.Location), "LibDatabase.NETRes");
+            if (!File.Exists(archive))
+                File.Copy(ProgramFolder.Path + "LibDatabase.NETRes", archive);
+            Database db = new Database(DataModeStore.Local, DataModeAccess.ReadWrite, string.Empty,
+                Path.Combine(ProgramFolder.TempDir(), "Basic.MDB"), string.Empty, string.Empty);
+            db.Validate(true);
+            TableBasic t = new TableBasic("Contract");
+            t.FieldAdd(new FieldString("PolicyIdentity", 20));
+            t.FieldAdd(new FieldInteger("Face", 0, 100000000));
+            db.Schema(t, true);
+            t.ParentTable = "Person";
+            t.ParentGuid = TableBasic.NewGuid();
+            t["PolicyIdentity"].MyData = "UL-1";
+            t["Face"].MyData = 100000;
+            db.Insert(t, null);
+            TableBasic other = new TableBasic("Contract");
+            other.FieldAdd(new FieldString("PolicyIdentity", 20));
+            other.FieldAdd(new FieldInteger("Face", 0, 100000000));
+            db.Insert(other, null);
+            Assert.NotEqual(t.MyGuid, other.MyGuid);
+
+            TableBasic mine = (TableBasic)t.Clone(false), theirs = (TableBasic)t.Clone(false);
+            mine.MyGuid = theirs.MyGuid = t.MyGuid;
+            db.Read(mine);
+            db.Read(theirs);
+            Assert.Equal(t.ParentGuid, mine.ParentGuid);
+            Assert.Equal("UL-1", mine["PolicyIdentity"].MyData);
+            Assert.Equal(100000L, mine["Face"].MyData);
+
+            theirs["Face"].MyData = 200000;
+            Assert.Null(db.Write(theirs, null, 0));
+            mine["Face"].MyData = 300000;
+            CrashBasic crash = Assert.IsType<CrashBasic>(db.Write(mine, null, 0));
+            Assert.Equal(t.MyGuid, crash.key_data);
+            CrashBasic back = new CrashBasic();
+            back.MarkupIn(crash.MarkupOut());
+            Assert.Equal(crash.that_crc, back.that_crc);
+            Assert.Null(db.Write(mine, null, crash.that_crc));
+            db.Read(theirs);
+            Assert.Equal(300000L, theirs["Face"].MyData);
+            Assert.Equal(2, db.Count("Contract", "MyGuid", t.WhereAll));
+        }
     }
 }
