@@ -214,6 +214,83 @@ namespace Suite.Tests
             Assert.Equal(DateTime.DaysInMonth(form.DateExpire.Year, form.DateExpire.Month), form.DateExpire.Day);
         }
 
+        [Fact]
+        public void TheBillingDialogFillsFromTheMenuAndRefusesAnIncompleteAddress()
+        {
+            StateList states = new StateList();
+            FormCardholder form = new FormCardholder(1f, 1, states);
+            ArrayList seen = new ArrayList();
+            ArrayList asked = new ArrayList();
+            bool state_enabled = true;
+            Exception failed = null;
+            form.DefaultMenu = delegate(TextBox input, string kind) { asked.Add(kind); input.Text = "Toronto"; };
+            Packet d = new Packet();
+            d["NameFirst"] = "Ann";
+            d["NameLast"] = "Lee";
+            d["AddLine1"] = "1 King St";
+            d["StateCode"] = "TX";
+            d["Country"] = "Canada";
+            form.DataCardholder = d;
+            form.Shown += delegate
+            {
+                Timer answer = AnswerMessages(seen);
+                try
+                {
+                    state_enabled = form.Controls["PanelState"].Controls["DropStateCode"].Enabled;
+                    typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(form.Controls["MenuCity"], new object[] { EventArgs.Empty });
+                    ((Button)form.Controls["PushOK"]).PerformClick();
+                    form.TextZip.Text = "M5H 1A1";
+                    ((Button)form.Controls["PushOK"]).PerformClick();
+                }
+                catch (Exception x) { failed = x; form.Close(); }
+                answer.Stop();
+            };
+            Assert.Equal(DialogResult.OK, form.ShowDialog());
+            Assert.Null(failed);
+            Assert.False(state_enabled);
+            Assert.Equal(new object[] { "AddressCity" }, asked.ToArray());
+            Assert.Equal(new object[] { "Enter the address." }, seen.ToArray());
+            Packet back = form.DataCardholder;
+            Assert.Equal("Ann Lee", back.GetString("Name"));
+            Assert.Equal("Toronto, M5H 1A1, Canada", back.GetString("Locale"));
+            Assert.Equal("", back.GetString("StateCode"));
+        }
+
+        [Fact]
+        public void TheDateRangeStaysInOrderUpToTodayAndIsRememberedForNextTime()
+        {
+            string here = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = ProgramFolder.TempDir();
+            try
+            {
+                DateTime today = DateTime.Today;
+                FormDateRange form = new FormDateRange(1f);
+                DateTime capped = DateTime.MinValue, pulled = DateTime.MinValue;
+                form.Shown += delegate
+                {
+                    form.TheDateThru = today.AddDays(5);
+                    capped = form.TheDateThru;
+                    form.TheDateFrom = today.AddDays(-10);
+                    form.TheDateThru = today.AddDays(-20);
+                    pulled = form.TheDateFrom;
+                    form.TheDateThru = today.AddDays(-3);
+                    ((Button)form.Controls["PushOK"]).PerformClick();
+                };
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
+                Assert.Equal(today, capped);
+                Assert.Equal(today.AddDays(-20), pulled);
+
+                FormDateRange again = new FormDateRange(1f);
+                again.Shown += delegate { ((Button)again.Controls["PushCancel"]).PerformClick(); };
+                again.ShowDialog();
+                Assert.Equal(today.AddDays(-20), again.TheDateFrom);
+                Assert.Equal(today.AddDays(-3), again.TheDateThru);
+                Assert.Equal(today.AddDays(-2), again.TheDateTo);
+            }
+            finally { Environment.CurrentDirectory = here; }
+        }
+
         static string Archive(string dir, params string[] name_text)
         {
             string files = Path.Combine(dir, "files");
