@@ -1,6 +1,7 @@
 /*
  * The README's example: one button for each Library control or dialog that no other part of the
- * suite opens. "mono Example.exe <Name>" opens one of them straight away.
+ * suite opens, and the DataNet dialogs (011) with a "commonly used values" menu of its own.
+ * "mono Example.exe <Name>" opens one of them straight away.
  */
 using System;
 using System.Windows.Forms;
@@ -73,6 +74,73 @@ namespace Example
             Add("Capture", delegate { Capture(); });
             Add("Signature", delegate { Signature(); });
             Add("Certify", delegate { Certify(); });
+            Add("CreditCard", delegate { CreditCard(); });
+            Add("Cardholder", delegate { Cardholder(); });
+            Add("DateRange", delegate { DateRange(); });
+        }
+
+        StateList states = new StateList();
+        Packet billing = new Packet();
+
+        /// <summary>
+        /// The DataNet dialogs' menu glyphs: the values a user of this program enters most, by the
+        /// kind the dialog asks for; the one picked goes into the text box.
+        /// </summary>
+        void DefaultMenu(TextBox input, string type)
+        {
+            string[] values;
+            switch (type)
+            {
+                case "AddressCity": values = new string[] { "Austin", "Dallas", "Houston" }; break;
+                case "AddressCountry": values = new string[] { "USA", "Canada", "Mexico" }; break;
+                case "AddressZip": values = new string[] { "78701", "75201", "77002" }; break;
+                default: return;
+            }
+            ContextMenuStrip menu = new ContextMenuStrip();
+            foreach (string v in values)
+            {
+                string value = v;
+                menu.Items.Add(value, null, delegate { input.Text = value; });
+            }
+            menu.Show(input, 0, input.Height);
+        }
+
+        void CreditCard()
+        {
+            using (DataNetCommon.FormCreditCard f = new DataNetCommon.FormCreditCard(1F, 1, states, new System.Collections.ArrayList()))
+            {
+                f.DefaultMenu = DefaultMenu;
+                f.DataCardholder = billing;
+                if (f.ShowDialog(this) == DialogResult.OK)
+                {
+                    billing = f.DataCardholder;
+                    Text = f.CardType + " " + CreditCardNumber.Collapse(f.TextCardNumber.Text).Length + " digits, good thru "
+                        + f.DateExpire.ToString("MM/yyyy");
+                }
+            }
+        }
+
+        void Cardholder()
+        {
+            using (DataNetCommon.FormCardholder f = new DataNetCommon.FormCardholder(1F, 1, states))
+            {
+                f.DefaultMenu = DefaultMenu;
+                f.DataCardholder = billing;
+                if (f.ShowDialog(this) == DialogResult.OK)
+                {
+                    billing = f.DataCardholder;
+                    Text = billing.GetString("Name") + ", " + billing.GetString("Locale");
+                }
+            }
+        }
+
+        void DateRange()
+        {
+            using (DataNetCommon.FormDateRange f = new DataNetCommon.FormDateRange(1F))
+            {
+                if (f.ShowDialog(this) == DialogResult.OK)
+                    Text = f.TheDateFrom.ToString("d") + " - " + f.TheDateThru.ToString("d");
+            }
         }
 
         void CCCResponse()
