@@ -28,6 +28,19 @@ namespace DataNetModule
 		}
 
 		/// <summary>
+		/// Readies an empty record (a Clone(false) of a store's table) for a new row: every field
+		/// takes its default value, null where it has none.
+		/// </summary>
+		public static void NewInternals(TableBasic t)
+		{
+			for (int i = 0; i < t.FieldCount; i++)
+			{
+				Field f = t[i];
+				f.MyData = f.MyDefault;
+			}
+		}
+
+		/// <summary>
 		/// A field that is not there reads as empty.
 		/// </summary>
 		public ModuleField GetField(string name)
