@@ -1,7 +1,10 @@
 /*
  * The README's example: one button for each Library control or dialog that no other part of the
  * suite opens, and the DataNet dialogs (011) with a "commonly used values" menu of its own.
- * "mono Example.exe <Name>" opens one of them straight away.
+ * "mono Example.exe <Name>" opens one of them straight away. "Graph" runs ULCalc (Values) for a
+ * sample case and shows ULGraph's TotalPaid chart in FormGraphView;
+ * "mono Example.exe Graph <Chart> <file.png>" writes that chart (AccountValue, DeathBenefit,
+ * TotalPaid or TotalIncome) at 800x600 as a PNG instead.
  */
 using System;
 using System.Windows.Forms;
@@ -77,6 +80,7 @@ namespace Example
             Add("CreditCard", delegate { CreditCard(); });
             Add("Cardholder", delegate { Cardholder(); });
             Add("DateRange", delegate { DateRange(); });
+            Add("Graph", delegate { ShowGraph(); });
         }
 
         StateList states = new StateList();
@@ -189,6 +193,53 @@ namespace Example
             }
         }
 
+        // A 45-year-old male in Texas, 250,000 face, twice the target premium monthly and 2,000 a
+        // year withdrawn from 65 to 74, through ULCalc and ULGraph from the program folder.
+        static Graph Chart(string name, int theme)
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            ProdProfile profile = new ProdProfile();
+            profile.LoadResource(dir + "Product_UL.NETRes");
+            profile.Root = "Product(UL1)";
+            Packet person = new Packet();
+            person["ClientName"] = "Pat Example";
+            person["ClientAge"] = 45;
+            person["ClientSex"] = 0;
+            person["ClientStateCode"] = "TX";
+            Packet din = new Packet();
+            din["Class"] = 1;
+            din["DBA"] = 250000m;
+            din["DBO"] = 1;
+            din["ModePrem"] = 3;
+            din["ModeWith"] = 0;
+            for (int age = 65; age < 75; age++)
+                din["MW", age] = 2000m;
+            Packet guide = new Packet();
+            ProdCalcLoad.Invoke(dir, profile.GetString("ObjCalc"), profile, person, din, guide, "Guidelines");
+            din["Guidelines"] = guide;
+            din["MP"] = guide.GetDecimal("TMP") * 2;
+            Packet dout = new Packet();
+            ProdCalcLoad.Invoke(dir, profile.GetString("ObjCalc"), profile, person, din, dout, "Values");
+            Packet option = new Packet();
+            option["Graph"] = name;
+            option["Theme"] = theme;
+            Graph graph = new Graph();
+            ProdGraphLoad.Invoke(dir, profile.GetString("ObjGraph"), profile, person, din, dout, option, graph);
+            return graph;
+        }
+
+        void ShowGraph()
+        {
+            Graph graph = Chart("TotalPaid", 0);
+            using (FormGraphView f = new FormGraphView())
+            {
+                f.Init.Parent = new InitFile();
+                f.TheGraph = graph;
+                Text = "Graph: " + f.ShowDialog(this) + ", layout " + graph.Layout;
+                picture.Image = graph.Draw(400, 200);
+            }
+        }
+
         void Add(string name, EventHandler click)
         {
             Button b = new Button();
@@ -204,6 +255,11 @@ namespace Example
         {
             Application.EnableVisualStyles();
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            if (args.Length == 3 && args[0] == "Graph")
+            {
+                Chart(args[1], 1).Draw(800, 600).Save(args[2], System.Drawing.Imaging.ImageFormat.Png);
+                return;
+            }
             FormExample f = new FormExample();
             if (args.Length > 0)
                 f.Shown += delegate { ((Button)f.panel.Controls[args[0]]).PerformClick(); };
