@@ -152,7 +152,7 @@ namespace UL_Simple_Needs_Analysis {
 						PacketParms1 ["MP",Ptr] = 0m;
 						PacketParms1 ["MW",Ptr] = 0m;
 						PacketParms1 ["DBA",Ptr] = TargetAmount;
-						PacketParms1 ["DB0",Ptr] = 1;
+						PacketParms1 ["DBO",Ptr] = 1;
 						}
 					ProdCalcLoad.Invoke (RPath,PProf.GetString ("ObjCalc"),PProf,PacketPerson1,PacketParms1,PacketOut1,"Guidelines");
 					decimal MinMMP = PacketOut1.GetDecimal ("MMP");
