@@ -169,6 +169,9 @@ namespace Library {
 			PresentSlide s = TheShow.Slide(Current);
 			LabelTitle.Text = Present.Fill(DataBank, s.Title);
 			LabelText.Text = Present.Fill(DataBank, s.Text);
+			LabelText.Height = TextRenderer.MeasureText(LabelText.Text, LabelText.Font, new Size(LabelText.Width, 0), TextFormatFlags.WordBreak).Height + 8;
+			PanelFields.Top = LabelText.Bottom + 8;
+			PanelFields.Height = PushBack.Top - 12 - PanelFields.Top;
 			PanelFields.Controls.Clear();
 			Inputs.Clear();
 			int y = 0;
@@ -179,13 +182,13 @@ namespace Library {
 						y = LabelAdd(f.Label, y);
 						Panel group = new Panel();
 						group.Location = new Point(16, y);
-						group.Size = new Size(520, 22 * f.Items.Length);
+						group.Size = new Size(400, 22 * f.Items.Length);
 						int pick = DataBank.TestValue(f.Key) ? DataBank.GetInt32(f.Key) : -1;
 						for (int k = 0; k < f.Items.Length; k++) {
 							RadioButton r = new RadioButton();
 							r.Text = f.Items[k];
 							r.Location = new Point(0, 22 * k);
-							r.Size = new Size(500, 20);
+							r.Size = new Size(380, 20);
 							r.Checked = (k == pick);
 							group.Controls.Add(r);
 						}
@@ -195,7 +198,7 @@ namespace Library {
 						CheckBox b = new CheckBox();
 						b.Text = f.Label;
 						b.Location = new Point(0, y);
-						b.Size = new Size(520, 22);
+						b.Size = new Size(400, 22);
 						b.Checked = DataBank.GetBoolean(f.Key);
 						c = b;
 						break;
@@ -223,7 +226,7 @@ namespace Library {
 			Label a = new Label();
 			a.Text = Present.Fill(DataBank, text);
 			a.Location = new Point(0, y);
-			a.Size = new Size(540, 18);
+			a.Size = new Size(400, 18);
 			PanelFields.Controls.Add(a);
 			return y + 20;
 		}

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using Library;
+using Xunit;
+
+namespace Suite.Tests
+{
+    /// <summary>The External modules through ExternalLoad, and the shows through Present.</summary>
+    public class PresentTests
+    {
+        static Packet Case(int age)
+        {
+            Packet person = new Packet();
+            person["ClientNameFirst"] = "Ann";
+            person["ClientNameLast"] = "Lee";
+            person["ClientAge"] = age;
+            person["ClientSex"] = 1;
+            Packet bank = new Packet();
+            bank["DataProduct"] = new Packet();
+            bank["DataPerson"] = person;
+            bank["DataIn"] = new Packet();
+            return bank;
+        }
+
+        static void Run(string module, Packet bank, string action)
+        {
+            ExternalLoad.Invoke(ProgramFolder.Path, module, bank, action);
+        }
+
+        [Fact]
+        public void ClassModuleWritesTheRejectionAndTheClass()
+        {
+            Packet bank = Case(45);
+            Run("UL_Class", bank, "Setup");
+            Assert.Equal("5", bank.GetString("HeightFeet"));
+
+            bank["TobaccoYes"] = 0;
+            Run("UL_Class", bank, "Tobacco");
+            Assert.Equal("No Qualify Smoker", bank.GetString("Next_Slide"));
+            Assert.Equal(0, bank.GetPacket("DataIn").GetInt32("Class"));
+
+            bank = Case(45);
+            bank["HeightFeet"] = "5";
+            bank["HeightInches"] = "6";
+            bank["Weight"] = "200";
+            Run("UL_Class", bank, "Weight");
+            Assert.False(bank.TestValue("Next_Slide"));
+            bank["Weight"] = "201";
+            Run("UL_Class", bank, "Weight");
+            Assert.Equal("No Qualify Standard", bank.GetString("Next_Slide"));
+            Assert.Equal(1, bank.GetPacket("DataIn").GetInt32("Class"));
+
+            bank = Case(17);
+            Run("UL_Class", bank, "AgeTest");
+            Assert.Equal("No Qualify Age", bank.GetString("Next_Slide"));
+        }
+
+        [Fact]
+        public void LoaderErrorsNameTheModule()
+        {
+            Exception x = Assert.Throws<Exception>(() => Run("UL_Class", Case(45), "Nothing"));
+            Assert.StartsWith("ExternalLoad.Invoke - Error in class \"UL_Class\"", x.Message);
+            Assert.Contains("Unknown action \"Nothing\"", x.Message);
+
+            x = Assert.Throws<Exception>(() => Run("UL_Missing", Case(45), "Setup"));
+            Assert.StartsWith("ExternalLoad.Invoke - Cannot load file", x.Message);
+        }
+
+        static Present Show(string name)
+        {
+            Present show = new Present();
+            show.FileIn(ProgramFolder.Path + name + ".NETPresent");
+            show.RPath = ProgramFolder.Path;
+            return show;
+        }
+
+        [Fact]
+        public void ClassShowEndsOnTheSlideTheAnswersImply()
+        {
+            Present show = Show("UL_Class");
+            Packet bank = Case(45);
+            int at = show.Start(bank);
+            Assert.Equal("Welcome", show.Slide(at).Name);
+            Assert.StartsWith("A few questions about Ann Lee, age 45,", Present.Fill(bank, show.Slide(at).Text));
+
+            at = show.Forward(bank, at);
+            bank["TobaccoYes"] = 0;
+            at = show.Forward(bank, at);
+            Assert.Equal("No Qualify Smoker", show.Slide(at).Name);
+            Assert.True(show.CanFinish(at));
+            Assert.Contains("(class 0)", Present.Fill(bank, show.Slide(at).Text));
+
+            // Back on the tobacco slide a "No" clears the earlier route.
+            at = show.Find("Tobacco");
+            bank["TobaccoYes"] = 1;
+            at = show.Forward(bank, at);
+            Assert.Equal("Height and Weight", show.Slide(at).Name);
+            Assert.False(show.CanFinish(at));
+            bank["Weight"] = "150";
+            while (show.HasNext(at))
+            {
+                if (show.Slide(at).Fields.Count > 0 && ((PresentField)show.Slide(at).Fields[0]).Kind == "Choice")
+                    bank[((PresentField)show.Slide(at).Fields[0]).Key] = 1;
+                at = show.Forward(bank, at);
+            }
+            Assert.Equal("Qualify Preferred", show.Slide(at).Name);
+            Assert.Equal(2, bank.GetPacket("DataIn").GetInt32("Class"));
+        }
+
+        [Fact]
+        public void EveryShowInTheProgramFolderIsListed()
+        {
+            string[] file = Directory.GetFiles(ProgramFolder.Path, "UL_*.NETPresent");
+            Assert.Equal(5, file.Length);
+            foreach (string f in file)
+            {
+                ShowItem item = new ShowItem(f);
+                Assert.Equal(Path.GetFileNameWithoutExtension(f), item.the_name);
+                Assert.NotEqual("", item.the_title);
+                Present show = Show(item.the_name);
+                foreach (PresentSlide s in show.Slides)
+                {
+                    if (s.Next.Length > 0) Assert.True(show.Find(s.Next) >= 0, item.the_name + ": " + s.Next);
+                }
+            }
+        }
+    }
+}
