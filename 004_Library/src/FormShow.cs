@@ -182,13 +182,13 @@ namespace Library {
 						y = LabelAdd(f.Label, y);
 						Panel group = new Panel();
 						group.Location = new Point(16, y);
-						group.Size = new Size(400, 22 * f.Items.Length);
+						group.Size = new Size(460, 22 * f.Items.Length);
 						int pick = DataBank.TestValue(f.Key) ? DataBank.GetInt32(f.Key) : -1;
 						for (int k = 0; k < f.Items.Length; k++) {
 							RadioButton r = new RadioButton();
-							r.Text = f.Items[k];
+							r.Text = Present.Fill(DataBank, f.Items[k]);
 							r.Location = new Point(0, 22 * k);
-							r.Size = new Size(380, 20);
+							r.Size = new Size(440, 20);
 							r.Checked = (k == pick);
 							group.Controls.Add(r);
 						}

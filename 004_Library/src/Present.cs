@@ -102,7 +102,8 @@ namespace Library {
       return s;
     }
 
-    // Lines lose their indent; blank lines at either end go.
+    // Lines lose their indent and keep their breaks (a paragraph is one line); blank lines at
+    // either end go.
     private static string TextIn(string text) {
       string[] line = text.Replace("\r", string.Empty).Split('\n');
       for (int k = 0; k < line.Length; k++) line[k] = line[k].Trim();

@@ -22,6 +22,24 @@ namespace Suite.Tests
             return bank;
         }
 
+        // A 45-year-old female nonsmoker on the shipped UL1 product, as the window hands it in.
+        static Packet UL1Case()
+        {
+            Packet bank = Case(45);
+            Packet product = bank.GetPacket("DataProduct");
+            product["ProductIndex"] = "UL1";
+            product["ProductName"] = "Universal Life";
+            product["ProductClass"] = "UL";
+            bank.GetPacket("DataPerson")["ClientStateCode"] = "TX";
+            Packet din = bank.GetPacket("DataIn");
+            din["Class"] = 1;
+            din["AgeStart"] = 45;
+            din["AgeStop"] = 100;
+            din["ModePrem"] = 3;
+            din["ModeWith"] = 0;
+            return bank;
+        }
+
         static void Run(string module, Packet bank, string action)
         {
             ExternalLoad.Invoke(ProgramFolder.Path, module, bank, action);
@@ -66,6 +84,31 @@ namespace Suite.Tests
             Assert.StartsWith("ExternalLoad.Invoke - Cannot load file", x.Message);
         }
 
+        [Fact]
+        public void NeedsAnalysisTurnsNeedsIntoAFaceAndThreePremiums()
+        {
+            Packet bank = UL1Case();
+            Run("UL_Simple_Needs_Analysis", bank, "Setup");
+            Assert.Equal("NONSMOKER STANDARD", bank.GetString("Class"));
+            Run("UL_Simple_Needs_Analysis", bank, "Verify");
+            Assert.Equal("Agreement", bank.GetString("Next2"));
+            decimal face = TextForm.GetDecimal(bank.GetString("FaceAmount1"));
+            Assert.Equal(297000m, face);
+
+            Run("UL_Simple_Needs_Analysis", bank, "CalcOptions");
+            decimal map = TextForm.GetDecimal(bank.GetString("MAP"));
+            decimal tap = TextForm.GetDecimal(bank.GetString("TAP"));
+            decimal gap = TextForm.GetDecimal(bank.GetString("GAP"));
+            Assert.True(0 < map && map <= tap && map < gap, map + " " + tap + " " + gap);
+            Assert.True(bank.GetInt32("MA") < bank.GetInt32("TA"), bank.GetString("MA") + " " + bank.GetString("TA"));
+            Assert.Equal(1, bank.GetPacket("DataGA").GetInt32("DBO", 45));
+
+            bank["optPayment"] = 1;
+            Run("UL_Simple_Needs_Analysis", bank, "Exit");
+            Assert.Equal(tap, bank.GetPacket("DataIn").GetDecimal("MP", 45));
+            Assert.Equal(face, bank.GetPacket("DataIn").GetDecimal("DBA", 99));
+        }
+
         static Present Show(string name)
         {
             Present show = new Present();
@@ -81,7 +124,7 @@ namespace Suite.Tests
             Packet bank = Case(45);
             int at = show.Start(bank);
             Assert.Equal("Welcome", show.Slide(at).Name);
-            Assert.StartsWith("A few questions about Ann Lee, age 45,", Present.Fill(bank, show.Slide(at).Text));
+            Assert.StartsWith("A few questions about Ann Lee, age 45, find", Present.Fill(bank, show.Slide(at).Text));
 
             at = show.Forward(bank, at);
             bank["TobaccoYes"] = 0;
