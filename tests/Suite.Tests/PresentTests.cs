@@ -37,6 +37,13 @@ namespace Suite.Tests
             din["AgeStop"] = 100;
             din["ModePrem"] = 3;
             din["ModeWith"] = 0;
+            for (int j = 0; j < 120; j++)
+            {
+                din["DBA", j] = 100000m;
+                din["DBO", j] = 1;
+                din["MP", j] = 0m;
+                din["MW", j] = 0m;
+            }
             return bank;
         }
 
@@ -107,6 +114,53 @@ namespace Suite.Tests
             Run("UL_Simple_Needs_Analysis", bank, "Exit");
             Assert.Equal(tap, bank.GetPacket("DataIn").GetDecimal("MP", 45));
             Assert.Equal(face, bank.GetPacket("DataIn").GetDecimal("DBA", 99));
+        }
+
+        [Fact]
+        public void EighthWonderRoutesByPremiumAndAgeAndProjectsTheMaximum()
+        {
+            Packet bank = UL1Case();
+            Run("UL_Eighth_Wonder", bank, "Setup");
+            Assert.Equal("1", bank.GetString("Skip"));
+            Assert.Equal(134.39m, TextForm.GetDecimal(bank.GetString("V3_10")));
+            bank["chkJump"] = true;
+            Run("UL_Eighth_Wonder", bank, "Skip");
+            Assert.Equal("Calc", bank.GetString("Skip"));
+
+            bank["LumpSum"] = "3000";
+            bank["PeriodicPremium"] = "50";
+            Run("UL_Eighth_Wonder", bank, "MorePrem");
+            Assert.Equal("0", bank.GetString("X"));
+            bank["PeriodicPremium"] = "200";
+            Run("UL_Eighth_Wonder", bank, "MorePrem");
+            Assert.Equal("2", bank.GetString("X"));
+
+            bank["iRate"] = "4";
+            Run("UL_Eighth_Wonder", bank, "CalcSavings");
+            Assert.Equal(5150m, TextForm.GetDecimal(bank.GetString("Net1")));
+            Run("UL_Eighth_Wonder", bank, "Next");
+            Assert.Equal("9", bank.GetString("N25"));
+            Run("UL_Eighth_Wonder", bank, "CalcMAX");
+            Assert.True(TextForm.GetDecimal(bank.GetString("FaceAmount1")) > 0);
+            Assert.True(TextForm.GetDecimal(bank.GetString("CCV20")) > TextForm.GetDecimal(bank.GetString("CCV10")));
+        }
+
+        [Fact]
+        public void PartnershipComparesTheTaxedAccountWithTheSinglePremium()
+        {
+            Packet bank = UL1Case();
+            Run("UL_FamilyLifeInsurancePartnership", bank, "Setup");
+            Run("UL_FamilyLifeInsurancePartnership", bank, "CalcSavings");
+            Assert.Equal(25563m, TextForm.GetDecimal(bank.GetString("Net1")));
+            Assert.Equal("2.25 %", bank.GetString("AT"));
+
+            Run("UL_FamilyLifeInsurancePartnership", bank, "CalcMEC");
+            decimal face = TextForm.GetDecimal(bank.GetString("FaceAmount1"));
+            Assert.True(face > 25000m, face.ToString());
+            Packet din = bank.GetPacket("DataIn");
+            Assert.Equal(face, din.GetDecimal("DBA", 50));
+            Assert.Equal(2, din.GetInt32("DBO", 50));
+            Assert.True(din.TestValue("Guidelines"));
         }
 
         static Present Show(string name)

@@ -20,7 +20,7 @@ namespace Library
             {
                 return -1;
             }
-            return Microsoft.VisualBasic.Financial.Rate(n, -pmt, -pv, fv, Mode(due), 0.1);
+            return Microsoft.VisualBasic.Financial.Rate(n, -pmt, -pv, fv, Mode(due), 0.01);
         }
 
         /// <summary>
