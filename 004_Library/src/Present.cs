@@ -11,7 +11,7 @@ namespace Library {
   /// Enter Leave Go Next End&gt; elements holding &lt;Text&gt; and the inputs &lt;Edit&gt;,
   /// &lt;Choice Items="A|B"&gt; and &lt;Check&gt; (each Key and Label). Enter and Leave name
   /// actions of the External module Module; Go names the DataBank key whose value, when set,
-  /// is the next slide.
+  /// is the next slide (once: the key is emptied as it is read).
   /// </summary>
   public class Present {
     /// <summary>
@@ -159,8 +159,12 @@ namespace Library {
       PresentSlide s = Slide(index);
       Leave(DataBank, s);
 
+      // A route is used once: the Go key is emptied as it is read.
       string n = string.Empty;
-      if (s.Go.Length > 0) n = DataBank.GetString(s.Go);
+      if (s.Go.Length > 0) {
+        n = DataBank.GetString(s.Go);
+        DataBank[s.Go] = string.Empty;
+      }
       if (n.Length == 0) n = s.Next;
       int k = index + 1;
       if (n.Length > 0) {
@@ -180,11 +184,8 @@ namespace Library {
       Leave(DataBank, Slide(index));
     }
 
-    // The Go key is the answer of the Leave action: it is cleared before the action runs.
     private void Leave(Packet DataBank, PresentSlide s) {
-      if (s.Leave.Length == 0) return;
-      if (s.Go.Length > 0) DataBank[s.Go] = string.Empty;
-      Run(DataBank, s.Leave);
+      if (s.Leave.Length > 0) Run(DataBank, s.Leave);
     }
 
     private void Enter(Packet DataBank, int index) {

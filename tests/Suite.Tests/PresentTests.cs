@@ -39,11 +39,17 @@ namespace Suite.Tests
             din["ModeWith"] = 0;
             for (int j = 0; j < 120; j++)
             {
-                din["DBA", j] = 100000m;
+                din["DBA", j] = 250000m;
                 din["DBO", j] = 1;
-                din["MP", j] = 0m;
+                din["MP", j] = 150m;
                 din["MW", j] = 0m;
             }
+            ProdProfile profile = new ProdProfile();
+            profile.LoadResource(ProgramFolder.Path + "Product_UL.NETRes");
+            profile.Root = "Product(UL1)";
+            Packet guidelines = new Packet();
+            ProdCalcLoad.Invoke(ProgramFolder.Path, "ULCalc", profile, bank.GetPacket("DataPerson"), din, guidelines, "Guidelines");
+            din["Guidelines"] = guidelines;
             return bank;
         }
 
@@ -101,6 +107,11 @@ namespace Suite.Tests
             Assert.Equal("Agreement", bank.GetString("Next2"));
             decimal face = TextForm.GetDecimal(bank.GetString("FaceAmount1"));
             Assert.Equal(297000m, face);
+            bank["MonthlyCheck"] = "50";
+            Run("UL_Simple_Needs_Analysis", bank, "Verify");
+            Assert.Equal("Fill in Amount 2b", bank.GetString("Next2"));
+            bank["MonthlyCheck"] = "1500";
+            Run("UL_Simple_Needs_Analysis", bank, "Verify");
 
             Run("UL_Simple_Needs_Analysis", bank, "CalcOptions");
             decimal map = TextForm.GetDecimal(bank.GetString("MAP"));
@@ -163,6 +174,34 @@ namespace Suite.Tests
             Assert.True(din.TestValue("Guidelines"));
         }
 
+        [Fact]
+        public void DesignerBranchesToThePlanAndHandsTheChosenOneBack()
+        {
+            Packet bank = UL1Case();
+            Run("UL_Designer", bank, "Setup");
+            Assert.Equal(0, bank.GetInt32("PlanOptions"));
+            Run("UL_Designer", bank, "Branch");
+            Assert.Equal("Lowest Premium", bank.GetString("Next"));
+            Assert.Equal("Lowest Premium Solution", bank.GetString("NextPrem"));
+
+            Run("UL_Designer", bank, "LowPremCalc");
+            Assert.EndsWith("10 YEAR TERM", bank.GetString("PremOptA"));
+            Assert.EndsWith("250,000 LEVEL", bank.GetString("PremOptE"));
+            bank["optLowPrem"] = 4;
+            Run("UL_Designer", bank, "Exit_LowPrem");
+            Assert.Equal(bank.GetPacket("Data_E").MarkupOut(true), bank.GetPacket("DataIn").MarkupOut(true));
+
+            bank["PlanOptions"] = 3;
+            Run("UL_Designer", bank, "Branch");
+            Assert.Equal("MaxCV", bank.GetString("Next"));
+            bank["MaxCVLump"] = "500";
+            Run("UL_Designer", bank, "Verify");
+            Assert.Equal("MaxCV", bank.GetString("Next"));
+            bank["MaxCVPrem"] = "100";
+            Run("UL_Designer", bank, "Verify");
+            Assert.Equal("MaxCV Solution2", bank.GetString("Next"));
+        }
+
         static Present Show(string name)
         {
             Present show = new Present();
@@ -209,6 +248,7 @@ namespace Suite.Tests
         {
             string[] file = Directory.GetFiles(ProgramFolder.Path, "UL_*.NETPresent");
             Assert.Equal(5, file.Length);
+            Assert.Equal("Universal Life Tutorial", new ShowItem(ProgramFolder.Path + "Help/Tutor_UL.NETPresent").the_title);
             foreach (string f in file)
             {
                 ShowItem item = new ShowItem(f);
@@ -218,6 +258,7 @@ namespace Suite.Tests
                 foreach (PresentSlide s in show.Slides)
                 {
                     if (s.Next.Length > 0) Assert.True(show.Find(s.Next) >= 0, item.the_name + ": " + s.Next);
+                    if (s.Enter.Length + s.Leave.Length > 0) Assert.Equal(item.the_name, show.Module);
                 }
             }
         }
