@@ -78,12 +78,12 @@ namespace Library {
 			this.PanelFields.AutoScroll = true;
 			this.PanelFields.Location = new Point(16, 204);
 			this.PanelFields.Name = "PanelFields";
-			this.PanelFields.Size = new Size(568, 176);
+			this.PanelFields.Size = new Size(568, 226);
 			//
 			// PushBack
 			//
 			this.PushBack.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.PushBack.Location = new Point(268, 392);
+			this.PushBack.Location = new Point(268, 442);
 			this.PushBack.Name = "PushBack";
 			this.PushBack.Size = new Size(75, 25);
 			this.PushBack.Text = "< Back";
@@ -92,7 +92,7 @@ namespace Library {
 			// PushNext
 			//
 			this.PushNext.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.PushNext.Location = new Point(348, 392);
+			this.PushNext.Location = new Point(348, 442);
 			this.PushNext.Name = "PushNext";
 			this.PushNext.Size = new Size(75, 25);
 			this.PushNext.Text = "Next >";
@@ -101,7 +101,7 @@ namespace Library {
 			// PushFinish
 			//
 			this.PushFinish.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.PushFinish.Location = new Point(428, 392);
+			this.PushFinish.Location = new Point(428, 442);
 			this.PushFinish.Name = "PushFinish";
 			this.PushFinish.Size = new Size(75, 25);
 			this.PushFinish.Text = "Finish";
@@ -111,7 +111,7 @@ namespace Library {
 			//
 			this.PushCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.PushCancel.DialogResult = DialogResult.Cancel;
-			this.PushCancel.Location = new Point(508, 392);
+			this.PushCancel.Location = new Point(508, 442);
 			this.PushCancel.Name = "PushCancel";
 			this.PushCancel.Size = new Size(75, 25);
 			this.PushCancel.Text = "Cancel";
@@ -120,7 +120,7 @@ namespace Library {
 			//
 			this.AcceptButton = this.PushNext;
 			this.CancelButton = this.PushCancel;
-			this.ClientSize = new Size(600, 430);
+			this.ClientSize = new Size(600, 480);
 			this.Controls.Add(this.LabelTitle);
 			this.Controls.Add(this.LabelText);
 			this.Controls.Add(this.PanelFields);
@@ -130,7 +130,7 @@ namespace Library {
 			this.Controls.Add(this.PushCancel);
 			this.MinimizeBox = false;
 			this.MaximizeBox = false;
-			this.MinimumSize = new Size(480, 360);
+			this.MinimumSize = new Size(616, 520);
 			this.Name = "FormShow";
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterParent;
@@ -203,9 +203,13 @@ namespace Library {
 						c = b;
 						break;
 					default:
-						y = LabelAdd(f.Label, y);
+						Label a = new Label();
+						a.Text = Present.Fill(DataBank, f.Label);
+						a.Location = new Point(0, y + 3);
+						a.Size = new Size(270, 18);
+						PanelFields.Controls.Add(a);
 						TextBox t = new TextBox();
-						t.Location = new Point(16, y);
+						t.Location = new Point(280, y);
 						t.Size = new Size(160, 20);
 						t.Text = DataBank.GetString(f.Key);
 						c = t;
@@ -213,7 +217,7 @@ namespace Library {
 				}
 				PanelFields.Controls.Add(c);
 				Inputs.Add(c);
-				y += c.Height + 8;
+				y += c.Height + 6;
 			}
 			PushBack.Enabled = History.Count > 0;
 			PushNext.Enabled = TheShow.HasNext(Current);
