@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using Library;
 using Xunit;
 
@@ -241,6 +242,35 @@ namespace Suite.Tests
             }
             Assert.Equal("Qualify Preferred", show.Slide(at).Name);
             Assert.Equal(2, bank.GetPacket("DataIn").GetInt32("Class"));
+        }
+
+        static Control Named(Form form, string name)
+        {
+            return form.Controls.Find(name, true)[0];
+        }
+
+        [Fact]
+        public void FormShowPlaysAShowAndFinishHandsTheClassBack()
+        {
+            FormShow form = new FormShow();
+            form.RPath = ProgramFolder.Path;
+            form.Init.Parent = new InitFile();
+            form.DataBank = Case(45);
+            form.TheShow.FileIn(ProgramFolder.Path + "UL_Class.NETPresent");
+            string title = null;
+            form.Shown += delegate
+            {
+                ((Button)Named(form, "PushNext")).PerformClick();
+                ((RadioButton)Named(form, "PanelFields").Controls[0].Controls[0]).Checked = true;
+                ((Button)Named(form, "PushNext")).PerformClick();
+                title = Named(form, "LabelTitle").Text;
+                ((Button)Named(form, "PushFinish")).PerformClick();
+                form.BeginInvoke((MethodInvoker)delegate { if (form.Visible) form.Close(); });
+            };
+            Assert.Equal(DialogResult.OK, form.DoShow());
+            Assert.Equal("Smoker", title);
+            Assert.Equal(0, form.DataBank.GetInt32("TobaccoYes"));
+            Assert.Equal(0, form.DataBank.GetPacket("DataIn").GetInt32("Class"));
         }
 
         [Fact]
