@@ -1,5 +1,6 @@
 using System;
 using System.Web.UI.WebControls;
+using ListItem = System.Web.UI.WebControls.ListItem;
 
 using Library;
 

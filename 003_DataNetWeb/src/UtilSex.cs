@@ -1,4 +1,5 @@
 using System.Web.UI.WebControls;
+using ListItem = System.Web.UI.WebControls.ListItem;
 
 using Library;
 

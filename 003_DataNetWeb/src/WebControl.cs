@@ -8,6 +8,7 @@ namespace DataNetWeb
 	using System.Web.UI;
 	using System.Web.UI.HtmlControls;
 	using System.Web.UI.WebControls;
+	using ListItem = System.Web.UI.WebControls.ListItem;
 
 
 	using System.Text;

@@ -96,6 +96,9 @@ namespace Library
 			{
 				url = "https://secure.authorize.net/gateway/transact.dll";
 			}
+			// A GatewayURL setting replaces both fixed hosts (a gateway on this machine).
+			string cfg_url = init_auth.GetString("GatewayURL").Trim();
+			if (cfg_url.Length > 0) url = cfg_url;
 
 			// Compose the fields
 

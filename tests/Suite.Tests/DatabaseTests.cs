@@ -31,8 +31,8 @@ namespace Suite.Tests
         Database Open(DataModeStore store)
         {
             // Validate copies the template from the folder the Library assembly was loaded from
-            // (the test runner's shadow copy), so the program folder's archive goes there too.
-            string archive = Path.Combine(Path.GetDirectoryName(typeof(Database).Assembly.Location), "LibDatabase.NETRes");
+            // (its CodeBase, the test's bin folder), so the program folder's archive goes there too.
+            string archive = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Database).Assembly.CodeBase).LocalPath), "LibDatabase.NETRes");
             if (!File.Exists(archive))
                 File.Copy(ProgramFolder.Path + "LibDatabase.NETRes", archive);
             if (store == DataModeStore.Local)

@@ -34,7 +34,8 @@ namespace Library
 
         public string RPath
         {
-            get { return Path.GetDirectoryName(TheAssembly.Location) + Path.DirectorySeparatorChar; }
+            // CodeBase is where the assembly was loaded from, also when a host runs a shadow copy.
+            get { return Path.GetDirectoryName(new Uri(TheAssembly.CodeBase).LocalPath) + Path.DirectorySeparatorChar; }
         }
     }
 }
