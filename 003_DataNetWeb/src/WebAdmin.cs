@@ -636,9 +636,8 @@ namespace DataNetWeb
 					}
 				}
 			if (RefreshAccount.Total(t_ndAccount)) Store.Update(t_ndAccount.my_table);
-			// Both refreshes must run for their changes to be saved. The short-circuit skips
-			// AutoDate when Total reports a change. Reinstate instead calls each one separately.
-			if (RefreshContract.Total(t_ndContract) || RefreshContract.AutoDate(t_ndContract))
+			// Both refreshes run (no short-circuit), and either change saves the contract.
+			if (RefreshContract.Total(t_ndContract) | RefreshContract.AutoDate(t_ndContract))
 				{
 				Store.Update(t_ndContract.my_table);
 				}

@@ -7,8 +7,8 @@ namespace DataNetWeb
 	using Library;
 
 	/// <summary>
-	/// Sends HTML mail. The SMTP server and the sender address are read once from the EMail.Init
-	/// resource.
+	/// Sends HTML mail. The SMTP server (and its port, when not 25) and the sender address are read
+	/// once from the EMail.Init resource.
 	/// </summary>
 	public class WebEMail
 	{
@@ -52,6 +52,9 @@ namespace DataNetWeb
 			string address_from = this.the_init["AddressFrom"];
 			
 			System.Net.Mail.SmtpClient stp = new System.Net.Mail.SmtpClient(server);
+			// An SmtpPort setting replaces the standard port 25.
+			int port = this.the_init.GetInt32("SmtpPort");
+			if (port > 0) stp.Port = port;
 
 			System.Net.Mail.MailMessage email = new System.Net.Mail.MailMessage();
 			email.From = new System.Net.Mail.MailAddress(address_from);

@@ -2734,6 +2734,8 @@ namespace Library
 				}
 				return ddl.Replace("IDENTITY PRIMARY KEY", "PRIMARY KEY AUTOINCREMENT");
 			}
+			// An identity column that is not the primary key must still be a key in MariaDB.
+			ddl = Regex.Replace(ddl, @"IDENTITY(?!\s+PRIMARY KEY)", "AUTO_INCREMENT UNIQUE");
 			return ddl.Replace("IDENTITY", "AUTO_INCREMENT").Replace("NTEXT", "LONGTEXT").Replace("DATETIME", "DATETIME(3)").Replace("ALTER COLUMN", "MODIFY COLUMN");
 		}
 
