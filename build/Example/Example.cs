@@ -77,6 +77,7 @@ namespace Example
             Add("CreditCard", delegate { CreditCard(); });
             Add("Cardholder", delegate { Cardholder(); });
             Add("DateRange", delegate { DateRange(); });
+            Add("CardPayment", delegate { CardPayment(); });
         }
 
         StateList states = new StateList();
@@ -140,6 +141,58 @@ namespace Example
             {
                 if (f.ShowDialog(this) == DialogResult.OK)
                     Text = f.TheDateFrom.ToString("d") + " - " + f.TheDateThru.ToString("d");
+            }
+        }
+
+        /// <summary>
+        /// A card payment as the web site (003) takes it: the card dialog with the site's card
+        /// types and states, filled with a test card, then WebAdmin.CardCapture through the gateway
+        /// that DataNetWeb.NETRes|Capture.Init names (the card gateway stand-in), and the gateway's
+        /// reply in FormCCCResponse.
+        /// </summary>
+        void CardPayment()
+        {
+            DataNetWeb.WebAdmin admin = new DataNetWeb.WebAdmin();
+            Packet holder = new Packet();
+            holder["NameFirst"] = "Ann";
+            holder["NameLast"] = "Lee";
+            holder["Address"] = "12 Oak St";
+            holder["City"] = "Albany";
+            holder["StateCode"] = "NY";
+            holder["Zip"] = "12207";
+            using (DataNetCommon.FormCreditCard f = new DataNetCommon.FormCreditCard(1F, 0,
+                new DataNetWeb.WebProduct().GetStateList(), new System.Collections.ArrayList(admin.GetCardTypeCodes())))
+            {
+                f.DefaultMenu = DefaultMenu;
+                f.DataCardholder = holder;
+                f.TextCardName.Text = "Ann Lee";
+                f.TextCardNumber.Text = "4111 1111 1111 1111";
+                f.TextCardSecurity.Text = "123";
+                f.DateExpire = DateTime.Today.AddYears(2);
+                if (f.ShowDialog(this) != DialogResult.OK)
+                    return;
+                Packet pay = new Packet();
+                pay["CardNumber"] = CreditCardNumber.Collapse(f.TextCardNumber.Text);
+                pay["CardDateExpire"] = f.DateExpire;
+                pay["CardSecurity"] = f.TextCardSecurity.Text;
+                pay["Amount"] = 125.00M;
+                pay["DataCardholder"] = f.DataCardholder;
+                try
+                {
+                    admin.CardCapture("Example", "USD", pay);
+                }
+                catch (Exception x)
+                {
+                    Text = x.Message;
+                    return;
+                }
+                Text = (pay.GetInt64("ClearedState") == 2) ? "Approved, transaction " + pay.GetString("ClearedNumber")
+                    : "Not approved: " + pay.GetString("ClearedReason");
+                using (FormCCCResponse r = new FormCCCResponse(1F))
+                {
+                    r.TheResponse = pay.GetString("ClearedCapture");
+                    r.ShowDialog(this);
+                }
             }
         }
 
