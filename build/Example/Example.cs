@@ -153,13 +153,8 @@ namespace Example
         void CardPayment()
         {
             DataNetWeb.WebAdmin admin = new DataNetWeb.WebAdmin();
-            Packet holder = new Packet();
-            holder["NameFirst"] = "Ann";
-            holder["NameLast"] = "Lee";
-            holder["Address"] = "12 Oak St";
-            holder["City"] = "Albany";
-            holder["StateCode"] = "NY";
-            holder["Zip"] = "12207";
+            Packet holder = DataNetCommon.FormCardholder.MakePacket("Ann", "", "Lee", "12 Oak St", "", "Albany",
+                new StateItem("NY", "New York"), "", "12207", "", "", false, false, false);
             using (DataNetCommon.FormCreditCard f = new DataNetCommon.FormCreditCard(1F, 0,
                 new DataNetWeb.WebProduct().GetStateList(), new System.Collections.ArrayList(admin.GetCardTypeCodes())))
             {

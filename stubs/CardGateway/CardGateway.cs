@@ -104,9 +104,9 @@ namespace Stubs
             r[1] = "1";
             r[2] = reason.ToString();
             r[3] = text;
-            r[4] = (code == 1) ? (last_id % 1000000).ToString("X6") : string.Empty;
-            r[5] = (code == 1) ? (string.IsNullOrEmpty(f["x_address"]) ? "P" : "Y") : "P";
             r[6] = (code == 3) ? "0" : (++last_id).ToString();
+            r[4] = (code == 1) ? (last_id * 7919 % 0x1000000).ToString("X6") : string.Empty;
+            r[5] = (code == 1) ? (string.IsNullOrEmpty(f["x_address"]) ? "P" : "Y") : "P";
             r[9] = f["x_amount"] ?? string.Empty;
             r[10] = f["x_method"] ?? string.Empty;
             r[11] = (f["x_type"] ?? string.Empty).ToLower();
