@@ -220,6 +220,18 @@ public class TestContract : ContractPlugIn {
             Assert.Equal(guid.id_user, users.QueryNumCompany("C-1001", store).MyGuid);
             Assert.Null(users.QueryNumCompany("C-9999", store));
             Assert.Equal(0, users.TheFormat);
+
+            // Under the root: the user and an alias, by Node.
+            TableBasic alias = Add("Alias", store.TheRoot, "Node", "Agency desk");
+            ArrayList all = users.QueryUserAlias(store.TheRoot.MyGuid, false, store);
+            Assert.Equal(new[] { alias.MyGuid, guid.id_user }, new[] { ((TableBasic)all[0]).MyGuid, ((TableBasic)all[1]).MyGuid });
+
+            TableBasic user = users.QueryNumCompany("C-1001", store);
+            Stats.SetLogin(user);
+            Stats.SetLogin(user);
+            store.Update(user);
+            user = users.QueryNumCompany("C-1001", store);
+            Assert.Contains("Count=\"2\"", user["Stats"].GetString());
         }
 
         [Fact]
@@ -269,6 +281,10 @@ public class TestContract : ContractPlugIn {
             Assert.StartsWith("TV", credit["TransNumber"].GetString());
             Assert.True(((BasicNodeData)account.my_child[0]).my_table["IsPaid"].GetBoolean());
             Assert.Equal(1, store.Revised.Count);
+
+            // The receipt's number leads back to the transaction.
+            DataNetCommon.DataNetBarcodeField field = admin.GetBarcodeField("t");
+            Assert.Equal(credit.MyGuid, admin.QueryBarcode(field, credit["TransIdentity"].GetInt64(), store).MyGuid);
         }
 
         [Fact]
@@ -308,6 +324,41 @@ public class TestContract : ContractPlugIn {
             Assert.Contains("Automatic Reinstate", contract["LogReinstate"].GetString());
             Assert.Equal(0M, contract["Total"].GetDecimal());
             Assert.Equal(paid_to.AddMonths(2), contract["DatePaidTo"].GetDateTime());
+        }
+
+        [Fact]
+        public void ProductsAreFilteredByIssueAgeAndState()
+        {
+            if (!File.Exists(RPath + "Product_UL.NETRes"))
+                File.Copy(ProgramFolder.Path + "Product_UL.NETRes", RPath + "Product_UL.NETRes");
+            WebProduct products = new WebProduct();
+            Assert.Equal("New York", products.GetStateName("ny"));
+            Assert.Equal("NY", products.GetStateList().Default);
+
+            ProdProfile p = products.LoadProdResource("Product_UL.NETRes");
+            Assert.Equal(3, p.ListRecord(string.Empty).Length);
+            products.FilterDOB(p, new DateTime(2026, 6, 1), new DateTime(1954, 1, 1));
+            Assert.Equal(new[] { "UL1" }, Array.ConvertAll(p.ListRecord(string.Empty), n => p.GetString(n + ".Index")));
+
+            p = products.LoadProdResource("Product_UL.NETRes");
+            products.FilterState(p, "TX");
+            Assert.Single(p.ListRecord(string.Empty));
+            p = products.LoadProdResource("Product_UL.NETRes");
+            products.FilterState(p, "NY");
+            Assert.Empty(p.ListRecord(string.Empty));
+        }
+
+        [Fact]
+        public void ErrorsAreAppendedToTheLog()
+        {
+            string log = RPath + MyErrorLog.DefaultFile;
+            File.Delete(log);
+            new WebError().AppendLog(new Exception("first"));
+            new WebError().AppendLog(new Exception("second", new Exception("cause")));
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.Load(log);
+            Assert.Equal(2, doc.DocumentElement.ChildNodes.Count);
+            Assert.Equal("second {cause}", ((System.Xml.XmlElement)doc.DocumentElement.LastChild).GetAttribute("Message"));
         }
 
         [Fact]
