@@ -291,7 +291,7 @@ namespace Suite.Tests
             finally { Environment.CurrentDirectory = here; }
         }
 
-        static string Archive(string dir, params string[] name_text)
+        internal static string Archive(string dir, params string[] name_text)
         {
             string files = Path.Combine(dir, "files");
             Directory.CreateDirectory(files);

@@ -23,15 +23,9 @@ namespace Suite.Tests
     /// </summary>
     public class DataNetWebTests : IDisposable
     {
-        static string Setting(string name, string fallback)
-        {
-            string v = Environment.GetEnvironmentVariable(name);
-            return string.IsNullOrEmpty(v) ? fallback : v;
-        }
-
-        static readonly string Server = Setting("SUITE_DB_SERVER", "127.0.0.1");
-        static readonly string User = Setting("SUITE_DB_USER", "suite");
-        static readonly string Password = Setting("SUITE_DB_PASSWORD", "suite");
+        static readonly string Server = DatabaseTests.Server;
+        static readonly string User = DatabaseTests.User;
+        static readonly string Password = DatabaseTests.Password;
         static readonly string RPath = Path.GetDirectoryName(new Uri(typeof(WebStore).Assembly.CodeBase).LocalPath) + Path.DirectorySeparatorChar;
 
         readonly string name = "suite_web_" + Guid.NewGuid().ToString("N").Substring(0, 12);
@@ -97,24 +91,17 @@ public class TestContract : ContractPlugIn {
             sink = Start("MailSink.exe", "--port " + mail_port + " --dir \"" + mail + "\"");
 
             // The shipped archive's files, three of them pointed at this test's servers.
-            string files = ProgramFolder.TempDir();
+            ArrayList files = new ArrayList();
             foreach (string f in Directory.GetFiles(ProgramFolder.Path + "../003_DataNetWeb/res/DataNetWeb"))
-                File.Copy(f, Path.Combine(files, Path.GetFileName(f)));
-            File.WriteAllText(Path.Combine(files, "Store.Init"), "ModeStore = \"Server\"\r\nServer = \"" + Server +
-                "\"\r\nDatabase = \"" + name + "\"\r\nUser = \"" + User + "\"\r\nPassword = \"" + Password + "\"\r\n");
-            string capture = File.ReadAllText(Path.Combine(files, "Capture.Init")).Replace("127.0.0.1:8740", "127.0.0.1:" + card_port);
-            File.WriteAllText(Path.Combine(files, "Capture.Init"), capture);
-            string email = File.ReadAllText(Path.Combine(files, "EMail.Init")).Replace("\"8725\"", "\"" + mail_port + "\"");
-            File.WriteAllText(Path.Combine(files, "EMail.Init"), email);
-            string here = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = files;
-            try
             {
-                ResFile res = new ResFile();
-                res.Make(RPath + "DataNetWeb.NETRes");
-                res.Insert(RPath + "DataNetWeb.NETRes", Array.ConvertAll(Directory.GetFiles(files), Path.GetFileName), ResCompress.Auto);
+                if (Path.GetFileName(f) == "Store.Init") continue;
+                files.Add(Path.GetFileName(f));
+                files.Add(File.ReadAllText(f).Replace("127.0.0.1:8740", "127.0.0.1:" + card_port).Replace("\"8725\"", "\"" + mail_port + "\""));
             }
-            finally { Environment.CurrentDirectory = here; }
+            files.Add("Store.Init");
+            files.Add("ModeStore = \"Server\"\r\nServer = \"" + Server + "\"\r\nDatabase = \"" + name +
+                "\"\r\nUser = \"" + User + "\"\r\nPassword = \"" + Password + "\"\r\n");
+            File.Copy(DataNetTests.Archive(ProgramFolder.TempDir(), (string[])files.ToArray(typeof(string))), RPath + "DataNetWeb.NETRes", true);
 
             if (!File.Exists(RPath + "TestContract.DLL"))
             {

@@ -21,9 +21,9 @@ namespace Suite.Tests
             return string.IsNullOrEmpty(v) ? fallback : v;
         }
 
-        static readonly string Server = Setting("SUITE_DB_SERVER", "127.0.0.1");
-        static readonly string User = Setting("SUITE_DB_USER", "suite");
-        static readonly string Password = Setting("SUITE_DB_PASSWORD", "suite");
+        internal static readonly string Server = Setting("SUITE_DB_SERVER", "127.0.0.1");
+        internal static readonly string User = Setting("SUITE_DB_USER", "suite");
+        internal static readonly string Password = Setting("SUITE_DB_PASSWORD", "suite");
 
         readonly string dir = ProgramFolder.TempDir();
         readonly string name = "suite_" + Guid.NewGuid().ToString("N").Substring(0, 12);
