@@ -415,7 +415,7 @@ namespace Suite.Tests
         [Fact]
         public void ABasicRecordIsKeyedByItsGuidAndARowChangedSinceItWasReadIsAConflict()
         {
-            string archive = Path.Combine(Path.GetDirectoryName(typeof(Database).Assembly.Location), "LibDatabase.NETRes");
+            string archive = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Database).Assembly.CodeBase).LocalPath), "LibDatabase.NETRes");
             if (!File.Exists(archive))
                 File.Copy(ProgramFolder.Path + "LibDatabase.NETRes", archive);
             Database db = new Database(DataModeStore.Local, DataModeAccess.ReadWrite, string.Empty,
