@@ -92,16 +92,22 @@ namespace DataNetWeb
 		{ 
 			byte[] result;
 
-			// Values are held compressed with CompLZW under the key. The key must have been
-			// written by SetFile or one of the setters built on it.
-			result = CompLZW.CompOut((byte[])view_state[the_key]);
+			// Values are held under the key as a Pair (compressed, bytes), written by SetFile or
+			// one of the setters built on it.
+			Pair held = (Pair)view_state[the_key];
+			result = (byte[])held.Second;
+			if ((bool)held.First) result = CompLZW.CompOut(result);
 			
 			return result;
 		}
 
 		public static void SetFile(StateBag view_state, string the_key, byte[] the_data) 
 		{ 
-			view_state[the_key] = CompLZW.CompIn(the_data);
+			// CompIn gives back an unchanged copy when the codes would not be shorter (small
+			// values), which CompOut cannot read: such bytes are kept as they are.
+			byte[] packed = CompLZW.CompIn(the_data);
+			bool compressed = packed.Length < the_data.Length;
+			view_state[the_key] = new Pair(compressed, compressed ? packed : the_data);
 		}
 
 		public static string GetString(StateBag view_state, string the_key) 

@@ -336,6 +336,43 @@ public class TestContract : ContractPlugIn {
         }
 
         [Fact]
+        public void PageHelpersKeepStateLanguageAndTheStateDrop()
+        {
+            System.Web.UI.StateBag bag = new System.Web.UI.StateBag();
+            Packet p = new Packet();
+            p["Name"] = "Ann Lee";
+            ViewStateCompress.SetPacket(bag, "Data", p);
+            Assert.Equal("Ann Lee", ViewStateCompress.GetPacket(bag, "Data").GetString("Name"));
+            string big = string.Join(",", Array.ConvertAll(new int[400], i => "Ann Lee"));
+            ViewStateCompress.SetString(bag, "Big", big);
+            Assert.True(((byte[])((System.Web.UI.Pair)bag["Big"]).Second).Length < big.Length / 4);
+            Assert.Equal(big, ViewStateCompress.GetString(bag, "Big"));
+
+            // The form's texts saved in English, translated and read back from an archive.
+            System.Web.UI.HtmlControls.HtmlForm form = new System.Web.UI.HtmlControls.HtmlForm();
+            form.ID = "FormPay";
+            System.Web.UI.WebControls.Label label = new System.Web.UI.WebControls.Label();
+            label.ID = "LabelAmount";
+            label.Text = "Amount";
+            form.Controls.Add(label);
+            string dir = ProgramFolder.TempDir() + Path.DirectorySeparatorChar;
+            LangDoc.Save(form, new LangStrTable(), dir);
+            string french = File.ReadAllText(dir + "FormPay_en-us.XML").Replace("\"Amount\"", "\"Montant\"");
+            LangDoc.Load(form, new LangStrTable(), DataNetTests.Archive(dir, "FormPay_fr-fr.XML", french), "fr-fr");
+            Assert.Equal("Montant", label.Text);
+
+            System.Web.UI.WebControls.DropDownList drop = new System.Web.UI.WebControls.DropDownList();
+            UtilAddress.DropFillState(drop);
+            UtilAddress.DropFindState(drop, "ny");
+            Assert.Equal("New York", drop.SelectedItem.Text);
+            System.Web.UI.WebControls.TextBox country = new System.Web.UI.WebControls.TextBox();
+            country.Text = "Canada";
+            UtilAddress.ResolveState(drop, country);
+            Assert.False(drop.Enabled);
+            Assert.Equal(string.Empty, drop.SelectedValue);
+        }
+
+        [Fact]
         public void ErrorsAreAppendedToTheLog()
         {
             string log = RPath + MyErrorLog.DefaultFile;
