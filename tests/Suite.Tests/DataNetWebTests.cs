@@ -373,6 +373,31 @@ public class TestContract : ContractPlugIn {
         }
 
         [Fact]
+        public void BillingStatsKeepTheEarliestPaidToDateAndARefusedRequestLocks()
+        {
+            WebAdmin admin = new WebAdmin();
+            TableBasic t = new TableBasic("Contract");
+            t.FieldAdd(new FieldText("Stats"));
+            DateTime march = new DateTime(2026, 3, 1), april = new DateTime(2026, 4, 1);
+            Assert.False(admin.UpdateStats(t, april, april));
+            Assert.True(admin.UpdateStats(t, april, april.AddMonths(1)));
+            Assert.False(admin.UpdateStats(t, april.AddMonths(1), april.AddMonths(2)));
+            Assert.True(admin.UpdateStats(t, march, april));
+            Assert.Contains(MyConvert.ToString(march), t["Stats"].GetString());
+
+            ApprovalList log = new ApprovalList(string.Empty);
+            ApprovalItem item = new ApprovalItem();
+            item.DateRequested = march;
+            log.Add(item);
+            Packet p = new Packet();
+            p["LogReinstate"] = log.MarkupOut().OuterXml;
+            Assert.False(admin.ReinstateLock(p));
+            item.DateResolved = april;
+            p["LogReinstate"] = log.MarkupOut().OuterXml;
+            Assert.True(admin.ReinstateLock(p));
+        }
+
+        [Fact]
         public void ErrorsAreAppendedToTheLog()
         {
             string log = RPath + MyErrorLog.DefaultFile;
