@@ -87,8 +87,6 @@ public class TestContract : ContractPlugIn {
         public DataNetWebTests()
         {
             int card_port = FreePort(), mail_port = FreePort();
-            gateway = Start("CardGateway.exe", "--port " + card_port + " --login suite=suite-key");
-            sink = Start("MailSink.exe", "--port " + mail_port + " --dir \"" + mail + "\"");
 
             // The shipped archive's files, three of them pointed at this test's servers.
             ArrayList files = new ArrayList();
@@ -114,6 +112,8 @@ public class TestContract : ContractPlugIn {
                 Assert.False(r.Errors.HasErrors, r.Errors.Count > 0 ? r.Errors[0].ToString() : "");
             }
             store = new WebStore();
+            gateway = Start("CardGateway.exe", "--port " + card_port + " --login suite=suite-key");
+            sink = Start("MailSink.exe", "--port " + mail_port + " --dir \"" + mail + "\"");
         }
 
         public void Dispose()
