@@ -21,9 +21,9 @@ namespace Suite.Tests
             return string.IsNullOrEmpty(v) ? fallback : v;
         }
 
-        static readonly string Server = Setting("SUITE_DB_SERVER", "127.0.0.1");
-        static readonly string User = Setting("SUITE_DB_USER", "suite");
-        static readonly string Password = Setting("SUITE_DB_PASSWORD", "suite");
+        internal static readonly string Server = Setting("SUITE_DB_SERVER", "127.0.0.1");
+        internal static readonly string User = Setting("SUITE_DB_USER", "suite");
+        internal static readonly string Password = Setting("SUITE_DB_PASSWORD", "suite");
 
         readonly string dir = ProgramFolder.TempDir();
         readonly string name = "suite_" + Guid.NewGuid().ToString("N").Substring(0, 12);
@@ -31,8 +31,8 @@ namespace Suite.Tests
         Database Open(DataModeStore store)
         {
             // Validate copies the template from the folder the Library assembly was loaded from
-            // (the test runner's shadow copy), so the program folder's archive goes there too.
-            string archive = Path.Combine(Path.GetDirectoryName(typeof(Database).Assembly.Location), "LibDatabase.NETRes");
+            // (its CodeBase, the test's bin folder), so the program folder's archive goes there too.
+            string archive = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Database).Assembly.CodeBase).LocalPath), "LibDatabase.NETRes");
             if (!File.Exists(archive))
                 File.Copy(ProgramFolder.Path + "LibDatabase.NETRes", archive);
             if (store == DataModeStore.Local)
