@@ -6,7 +6,8 @@ namespace Library
     public enum WorkPathType
     {
         Local,
-        Common
+        Common,
+        User = Local
     }
 
     //=============================================

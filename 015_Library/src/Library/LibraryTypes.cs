@@ -27,6 +27,19 @@ namespace Library {
 	public enum WindowSizeMode : int {
 		Min = 0,
 		Max = 1,
+		Auto = Min,
+		Up = Min,
+		Multiply = Max,
+		Ratio = Max,
+		}
+	/// <summary>
+	/// Where a product gets its profile and calculations: None from its own files, Service (also
+	/// called Enable) from the web service.
+	/// </summary>
+	public enum ProxyMode : int {
+		None = 0,
+		Service = 1,
+		Enable = Service,
 		}
 	/// <summary>
 	/// Each mode adds a permission to the previous: read, then write, then write with creation.
