@@ -362,7 +362,7 @@ namespace ULWindow
 						WindowSplash sp = new WindowSplash(RName, CompanyLogo);
 						sp.Owner = the_owner;
 						sp.Show();
-						while (sp.TheTimer.IsEnabled) WindowsApplication.DoEvents();
+						while (sp.TheTimer.IsEnabled) WinUtility.DoEvents();
 						sp.Close();
 						DoTrace.Tag("DoWindow() - splash off");
 						break;

@@ -3,6 +3,7 @@ using System.Drawing.Imaging;
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
+using Validation = Library.Validation;
 using Library;
 
 namespace ULWindow
@@ -870,21 +871,21 @@ namespace ULWindow
 				save = ((ProfileItem)drop.SelectedItem).ItemData;
 				}
 			drop.Items.Clear();
-			if(p.GetInt32(prefix + IndexerMode[Mode.MODAL_PER_MONTH]) == 1)
+			if(p.GetInt32(prefix + IndexerMode[ModeIndex.MODAL_PER_MONTH]) == 1)
 				{
-				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModePrem0"],Mode.MODAL_PER_MONTH));
+				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModePrem0"],ModeIndex.MODAL_PER_MONTH));
 				}
-			if(p.GetInt32(prefix + IndexerMode[Mode.MODAL_PER_QUARTER]) == 1)
+			if(p.GetInt32(prefix + IndexerMode[ModeIndex.MODAL_PER_QUARTER]) == 1)
 				{
-				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModePrem1"],Mode.MODAL_PER_QUARTER));
+				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModePrem1"],ModeIndex.MODAL_PER_QUARTER));
 				}
-			if(p.GetInt32(prefix + IndexerMode[Mode.MODAL_PER_YEAR]) == 1)
+			if(p.GetInt32(prefix + IndexerMode[ModeIndex.MODAL_PER_YEAR]) == 1)
 				{
-				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModePrem2"],Mode.MODAL_PER_YEAR));
+				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModePrem2"],ModeIndex.MODAL_PER_YEAR));
 				}
-			if(p.GetInt32(prefix + IndexerMode[Mode.PAY_PER_YEAR]) == 1)
+			if(p.GetInt32(prefix + IndexerMode[ModeIndex.PAY_PER_YEAR]) == 1)
 				{
-				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModePrem3"],Mode.PAY_PER_YEAR));
+				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModePrem3"],ModeIndex.PAY_PER_YEAR));
 				}
 			DropFind(drop,save);
 			}
@@ -898,21 +899,21 @@ namespace ULWindow
 				save = ((ProfileItem)drop.SelectedItem).ItemData;
 				}
 			drop.Items.Clear();
-			if(p.GetInt32(prefix + IndexerMode[Mode.MODAL_PER_MONTH]) == 1)
+			if(p.GetInt32(prefix + IndexerMode[ModeIndex.MODAL_PER_MONTH]) == 1)
 				{
-				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModeWith0"],Mode.MODAL_PER_MONTH));
+				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModeWith0"],ModeIndex.MODAL_PER_MONTH));
 				}
-			if(p.GetInt32(prefix + IndexerMode[Mode.MODAL_PER_QUARTER]) == 1)
+			if(p.GetInt32(prefix + IndexerMode[ModeIndex.MODAL_PER_QUARTER]) == 1)
 				{
-				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModeWith1"],Mode.MODAL_PER_QUARTER));
+				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModeWith1"],ModeIndex.MODAL_PER_QUARTER));
 				}
-			if(p.GetInt32(prefix + IndexerMode[Mode.MODAL_PER_YEAR]) == 1)
+			if(p.GetInt32(prefix + IndexerMode[ModeIndex.MODAL_PER_YEAR]) == 1)
 				{
-				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModeWith2"],Mode.MODAL_PER_YEAR));
+				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModeWith2"],ModeIndex.MODAL_PER_YEAR));
 				}
-			if(p.GetInt32(prefix + IndexerMode[Mode.PAY_PER_YEAR]) == 1)
+			if(p.GetInt32(prefix + IndexerMode[ModeIndex.PAY_PER_YEAR]) == 1)
 				{
-				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModeWith3"],Mode.PAY_PER_YEAR));
+				drop.Items.Add(new ProfileItem(((StringTable)lang_table)["ModeWith3"],ModeIndex.PAY_PER_YEAR));
 				}
 			DropFind(drop,save);
 			}

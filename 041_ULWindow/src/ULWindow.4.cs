@@ -3,6 +3,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Validation = Library.Validation;
 using System.Windows.Input;
 
 using Library;

@@ -16,5 +16,14 @@ namespace Library
                 return f.ShowDialog(owner);
             }
         }
+
+        /// <summary>
+        /// The same box over a WPF window (the form active then stands for it); the WPF and
+        /// WinForms button, image and result values are the same numbers.
+        /// </summary>
+        public static System.Windows.MessageBoxResult Show(System.Windows.Window owner, string text, string caption, System.Windows.MessageBoxButton buttons, System.Windows.MessageBoxImage icon, float fontscale, XmlElement lang)
+        {
+            return (System.Windows.MessageBoxResult)Show(UIThunk.WindowToForm(owner), text, caption, (MessageBoxButtons)buttons, (MessageBoxIcon)icon, fontscale, lang);
+        }
     }
 }
