@@ -91,9 +91,6 @@ namespace ULWindow
             DoTrace.Out();
         }
 
-        /// <summary>
-        /// Uses the same "ValidMP" message text as premiums.
-        /// </summary>
         void ReadMW(bool mute,Packet d)
         {
             DoTrace.In();
@@ -103,7 +100,7 @@ namespace ULWindow
             {
                 if (!HomeOffice && !range.IsValid(MW[i]) && !mute)
                 {
-                    string s=((StringTable)lang_table)["ValidMP"];
+                    string s=((StringTable)lang_table)["ValidMW"];
                     s=s.Replace("$Min",TextForm.SetDollar(range.Min,2));
                     s=s.Replace("$Max",TextForm.SetDollar(range.Max,0));
                     Control c;

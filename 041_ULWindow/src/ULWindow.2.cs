@@ -359,6 +359,12 @@ namespace ULWindow
             int item;
             item = LedgerAIR.SelectedY;
             DoTrace.Tag("PushAIREdit_Click() - item = " + item.ToString());
+            // -1 means no row is selected, and then there is nothing to edit.
+            if (item == -1)
+            {
+                DoTrace.Out();
+                return;
+            }
             WindowAIR wind;
             Nullable<bool> res;
 
@@ -881,10 +887,7 @@ namespace ULWindow
             DoTrace.Tag("PushFindMaxLevel_Click()");
 
             PullAmountIn(false);
-            // The mode frequency is indexed here by the drop's SelectedIndex, while the minimum
-            // and target searches use DropPull. The two give the same result only if the pulled
-            // value equals the position.
-            AmountIn["Find"] = MP[AgeStart] * ModeFreq[MyConvert.ToInt32(DropModePrem.SelectedIndex)];
+            AmountIn["Find"] = MP[AgeStart] * ModeFreq[MyConvert.ToInt32(DropPull(DropModePrem))];
             Cursor = Cursors.Wait;
             PopupMeter pm;
             pm = new PopupMeter(UIThunk.WindowToForm(this), GetFontScale());

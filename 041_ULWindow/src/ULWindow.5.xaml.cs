@@ -790,12 +790,14 @@ namespace ULWindow
 			// and Unchecked handlers, unlike the other radio pairs.
 			PanelTRT10 = Create<StackPanel>("PanelTRT10");
 			RadioTRT10 = Create<RadioButton>("RadioTRT10");
+			RadioTRT10.Tag = "T10";
 			RadioTRT10.Checked += RadioTRT10_Checked;
 			RadioTRT10.Unchecked += RadioTRT10_Unchecked;
 			BlockTRT10 = Create<TextBlock>("BlockTRT10");
 			AddChildren(PanelTRT10, RadioTRT10, BlockTRT10);
 			PanelTRT20 = Create<StackPanel>("PanelTRT20");
 			RadioTRT20 = Create<RadioButton>("RadioTRT20");
+			RadioTRT20.Tag = "T20";
 			RadioTRT20.Checked += RadioTRT20_Checked;
 			RadioTRT20.Unchecked += RadioTRT20_Unchecked;
 			BlockTRT20 = Create<TextBlock>("BlockTRT20");
@@ -1200,12 +1202,16 @@ namespace ULWindow
 
 			GroupGraphSelect = Create<GroupBox>("GroupGraphSelect");
 			RadioGraphAccountValue = Create<RadioButton>("RadioGraphAccountValue");
+			RadioGraphAccountValue.Tag = "AccountValue";
 			RadioGraphAccountValue.Checked += RadioGraphAccountValue_Checked;
 			RadioGraphDeathBenefit = Create<RadioButton>("RadioGraphDeathBenefit");
+			RadioGraphDeathBenefit.Tag = "DeathBenefit";
 			RadioGraphDeathBenefit.Checked += RadioGraphDeathBenefit_Checked;
 			RadioGraphTotalPaid = Create<RadioButton>("RadioGraphTotalPaid");
+			RadioGraphTotalPaid.Tag = "TotalPaid";
 			RadioGraphTotalPaid.Checked += RadioGraphTotalPaid_Checked;
 			RadioGraphTotalIncome = Create<RadioButton>("RadioGraphTotalIncome");
+			RadioGraphTotalIncome.Tag = "TotalIncome";
 			RadioGraphTotalIncome.Checked += RadioGraphTotalIncome_Checked;
 			GroupGraphSelect.Content = Stack(RadioGraphAccountValue, RadioGraphDeathBenefit, RadioGraphTotalPaid, RadioGraphTotalIncome);
 
