@@ -16,7 +16,7 @@ namespace Library
 		/// </summary>
 		public string GetInfoXML(string a_dir, string a_name)
 		{
-			return Load(a_dir, a_name, "GetInfoXML", null, false);
+			return Load(a_dir, a_name, "GetInfoXML", false, null, false);
 		}
 
 		/// <summary>
@@ -24,12 +24,12 @@ namespace Library
 		/// </summary>
 		public void Invoke(string a_dir, string a_name, Window owner, bool StoreLocal)
 		{
-			Load(a_dir, a_name, "Invoke", owner, StoreLocal);
+			Load(a_dir, a_name, "Invoke", true, owner, StoreLocal);
 		}
 
 		// The class is found and checked here, apart from the window: a runtime without WPF fails
 		// a whole method that names a WPF type, and the errors below still come out.
-		private static string Load(string a_dir, string a_name, string a_call, object owner, bool store_local)
+		private static string Load(string a_dir, string a_name, string a_call, bool show, object owner, bool store_local)
 		{
 			string e = string.Empty;
 			string r = string.Empty;
@@ -46,12 +46,12 @@ namespace Library
 
 				if (t == null) {
 					e = "Cannot find class \"" + a_name + "\" in file \"" + d + "\"";
-				} else if (t.BaseType == null || t.BaseType.FullName != "Library.ProdWindow") {
+				} else if (t.BaseType.FullName != "Library.ProdWindow") {
 					e = "Class \"" + a_name + "\" was not derived from Library.ProdWindow";
 				} else {
 					try {
-						if (a_call == "GetInfoXML") r = Info(t, a_dir);
-						else e = Show(t, a_dir, owner, store_local);
+						if (show) e = Show(t, a_dir, owner, store_local);
+						else r = Info(t, a_dir);
 					} catch (Exception x) {
 						e = "Cannot make class \"" + a_name + "\" {" + x.GetBaseException().Message + "}";
 					}
