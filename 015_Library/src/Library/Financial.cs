@@ -25,7 +25,7 @@ namespace Library
             {
                 return 0;
             }
-            return Microsoft.VisualBasic.Financial.Rate(n, -pmt, -pv, fv, Mode(due), 0.1);
+            return Microsoft.VisualBasic.Financial.Rate(n, -pmt, -pv, fv, Mode(due), 0.01);
         }
 
         /// <summary>
