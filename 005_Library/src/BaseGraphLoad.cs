@@ -13,15 +13,17 @@ namespace Library
 		public static void Invoke(string a_dir,string a_name,Packet DataPerson,
 			Packet DataIn,Packet DataOut,Packet DataOption,Graph TheGraph)
 		{
-			Invoke("BaseGraph",a_dir,a_name,
-				new object[]{DataPerson,DataIn,DataOut,DataOption,TheGraph});
+			Invoke("BaseGraph","DoGraph",a_dir,a_name,
+				new object[]{DataPerson,DataIn,DataOut,DataOption,TheGraph},null);
 		}
 
 		/// <summary>
-		/// Loads the plug-in class a_name from a_dir, checks that it derives from Library.a_base
-		/// and calls its DoGraph with a_parameter (ProdGraphLoad comes here with "ProdGraph")
+		/// Loads the plug-in class a_name from a_dir, checks that it derives from Library.a_base,
+		/// sets its Progress field to a_progress when one is given and calls its a_method with
+		/// a_parameter (ProdGraphLoad, ProdCalcLoad and ExternalLoad come here too)
 		/// </summary>
-		internal static void Invoke(string a_base,string a_dir,string a_name,object[] a_parameter)
+		internal static void Invoke(string a_base,string a_method,string a_dir,string a_name,
+			object[] a_parameter,object a_progress)
 		{
 			string the_error_msg=string.Empty;
 			string path_name=a_dir+a_name+".DLL";
@@ -50,12 +52,14 @@ namespace Library
 						FieldInfo	VNum=my_type.GetField("VNum");
 						FieldInfo	Comment=my_type.GetField("Comment");
 						FieldInfo	RPath=my_type.GetField("RPath");
-						MethodInfo	my_method=my_type.GetMethod("DoGraph");
+						MethodInfo	my_method=my_type.GetMethod(a_method);
 				
 						try
 						{
 							object my_object=Activator.CreateInstance(my_type);
 							RPath.SetValue(my_object,a_dir);
+							if(a_progress!=null)
+								my_type.GetField("Progress").SetValue(my_object,a_progress);
 
 							if(my_method!=null)
 							{

@@ -9,8 +9,8 @@ namespace Library
 		public static void Invoke(string a_dir,string a_name,ProdProfile Profile,Packet DataPerson,
 			Packet DataIn,Packet DataOut,Packet DataOption,Graph TheGraph)
 		{
-			BaseGraphLoad.Invoke("ProdGraph",a_dir,a_name,
-				new object[]{Profile,DataPerson,DataIn,DataOut,DataOption,TheGraph});
+			BaseGraphLoad.Invoke("ProdGraph","DoGraph",a_dir,a_name,
+				new object[]{Profile,DataPerson,DataIn,DataOut,DataOption,TheGraph},null);
 		}
 
 		public static void Service(Window Parent,ProxySetup proxy_setup,
