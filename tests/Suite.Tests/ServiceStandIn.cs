@@ -27,6 +27,8 @@ namespace Suite.Tests
                 "\"" + ProgramFolder.Path + "stubs/ServiceStand.exe\" --port " + port +
                 " --gate SSL=SSL --package ULWindow --reports \"" + Reports + "\"" + (lzw ? " --lzw" : ""));
             start.UseShellExecute = false;
+            start.EnvironmentVariables["LANG"] = "C.UTF-8";
+            start.EnvironmentVariables.Remove("LC_ALL");
             start.RedirectStandardOutput = true;
             process = Process.Start(start);
             Assert.StartsWith("ServiceStand listening", process.StandardOutput.ReadLine());

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Library;
 using Xunit;
@@ -141,8 +143,13 @@ namespace Suite.Tests
         [Fact]
         public void TheServiceSendsTheCanvasBack()
         {
+            // The stand-in runs in the C locale (ServiceStandIn) and answers in the product's format.
             Packet[] c = Case();
-            Canvas local = Print(c, Options(0, 1, 0));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            Canvas local;
+            try { local = Print(c, Options(0, 1, 0)); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             using (ServiceStandIn service = new ServiceStandIn())
             {
                 Canvas remote = new Canvas();
@@ -151,6 +158,7 @@ namespace Suite.Tests
                         "UL1", "PNG", c[0], c[1], c[2], Options(0, 1, 0), remote));
                 Assert.Equal(2, remote.PageTotal);
                 Assert.Equal(TemplateTests.PdfText(local, 2), TemplateTests.PdfText(remote, 2));
+                Assert.Matches(@"Initial death benefit:\s+\$", TemplateTests.PdfText(remote, 1));
             }
         }
     }
