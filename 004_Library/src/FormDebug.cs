@@ -23,6 +23,7 @@ namespace Library
             ShowInTaskbar = false;
             MinimizeBox = false;
             ClientSize = new Size(720, 480);
+            MinimumSize = new Size(320, 240);
             TextDebug = new TextBox();
             TextDebug.Name = "TextDebug";
             TextDebug.Multiline = true;
@@ -44,7 +45,7 @@ namespace Library
 
         private void FormDebug_Load(object sender, EventArgs e)
         {
-            Init.FormLoad(this);
+            Init.FormLoad(this, new FormSize(FormSizeMode.Max, 0.6f, FormSizeMode.Max, 0.7f));
         }
 
         private void FormDebug_FormClosing(object sender, FormClosingEventArgs e)

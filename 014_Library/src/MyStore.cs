@@ -139,6 +139,7 @@ namespace Library
             text.Dock = DockStyle.Top;
             f.Controls.Add(text);
             f.ClientSize = new Size(f.ClientSize.Width, text.Height + 40);
+            f.ActiveControl = text;
             if (f.ShowDialog(OwnerForm(owner)) == DialogResult.OK)
                 return FileStore.Filter(text.Text).Trim();
             return String.Empty;

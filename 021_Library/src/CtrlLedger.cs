@@ -363,10 +363,14 @@ namespace Library
 			set { selected_x = value; Changed(); }
 		}
 
+		/// <summary>
+		/// the selected body row counted from 0 below the headings (row HeadingSize + SelectedY +
+		/// 1), -1 for none.
+		/// </summary>
 		public int SelectedY
 		{
-			get { return selected_y; }
-			set { selected_y = value; Changed(); }
+			get { return (selected_y < 0) ? -1 : selected_y - heading_size - 1; }
+			set { selected_y = (value < 0) ? -1 : value + heading_size + 1; Changed(); }
 		}
 
 		public bool CanScrollH

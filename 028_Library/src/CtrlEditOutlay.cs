@@ -10,6 +10,7 @@
  */
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
@@ -37,6 +38,19 @@ namespace Library
 			public ArrayList Keys;				// "label\tvalue", or null
 		}
 
+		/// <summary>
+		/// A value cell: typed text goes through Parse where the grid turns it into the value.
+		/// </summary>
+		private class OutlayCell : DataGridViewTextBoxCell
+		{
+			public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
+			{
+				// Text left as it is shown keeps the value (Mono commits a cell left unchanged too).
+				if (Equals(formattedValue, FormattedValue)) return Value;
+				return ((CtrlEditOutlay)DataGridView.Parent).Parse(ColumnIndex - 1, RowIndex, formattedValue as string);
+			}
+		}
+
 		public CtrlEditOutlay()
 		{
 			this.lang_table = new LangStrTable("<StringTable><HeadAge Text=\"Age\" /></StringTable>");
@@ -54,7 +68,6 @@ namespace Library
 			grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
 			grid.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
 			grid.ColumnHeadersDefaultCellStyle.WrapMode = DataGridViewTriState.True;
-			grid.CellParsing += new DataGridViewCellParsingEventHandler(Grid_CellParsing);
 			grid.CellFormatting += new DataGridViewCellFormattingEventHandler(Grid_CellFormatting);
 			grid.DataError += new DataGridViewDataErrorEventHandler(Grid_DataError);
 			this.Controls.Add(grid);
@@ -165,6 +178,7 @@ namespace Library
 				c = cb;
 			} else {
 				c = new DataGridViewTextBoxColumn();
+				c.CellTemplate = new OutlayCell();
 				c.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
 			}
 			c.Name = "Value" + columns.Count.ToString();
@@ -298,18 +312,14 @@ namespace Library
 		/// Typed text becomes a value of the column: currency signs, group separators and a percent
 		/// sign are allowed; text that is no number keeps the old value.
 		/// </summary>
-		private void Grid_CellParsing(object sender, DataGridViewCellParsingEventArgs e)
+		private decimal Parse(int x, int row, string text)
 		{
-			if (e.ColumnIndex < 1) return;
-			OutlayColumn oc = (OutlayColumn)columns[e.ColumnIndex - 1];
-			if (oc.Keys != null) return;
-			string t = (e.Value as string ?? string.Empty).Replace("%", "").Trim();
+			string t = (text ?? string.Empty).Replace("%", "").Trim();
 			decimal v;
 			if (!Decimal.TryParse(t, NumberStyles.Any, CultureInfo.CurrentCulture, out v)) {
-				v = Get(e.ColumnIndex - 1, age_start + e.RowIndex);
+				v = Get(x, age_start + row);
 			}
-			e.Value = ValidateData(e.ColumnIndex - 1, v);
-			e.ParsingApplied = true;
+			return ValidateData(x, v);
 		}
 
 		private void Grid_DataError(object sender, DataGridViewDataErrorEventArgs e)

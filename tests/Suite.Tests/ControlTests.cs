@@ -90,6 +90,42 @@ namespace Suite.Tests
         }
 
         [Fact]
+        public void CtrlEditOutlayTakesTypedValuesIntoItsLimits()
+        {
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            Form form = new Form();
+            try
+            {
+                CtrlEditOutlay editor = new CtrlEditOutlay();
+                editor.Reset(45, 99);
+                editor.Add("Amount", 1, 0, 0m, 5000000m);
+                form.Controls.Add(editor);
+                form.Show();
+                DataGridView grid = (DataGridView)editor.Controls["GridOutlay"];
+                Func<int, string, decimal> type = (age, text) =>
+                {
+                    grid.CurrentCell = grid.Rows[age - 45].Cells[1];
+                    grid.BeginEdit(true);
+                    if (text != null) grid.EditingControl.Text = text;
+                    Assert.True(grid.EndEdit());
+                    Assert.False(grid.IsCurrentCellInEditMode);
+                    return editor.Get(0, age);
+                };
+                Assert.Equal(275000.50m, type(45, "$275,000.50"));
+                Assert.Equal(275000.50m, type(45, null));      // left as it was
+                Assert.Equal(5000000m, type(46, "9000000"));
+                Assert.Equal(0m, type(47, "-12"));
+                Assert.Equal(5000000m, type(46, "no number"));
+            }
+            finally
+            {
+                form.Dispose();
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void LanguageDocumentOfAFormIsReadBackOntoAnotherInstance()
         {
             XmlDocument doc = LangManager.NewDocument;

@@ -20,6 +20,12 @@ namespace Suite.Tests
             public void Click(int x, int y) { OnMouseClick(At(x, y)); }
             public void DoubleClick(int x, int y) { OnMouseDoubleClick(At(x, y)); }
             public void ClickAt(int px, int py) { OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, px, py, 0)); }
+            public Bitmap Picture()
+            {
+                Bitmap b = new Bitmap(Width, Height);
+                using (Graphics gr = Graphics.FromImage(b)) OnPaint(new PaintEventArgs(gr, ClientRectangle));
+                return b;
+            }
         }
 
         static Probe Grid()
@@ -70,7 +76,7 @@ namespace Suite.Tests
             g.Click(2, 4);
             Assert.Equal(new[] { new Point(1, 4) }, links);
             Assert.Equal(1, g.SelectedX);
-            Assert.Equal(4, g.SelectedY);
+            Assert.Equal(2, g.SelectedY);
             g.Click(3, 4);
             Assert.Single(links);
             Assert.Equal(3, g.SelectedX);
@@ -78,6 +84,28 @@ namespace Suite.Tests
             // The wide heading spans three columns, so it does not widen column 1.
             Assert.Equal(TextRenderer.MeasureText("1,2", g.Font).Width + 8, g.XAuto(1));
             Assert.True(g.XAuto(1) < TextRenderer.MeasureText(g[1, 1], g.Font).Width);
+        }
+
+        [Fact]
+        public void SelectedYIsTheBodyRowFromZeroAsTheWindowsRiderList()
+        {
+            // The window writes rider i at row HeadingSize + i + 1 and selects it by SelectedY = i.
+            Probe g = Grid();
+            g.AutoSelect = LedgerAutoSelect.X;
+            g.SelectedY = 1;
+            using (Bitmap b = g.Picture())
+            {
+                Assert.Equal(SystemColors.Highlight.ToArgb(), b.GetPixel(45, 42).ToArgb());
+                Assert.NotEqual(SystemColors.Highlight.ToArgb(), b.GetPixel(45, 22).ToArgb());
+            }
+
+            // What the Edit button reads after a click on the last rider or the first.
+            g.Click(3, 4);
+            Assert.Equal(2, g.SelectedY);
+            g.Click(3, 2);
+            Assert.Equal(0, g.SelectedY);
+            g.SelectedY = -1;
+            Assert.Equal(-1, g.SelectedY);
         }
 
         [Fact]
