@@ -269,6 +269,16 @@ public class TestContract : ContractPlugIn {
             Assert.True(((BasicNodeData)account.my_child[0]).my_table["IsPaid"].GetBoolean());
             Assert.Equal(1, store.Revised.Count);
 
+            // The payment was read over the contract's packet: History names the agent who posted.
+            var b = new MySqlConnectionStringBuilder { Server = Server, UserID = User, Password = Password, Database = name };
+            using (var c = new MySqlConnection(b.ToString()))
+            {
+                c.Open();
+                var q = new MySqlCommand("SELECT Signature FROM History WHERE ParentGuid = @guid", c);
+                q.Parameters.AddWithValue("@guid", credit.MyGuid);
+                Assert.Equal("agent1", q.ExecuteScalar());
+            }
+
             // The receipt's number leads back to the transaction.
             DataNetCommon.DataNetBarcodeField field = admin.GetBarcodeField("t");
             Assert.Equal(credit.MyGuid, admin.QueryBarcode(field, credit["TransIdentity"].GetInt64(), store).MyGuid);
@@ -316,14 +326,13 @@ public class TestContract : ContractPlugIn {
         [Fact]
         public void ProductsAreFilteredByIssueAgeAndState()
         {
-            if (!File.Exists(RPath + "Product_UL.NETRes"))
-                File.Copy(ProgramFolder.Path + "Product_UL.NETRes", RPath + "Product_UL.NETRes");
+            File.Copy(ProgramFolder.Path + "Product_UL.NETRes", RPath + "Product_UL.NETRes", true);
             WebProduct products = new WebProduct();
             Assert.Equal("New York", products.GetStateName("ny"));
             Assert.Equal("NY", products.GetStateList().Default);
 
             ProdProfile p = products.LoadProdResource("Product_UL.NETRes");
-            Assert.Equal(3, p.ListRecord(string.Empty).Length);
+            Assert.Equal(5, p.ListRecord(string.Empty).Length);
             products.FilterDOB(p, new DateTime(2026, 6, 1), new DateTime(1954, 1, 1));
             Assert.Equal(new[] { "UL1" }, Array.ConvertAll(p.ListRecord(string.Empty), n => p.GetString(n + ".Index")));
 

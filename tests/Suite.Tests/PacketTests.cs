@@ -68,7 +68,8 @@ namespace Suite.Tests
             Assert.Throws<Exception>(() => p.MarkupIn("<Other><A Data=\"1\" /></Other>", "Packet"));
             p.MarkupIn("<Packet><Blob>QUJD</Blob><A Data=\"x\" /></Packet>", "packet");
             Assert.Equal("ABC", System.Text.Encoding.ASCII.GetString(p.GetFile("Blob")));
-            Assert.Equal(new[] { "A", "Blob" }, p.ListValue());
+            // Read over what the packet held: the markup's names join the others.
+            Assert.Equal(new[] { "A", "Agent", "Blob", "State" }, p.ListValue());
         }
 
         [Fact]

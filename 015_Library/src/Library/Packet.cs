@@ -225,12 +225,12 @@ namespace Library {
 			return;
 			}
 		/// <summary>
-		/// Reads what MarkupOut writes, inside a root element named root, into an emptied packet.
+		/// Reads what MarkupOut writes, inside a root element named root, and merges it over this
+		/// packet as Import does: a name in the markup replaces the same name, others stay.
 		/// An element with no Data attribute and text content gets the text; one with child
 		/// elements becomes a Packet.
 		/// </summary>
 		public void MarkupIn(string text, string root) {
-			Reset();
 			MarkupState state = new MarkupState();
 			state.root = root;
 			MyXML xml = new MyXML();
@@ -239,9 +239,7 @@ namespace Library {
 			if (state.stack.Count == 0) {
 				throw new Exception("Library.Packet - Root \"" + root + "\" not found");
 				}
-			Packet top = ((MarkupFrame) state.stack[0]).packet;
-			values = top.values;
-			arrays = top.arrays;
+			Import(((MarkupFrame) state.stack[0]).packet);
 			return;
 			}
 		private class MarkupFrame {
