@@ -447,6 +447,12 @@ namespace ULWindow
 					MainHelpAbout.RaiseEvent(ev);
 				}
 			}
+			// A first run (StartUp) asked for the tutorial; it plays once.
+			if (Init.GetBoolean("AutoTutorial"))
+			{
+				Init.TokenSet("AutoTutorial", false);
+				ShowTutorial();
+			}
 			// done
 			DoTrace.Out();
 		}	

@@ -13,7 +13,7 @@ namespace Suite.Tests
             p.LoadResource(ProgramFolder.Path + "Product_UL.NETRes");
 
             // The window's product list: top-level records, then keys under each as Root.
-            Assert.Equal(new string[] { "Product(T10)", "Product(T20)", "Product(UL1)" }, p.ListRecord(string.Empty));
+            Assert.Equal(new string[] { "Product(AIRT10)", "Product(AIRT20)", "Product(T10)", "Product(T20)", "Product(UL1)" }, p.ListRecord(string.Empty));
             p.Root = "product(ul1)";
             Assert.Equal("ULCalc", p.GetString("ObjCalc"));
             Assert.Equal(new DateTime(2000, 1, 1), p.GetData("DateOn"));
@@ -44,7 +44,7 @@ namespace Suite.Tests
             // Filters drop whole records; markup merges into what is there.
             back.Root = string.Empty;
             back.DropRecord("Product(T10)");
-            Assert.Equal(new string[] { "Product(T20)", "Product(UL1)" }, back.ListRecord(string.Empty));
+            Assert.Equal(new string[] { "Product(AIRT10)", "Product(AIRT20)", "Product(T20)", "Product(UL1)" }, back.ListRecord(string.Empty));
             back.MarkupIn("<Profile><Product Index=\"UL1\"><Name Data=\"Renamed\" /></Product></Profile>", "Profile");
             back.Root = "Product(UL1)";
             Assert.Equal("Renamed", back.GetString("Name"));

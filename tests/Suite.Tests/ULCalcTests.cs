@@ -258,7 +258,7 @@ namespace Suite.Tests
             din["TRAmount"] = 100000m;
             din["TRYears"] = 10;
             Packet air = new Packet();
-            air["Product"] = "T20";
+            air["Product"] = "AIRT20";
             air["Age"] = 42;
             air["Sex"] = 1;
             air["Class"] = 2;
@@ -284,6 +284,42 @@ namespace Suite.Tests
             woc["HasW"] = true;
             woc["WMode"] = 0;
             Assert.True(Calc(person, woc, "Guidelines").GetPacket("IWOC").GetDecimal("COI") > 0);
+        }
+
+        [Fact]
+        public void AnAddedInsuredIsOfferedBothTermProductsAndCosted()
+        {
+            // As WindowAIR does for a 40-year-old added insured: a product button (its Tag) is
+            // offered when AIR().Products names it and the age is in its Product(Tag) range; the
+            // class list is what the window's DropFillClass fills from the rider product.
+            ProdProfile p = Profile();
+            string[] products = p.GetString("AIR().Products").Split(',');
+            foreach (string tag in new[] { "AIRT10", "AIRT20" })
+            {
+                Assert.Contains(tag, products);
+                ProdProfile rider = new ProdProfile();
+                rider.Import(p);
+                rider.Root = "Product(" + tag + ")";
+                Assert.InRange(40, rider.GetInt32("Age().IssueMin"), rider.GetInt32("Age().IssueMax"));
+                int classes = 0;
+                foreach (string c in new[] { "SmokerStandard", "NonsmokerStandard", "NonsmokerPreferred" })
+                    if (40 >= rider.GetInt32("AgePerClass(Min)." + c) && rider.GetInt32("Class()." + c) == 1) classes++;
+                Assert.Equal(3, classes);
+            }
+
+            Packet person = Person(45, 0, "TX");
+            Packet din = In(1, 250000m, 3);
+            Packet air = new Packet();
+            air["Product"] = "AIRT10";
+            air["Age"] = 40;
+            air["Sex"] = 1;
+            air["Class"] = 1;
+            air["Amount"] = 100000m;
+            air["Years"] = 10;
+            din["AIR", 0] = air;
+            din["MP"] = Calc(person, din, "Guidelines").GetDecimal("TMP");
+            WithGuidelines(person, din);
+            Assert.True(Calc(person, din, "Values").GetPacket("ICOR").GetDecimal("AIR", 0) > 0);
         }
 
         [Fact]
