@@ -278,6 +278,7 @@ namespace Suite.Tests
             Packet v = Calc(person, din, "Values");
             Assert.Equal(250000m + 100000m, v.GetDecimal("IDB", 54));
             Assert.Equal(250000m, v.GetDecimal("IDB", 55));
+            Assert.True(v.GetPacket("ICOR").GetDecimal("AIR", 0) > 0);
 
             // The waiver of charges instead adds a share of every monthly deduction.
             Packet woc = In(1, 250000m, 3);
@@ -287,7 +288,7 @@ namespace Suite.Tests
         }
 
         [Fact]
-        public void AnAddedInsuredIsOfferedBothTermProductsAndCosted()
+        public void AnAddedInsuredIsOfferedBothTermProducts()
         {
             // As WindowAIR does for a 40-year-old added insured: a product button (its Tag) is
             // offered when AIR().Products names it and the age is in its Product(Tag) range; the
@@ -306,20 +307,6 @@ namespace Suite.Tests
                     if (40 >= rider.GetInt32("AgePerClass(Min)." + c) && rider.GetInt32("Class()." + c) == 1) classes++;
                 Assert.Equal(3, classes);
             }
-
-            Packet person = Person(45, 0, "TX");
-            Packet din = In(1, 250000m, 3);
-            Packet air = new Packet();
-            air["Product"] = "AIRT10";
-            air["Age"] = 40;
-            air["Sex"] = 1;
-            air["Class"] = 1;
-            air["Amount"] = 100000m;
-            air["Years"] = 10;
-            din["AIR", 0] = air;
-            din["MP"] = Calc(person, din, "Guidelines").GetDecimal("TMP");
-            WithGuidelines(person, din);
-            Assert.True(Calc(person, din, "Values").GetPacket("ICOR").GetDecimal("AIR", 0) > 0);
         }
 
         [Fact]
