@@ -83,6 +83,11 @@ namespace DataNetWeb
 			catch 
 			{ 
 			}
+			finally
+			{
+				email.Dispose();
+				stp.Dispose();
+			}
 
 			return success;
 		}
