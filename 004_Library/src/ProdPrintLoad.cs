@@ -225,14 +225,19 @@ namespace Library {
 
         the_bytes = Convert.FromBase64String(the_text);
         the_temp_name = Path.GetTempFileName();
-        the_temp = new FileStream(
-          the_temp_name, FileMode.Create, FileAccess.Write);
-        the_temp.Write(the_bytes, 0, the_bytes.Length);
-        the_temp.Close();
+        try {
+          the_temp = new FileStream(
+            the_temp_name, FileMode.Create, FileAccess.Write);
+          try {
+            the_temp.Write(the_bytes, 0, the_bytes.Length);
+          } finally {
+            the_temp.Close();
+          }
 
-        TheCanvas.FileIn(the_temp_name);
-
-        File.Delete(the_temp_name);
+          TheCanvas.FileIn(the_temp_name);
+        } finally {
+          File.Delete(the_temp_name);
+        }
       } catch (Exception x) {
         throw new Exception("ProdPrintLoad.Service - " + x.Message);
       }
