@@ -175,13 +175,21 @@ namespace Library
 
 				byte[] temp_byte=Convert.FromBase64String(the_buf);
 				string temp_name=Path.GetTempFileName();
-				FileStream temp_file=new FileStream(temp_name,FileMode.Create,FileAccess.Write);
-				temp_file.Write(temp_byte,0,temp_byte.Length);
-				temp_file.Close();
+				try
+				{
+					using(FileStream temp_file=new FileStream(temp_name,FileMode.Create,FileAccess.Write))
+					{
+						temp_file.Write(temp_byte,0,temp_byte.Length);
+						temp_file.Close();
+					}
 
-				TheGraph.Reset();
-				TheGraph.FileIn(temp_name);
-				File.Delete(temp_name);
+					TheGraph.Reset();
+					TheGraph.FileIn(temp_name);
+				}
+				finally
+				{
+					File.Delete(temp_name);
+				}
 			}
 			catch(Exception e)
 			{
