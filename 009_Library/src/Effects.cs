@@ -33,7 +33,7 @@ namespace Library
 
 		/// <summary>
 		/// Builds a tiny bevel map of at least 4x4 with shading that ramps along each side, then
-		/// stretches it over r. The map is never disposed.
+		/// stretches it over r. The map is disposed after drawing.
 		/// </summary>
 		public static void Make3dFace (Graphics g , Rectangle r)
 		{
@@ -51,6 +51,7 @@ namespace Library
 				map.SetPixel (0 , v_yn - y - 1, Color.FromArgb (60 + ((120*(y + 1))/v_yn), Color.White));
 			}
 			g.DrawImage (map , r , 0 , 0 , v_xn , v_yn , GraphicsUnit.Pixel);
+			map.Dispose ();
 		}
 
 	}
