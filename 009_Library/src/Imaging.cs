@@ -315,9 +315,9 @@ namespace Library
 				Point c = new Point ((xsize/2),(ysize/2));
 				// The radial radius is the squared half of the shorter side, and the fade runs on
 				// squared distance. A 20x10 region gives a radius of 25, and points at squared
-				// distance 25 or more get c_to. A side of 1 gives a radius of 0, and the Radial
-				// case then divides by it.
-				int vr = Math.Min (c.X,c.Y)*Math.Min (c.X,c.Y);
+				// distance 25 or more get c_to. A side of 1 gives a radius of 0, which is raised
+				// to 1 so that only the centre keeps c_from.
+				int vr = Math.Max (1,Math.Min (c.X,c.Y)*Math.Min (c.X,c.Y));
 				Point o = new Point ((xpos + c.X),(ypos + c.Y));
 				BitmapData bs = b.LockBits (
 					new Rectangle (Point.Empty,b.Size),
@@ -387,7 +387,7 @@ namespace Library
 				int xn = Math.Min (xsize,(w - xpos));
 				int yn = Math.Min (ysize,(h - ypos));
 				Point c = new Point ((xsize/2),(ysize/2));
-				int vr = Math.Min (c.X,c.Y)*Math.Min (c.X,c.Y);
+				int vr = Math.Max (1,Math.Min (c.X,c.Y)*Math.Min (c.X,c.Y));
 				Point o = new Point ((xpos + c.X),(ypos + c.Y));
 				BitmapData bs = b.LockBits (
 					new Rectangle (Point.Empty,b.Size),
@@ -687,7 +687,9 @@ namespace Library
 			int yd = (int)(((float)hs) * base_line) - by;
 			Bitmap p = new Bitmap (ws,hs,b.PixelFormat);
 			Graphics g = Graphics.FromImage (p);
-			g.FillRectangle (new SolidBrush (c_paper),0,0,ws,hs);
+			SolidBrush sp = new SolidBrush (c_paper);
+			g.FillRectangle (sp,0,0,ws,hs);
+			sp.Dispose ();
 			g.InterpolationMode = InterpolationMode.HighQualityBilinear;
 			g.DrawImage (sb,xd,yd);
 			g.Dispose ();
@@ -758,12 +760,16 @@ namespace Library
 		}
 
 		/// <summary>
-		/// The decoded byte count is not checked against the bitmap size before the bytes are
-		/// copied in.
+		/// The decoded byte count must equal four bytes per pixel of the bitmap; any other
+		/// length throws.
 		/// </summary>
 		public static void BitsFromBase64 (Bitmap b , string t)
 		{
 			byte[] d = Convert.FromBase64String (t);
+			if (d.Length != b.Width * b.Height * 4)
+			{
+				throw new Exception ("Library.Imaging.BitsFromBase64 - Invalid data size.");
+			}
 			BitmapData bs = b.LockBits (
 				new Rectangle (Point.Empty,b.Size),
 				ImageLockMode.WriteOnly,
