@@ -1213,6 +1213,8 @@ namespace Library
 					case DataModeStore.Local:
 						OleDbConnection oCon = new OleDbConnection(this.my_connect);
 						oCon.Open();
+						try
+						{
 						OleDbCommand oCmd = new OleDbCommand(
 							"SELECT * FROM " +
 							t.MyName         +
@@ -1250,10 +1252,18 @@ namespace Library
 						}
 						t.Read(dt, 0);
 						oCon.Close();
+						}
+						catch(Exception)
+						{
+							oCon.Close();
+							throw;
+						}
 						break;
 					case DataModeStore.Server:
 						SqlConnection sCon = new SqlConnection(this.my_connect);
 						sCon.Open();
+						try
+						{
 						SqlCommand sCmd = new SqlCommand(
 							"SELECT * FROM " +
 							t.MyName         +
@@ -1295,6 +1305,12 @@ namespace Library
 						}
 						t.Read(dt_1, 0);
 						sCon.Close();
+						}
+						catch(Exception)
+						{
+							sCon.Close();
+							throw;
+						}
 						break;
 				}
 			}
@@ -2066,6 +2082,8 @@ namespace Library
 					case DataModeStore.Local:
 						OleDbConnection oCon = new OleDbConnection(this.my_connect);
 						oCon.Open();
+						try
+						{
 						OleDbCommand oCmd = new OleDbCommand(
 							"SELECT * FROM " +
 							t.MyName         +
@@ -2103,10 +2121,18 @@ namespace Library
 						}
 						ct = t.Sync(dt, 0);
 						oCon.Close();
+						}
+						catch(Exception)
+						{
+							oCon.Close();
+							throw;
+						}
 						break;
 					case DataModeStore.Server:
 						SqlConnection sCon = new SqlConnection(this.my_connect);
 						sCon.Open();
+						try
+						{
 						SqlCommand sCmd = new SqlCommand(
 							"SELECT * FROM " +
 							t.MyName         +
@@ -2148,6 +2174,12 @@ namespace Library
 						}
 						ct = t.Sync(dt_s, 0);
 						sCon.Close();
+						}
+						catch(Exception)
+						{
+							sCon.Close();
+							throw;
+						}
 						break;
 				}
 			}
@@ -2341,6 +2373,8 @@ namespace Library
 						case DataModeStore.Local:
 							OleDbConnection oCon = new OleDbConnection(this.my_connect);
 							oCon.Open();
+							try
+							{
 							OleDbCommand oCmd = new OleDbCommand(qi.local, oCon);
 							OleDbDataAdapter oDATA = new OleDbDataAdapter(oCmd);
 							OleDbCommandBuilder oBLD = new OleDbCommandBuilder(oDATA);
@@ -2355,10 +2389,18 @@ namespace Library
 								al.Add(t_r);
 							}
 							oCon.Close();
+							}
+							catch(Exception)
+							{
+								oCon.Close();
+								throw;
+							}
 							break;
 						case DataModeStore.Server:
 							SqlConnection sCon = new SqlConnection(this.my_connect);
 							sCon.Open();
+							try
+							{
 							SqlCommand sCmd = new SqlCommand(qi.server, sCon);
 							SqlDataAdapter sDATA = new SqlDataAdapter(sCmd);
 							SqlCommandBuilder sBLD = new SqlCommandBuilder(sDATA);
@@ -2373,6 +2415,12 @@ namespace Library
 								al.Add(t_r);
 							}
 							sCon.Close();
+							}
+							catch(Exception)
+							{
+								sCon.Close();
+								throw;
+							}
 							break;
 					}
 				}
@@ -2595,6 +2643,8 @@ namespace Library
 						case DataModeStore.Local:
 							OleDbConnection oCon = new OleDbConnection(this.my_connect);
 							oCon.Open();
+							try
+							{
 							OleDbCommand oCmd = new OleDbCommand(ci.local, oCon);
 							OleDbDataAdapter oDATA = new OleDbDataAdapter(oCmd);
 							OleDbCommandBuilder oBLD = new OleDbCommandBuilder(oDATA);
@@ -2602,10 +2652,18 @@ namespace Library
 							oDATA.Fill(dt);
 							ci.count = dt.Rows.Count;
 							oCon.Close();
+							}
+							catch(Exception)
+							{
+								oCon.Close();
+								throw;
+							}
 							break;
 						case DataModeStore.Server:
 							SqlConnection sCon = new SqlConnection(this.my_connect);
 							sCon.Open();
+							try
+							{
 							SqlCommand sCmd = new SqlCommand(ci.server, sCon);
 							SqlDataAdapter sDATA = new SqlDataAdapter(sCmd);
 							SqlCommandBuilder sBLD = new SqlCommandBuilder(sDATA);
@@ -2613,6 +2671,12 @@ namespace Library
 							sDATA.Fill(dt_1);
 							ci.count = dt_1.Rows.Count;
 							sCon.Close();
+							}
+							catch(Exception)
+							{
+								sCon.Close();
+								throw;
+							}
 							break;
 					}
 				}
