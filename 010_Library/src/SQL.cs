@@ -62,8 +62,18 @@ namespace Library
 		public static string Convert(string local)
 		{
 			string result = local;
-			// Every '#' is replaced, including any inside literal values, so #x# becomes 'x'.
-			result = result.Replace("#", "'");
+			// Every '#' outside quoted literal values is replaced, so #x# becomes 'x'; a '#' inside a
+			// quoted literal is kept as it is.
+			char[] c = result.ToCharArray();
+			bool inLiteral = false;
+			for (int i = 0; i < c.Length; i++)
+			{
+				if (c[i] == '\'')
+					inLiteral = !inLiteral;
+				else if (c[i] == '#' && !inLiteral)
+					c[i] = '\'';
+			}
+			result = new string(c);
 			return result;
 		}
 	}
