@@ -871,14 +871,14 @@ namespace DataNetCommon
 
 		private void ResolveState() {
 			// Does nothing in layout 2. Otherwise a blank country or one AddressLocale.IsUSA
-			// accepts enables the list; any other country, for example "Canada", selects index 0
-			// and disables it.
+			// accepts enables the list unless the form is read-only; any other country, for
+			// example "Canada", selects index 0 and disables it.
 			if( PanelState.Enabled ) {
 				string country = TextCountry.Text.Trim();
 				bool us_style = false;
 				if( country.Length == 0 || AddressLocale.IsUSA( country ) ) us_style = true;
 				if( us_style ) {
-					DropStateCode.Enabled = true;
+					DropStateCode.Enabled = !read_only;
 				} else {
 					DropStateCode.SelectedIndex = 0;
 					DropStateCode.Enabled = false;
