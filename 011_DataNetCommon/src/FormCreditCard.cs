@@ -529,6 +529,7 @@ namespace DataNetCommon
 			if (Form.ShowDialog (this) == DialogResult.OK) {
 				DataCardholder = Form.DataCardholder;
 			}
+			Form.Dispose ();
 			return ;
 		}
 
