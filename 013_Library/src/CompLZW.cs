@@ -384,7 +384,14 @@ namespace Library
         do
         {
           // A missing end code makes Get throw on overflow rather than read past the data.
-          int code = BitStreamOut.Get(tabl.bsize, data, dlen, ref boff);
+          // Right after a widening, the end code may still be at the old width, since the writer
+          // adds nothing after its last data code.
+          int peek = boff;
+          int code;
+          if (tabl.tword.Count == (1 << (tabl.bsize - 1)) && BitStreamOut.Get(tabl.bsize - 1, data, dlen, ref peek) == 257)
+            code = 257;
+          else
+            code = BitStreamOut.Get(tabl.bsize, data, dlen, ref boff);
 
           if (code == 257)
             keep = false;
