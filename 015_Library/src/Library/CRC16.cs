@@ -124,11 +124,15 @@ Start();
 // A missing file yields the empty-data result, 0, rather than an error.
 if (System.IO.File.Exists(fname))	{
 	f = new FileStream(fname, FileMode.Open, FileAccess.Read);
-	// The whole file is loaded at once; the int cast limits it to files under 2 GB.
-	l = (int) f.Length;
-	d = new byte[l];
-	f.Read(d, 0, l);
-	f.Close();
+	try	{
+		// The whole file is loaded at once; the int cast limits it to files under 2 GB.
+		l = (int) f.Length;
+		d = new byte[l];
+		f.Read(d, 0, l);
+		}
+	finally	{
+		f.Close();
+		}
 	DoData(d, l);
 	}
 Stop();
