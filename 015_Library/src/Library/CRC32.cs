@@ -131,10 +131,14 @@ Start();
 // A missing file gives 0, the same as an empty file.
 if (System.IO.File.Exists(fname))	{
 	f = new FileStream(fname, FileMode.Open, FileAccess.Read);
-	l = (int) f.Length;
-	d = new byte[l];
-	f.Read(d, 0, l);
-	f.Close();
+	try	{
+		l = (int) f.Length;
+		d = new byte[l];
+		f.Read(d, 0, l);
+		}
+	finally	{
+		f.Close();
+		}
 	DoData(d, l);
 	}
 Stop();
