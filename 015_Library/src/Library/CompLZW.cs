@@ -74,7 +74,7 @@ public static byte[] CompOut(byte[] data)	{
 
 byte[]				out_data;
 int					data_len, cont;
-int					pos, code, last;
+int					pos, code, last, peek;
 CompBuffer			cb;
 CompTableOut		ct;
 CompWord			gw, cw;
@@ -90,7 +90,13 @@ if (data_len > 0)	{
 	do	{
 		// Reader widens codes in step with the writer because CompTableOut grows bsize at the same
 		// table size.
-		code = BitStreamOut.Get(ct.bsize, data, data_len, ref pos);
+		// Right after a widening, the end code may still be at the old width, since the writer adds
+		// nothing after its last data code.
+		peek = pos;
+		if (ct.tword.Count == (1 << (ct.bsize - 1)) && BitStreamOut.Get(ct.bsize - 1, data, data_len, ref peek) == 257)
+			code = 257;
+		else
+			code = BitStreamOut.Get(ct.bsize, data, data_len, ref pos);
 		if (code == 257)
 			cont = 0;
 		else if (code == 256)	{
