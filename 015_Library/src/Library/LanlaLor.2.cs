@@ -84,7 +84,7 @@ namespace Library {
 			}
 			else {
 				// This is the space saved. SizeOut 200 and SizeIn 50 give 75%.
-				s += " (" + (100 - SizeIn * 100 / SizeOut).ToString().PadLeft(3) + "%)";
+				s += " (" + (100 - (long)SizeIn * 100 / SizeOut).ToString().PadLeft(3) + "%)";
 			}
 			s += " " + CRC.ToString("X").PadLeft(4, '0');
 			return s;
@@ -152,6 +152,9 @@ namespace Library {
 			}
 			if (File.Exists(fname)) {
 				FileStream f = new FileStream(fname, FileMode.Open, FileAccess.Read);
+				string temp_fname = null;
+				FileStream temp = null;
+				try {
 				ResFileHead hd = new ResFileHead();
 				hd.Test(f);
 				ResFileDir dir = new ResFileDir();
@@ -171,8 +174,8 @@ namespace Library {
 						}
 					}
 				}
-				string temp_fname = Path.GetTempFileName();
-				FileStream temp = new FileStream(temp_fname, FileMode.Create, FileAccess.Write);
+				temp_fname = Path.GetTempFileName();
+				temp = new FileStream(temp_fname, FileMode.Create, FileAccess.Write);
 				hd.Write(temp);
 				ResFileDir dirnew = new ResFileDir();
 				// o tracks where each old entry's data starts. It begins right after the header.
@@ -236,6 +239,13 @@ namespace Library {
 				// The new archive is built completely in a temp file. The original is deleted only
 				// after the new directory and count have been written.
 				dirnew.Write(temp);
+				}
+				catch {
+					if (temp != null) temp.Close();
+					f.Close();
+					if (temp_fname != null) File.Delete(temp_fname);
+					throw;
+				}
 				temp.Close();
 				f.Close();
 				File.Delete(fname);
@@ -256,6 +266,9 @@ namespace Library {
 			}
 			if (File.Exists(fname)) {
 				FileStream f = new FileStream(fname, FileMode.Open, FileAccess.Read);
+				string temp_fname = null;
+				FileStream temp = null;
+				try {
 				ResFileHead hd = new ResFileHead();
 				hd.Test(f);
 				ResFileDir dir = new ResFileDir();
@@ -272,8 +285,8 @@ namespace Library {
 						}
 					}
 				}
-				string temp_fname = Path.GetTempFileName();
-				FileStream temp = new FileStream(temp_fname, FileMode.Create, FileAccess.Write);
+				temp_fname = Path.GetTempFileName();
+				temp = new FileStream(temp_fname, FileMode.Create, FileAccess.Write);
 				hd.Write(temp);
 				ResFileDir dirnew = new ResFileDir();
 				int p, o = hd.Length, ppo = 0, ppn = 0;
@@ -312,6 +325,13 @@ namespace Library {
 					}
 				}
 				dirnew.Write(temp);
+				}
+				catch {
+					if (temp != null) temp.Close();
+					f.Close();
+					if (temp_fname != null) File.Delete(temp_fname);
+					throw;
+				}
 				temp.Close();
 				f.Close();
 				File.Delete(fname);
@@ -332,6 +352,7 @@ namespace Library {
 			}
 			if (File.Exists(fname)) {
 				FileStream f = new FileStream(fname, FileMode.Open, FileAccess.Read);
+				try {
 				ResFileHead hd = new ResFileHead();
 				hd.Test(f);
 				ResFileDir dir = new ResFileDir();
@@ -376,7 +397,10 @@ namespace Library {
 						throw new Exception("Library.ResFile - Invalid resource \"" + rname[j] + "\"");
 					}
 				}
-				f.Close();
+				}
+				finally {
+					f.Close();
+				}
 			}
 			else throw new Exception("Library.ResFile - Resource file \"" + fname + "\" not found");
 			if (Progress != null) {
@@ -406,7 +430,7 @@ namespace Library {
 					}
 					len -= BlockCount;
 					if (Progress != null) {
-						int p = 100 * (flen - len) / flen;
+						int p = (int)(100L * (flen - len) / flen);
 						if (Progress(p)) {
 							throw new Exception("Library.ResFile - Break {Cancel request}");
 						}
@@ -533,6 +557,7 @@ namespace Library {
 			FileStream f = new FileStream(rname, FileMode.Create, FileAccess.Write);
 			CRC16 CRC = new CRC16();
 			CRC.Start();
+			try {
 			if (e.Compress != (byte)ResCompress.None) {
 				p_link.ProgressLink(0);
 				int
@@ -555,7 +580,10 @@ namespace Library {
 				ResFileStream.Copy(f_in, f, e.SizeIn, CRC, p_link.ProgressLink);
 			}
 			CRC.Stop();
-			f.Close();
+			}
+			finally {
+				f.Close();
+			}
 			if (CRC.CRC != e.CRC) {
 				throw new Exception("Library.ResFile - CRC failure for resource \"" + rname + "\"");
 			}
