@@ -650,10 +650,22 @@ namespace Library
         {
             public IntPtr   hwnd;
             public int      message;
-            public int      wParam;
-            public int      lParam;
+            private IntPtr  wParamPtr;
+            private IntPtr  lParamPtr;
             public int      time;
             public POINT    pt;
+
+            public int wParam
+            {
+                get { return ((int)wParamPtr.ToInt64()); }
+                set { wParamPtr = new IntPtr(value); }
+            }
+
+            public int lParam
+            {
+                get { return ((int)lParamPtr.ToInt64()); }
+                set { lParamPtr = new IntPtr(value); }
+            }
         }
 
         private struct POINT
