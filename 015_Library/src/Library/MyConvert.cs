@@ -403,23 +403,35 @@ namespace Library
         else if (data is float)
         {
           // Going through decimal drops float noise in the text; a value outside decimal range, or
-          // NaN, throws here, since this branch has no catch.
-          decimal x = System.Convert.ToDecimal(data);
-          r = x.ToString("G", System.Globalization.CultureInfo.InvariantCulture);
-          if (r.IndexOf('.') == -1)
+          // NaN, fails here and yields the empty string.
+          try
           {
-            // Whole numbers get ".0" so the text still reads as a real number, such as 3 becoming
-            // "3.0".
-            r = r + ".0";
+            decimal x = System.Convert.ToDecimal(data);
+            r = x.ToString("G", System.Globalization.CultureInfo.InvariantCulture);
+            if (r.IndexOf('.') == -1)
+            {
+              // Whole numbers get ".0" so the text still reads as a real number, such as 3 becoming
+              // "3.0".
+              r = r + ".0";
+            }
+          }
+          catch
+          {
           }
         }
         else if (data is double)
         {
-          decimal x = System.Convert.ToDecimal(data);
-          r = x.ToString("G", System.Globalization.CultureInfo.InvariantCulture);
-          if (r.IndexOf('.') == -1)
+          try
           {
-            r = r + ".0";
+            decimal x = System.Convert.ToDecimal(data);
+            r = x.ToString("G", System.Globalization.CultureInfo.InvariantCulture);
+            if (r.IndexOf('.') == -1)
+            {
+              r = r + ".0";
+            }
+          }
+          catch
+          {
           }
         }
         else if (data is decimal)
