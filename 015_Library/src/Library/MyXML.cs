@@ -202,6 +202,9 @@ namespace Library {
 													quoteset = true;
 													move = true;
 													}
+												else if (ta.type == -1) {
+													accept = true;
+													}
 												else {
 													throw new Exception("Invalid format");
 													}
@@ -262,7 +265,7 @@ namespace Library {
 						if ((text.Length == 0) && (stage != 2)) {
 							continue;
 							}
-						else if (String.Compare(text, ">", true) == 0) {
+						else if ((!escape) && (String.Compare(text, ">", true) == 0)) {
 							if (stage > 0)
 								throw new Exception("Incomplete attribute");
 
@@ -283,9 +286,10 @@ namespace Library {
 									} break;
 								case 2 : {
 									if (name.Length == 0) {
-										// At top level a closing tag is pushed back by restoring
-										// the cursor to its "<", so the caller's frame handles it.
+										// At top level a closing tag has no open element; the
+										// cursor is restored to its "<" for the reported position.
 										cursor.Copy(mc);
+										throw new Exception("Orphan tag");
 										}
 									else {
 										if (String.Compare(ta.name, name, true) != 0)
@@ -331,13 +335,13 @@ namespace Library {
 									break;
 									}
 								case 1 : {
-									if (String.Compare(text, "/", true) == 0) {
+									if ((!escape) && (String.Compare(text, "/", true) == 0)) {
 										if (stage > 0)
 											throw new Exception("Incomplete attribute");
 										ta.type = 3;
 										break;
 										}
-									if (String.Compare(text, "=", true) == 0) {
+									if ((!escape) && (String.Compare(text, "=", true) == 0)) {
 										if (stage == 1)
 											stage = 2;
 										else
