@@ -104,9 +104,15 @@ namespace Library
         // Goes through a temp file so encoding works with any format GDI+ can save; the file is
         // deleted after reading.
         string fname = Path.GetTempFileName();
-        b.Save( fname, format );
-        t = RawFile.Read( fname );
-        File.Delete( fname );
+        try
+        {
+          b.Save( fname, format );
+          t = RawFile.Read( fname );
+        }
+        finally
+        {
+          File.Delete( fname );
+        }
       }
       
       return t;
@@ -165,13 +171,19 @@ namespace Library
       Bitmap b = null;
       
       // Null or empty input returns null; undecodable bytes throw from the Bitmap constructor and
-      // the temp file is then left behind.
+      // the temp file is still deleted.
       if ( (t != null) && (t.Length > 0) )
       {
         string fname = Path.GetTempFileName();
-        RawFile.Write( fname, t );
-        b = Picture.SafeLoad( fname );
-        File.Delete( fname );
+        try
+        {
+          RawFile.Write( fname, t );
+          b = Picture.SafeLoad( fname );
+        }
+        finally
+        {
+          File.Delete( fname );
+        }
       }
       
       return b;
