@@ -22,15 +22,24 @@ namespace Library
       if (File.Exists(fname))
         {
         // file stream to read access
-        FileStream f = new FileStream(fname, FileMode.Open, FileAccess.Read);
-        // get file length
-        int n = (int)f.Length;
-        // create byte array of file length
-        data = new byte[n];
-        // read the file to the byte array
-        f.Read(data, 0, n);
-        // close the file stream
-        f.Close();
+        using (FileStream f = new FileStream(fname, FileMode.Open, FileAccess.Read))
+          {
+          // get file length
+          int n = (int)f.Length;
+          // create byte array of file length
+          data = new byte[n];
+          // read the file to the byte array
+          int total = 0;
+          while (total < n)
+            {
+            int r = f.Read(data, total, n - total);
+            if (r <= 0)
+              break;
+            total += r;
+            }
+          // close the file stream
+          f.Close();
+          }
         }
       // return the raw image
       return data;
@@ -45,13 +54,15 @@ namespace Library
     public static void Write(string fname, byte[] data)
       {
       // file stream to write access
-      FileStream f = new FileStream(fname, FileMode.Create, FileAccess.Write);
-      // get file length
-      int n = data.Length;
-      // write the data to the file
-      f.Write(data, 0, n);
-      // close the file stream
-      f.Close();
+      using (FileStream f = new FileStream(fname, FileMode.Create, FileAccess.Write))
+        {
+        // get file length
+        int n = data.Length;
+        // write the data to the file
+        f.Write(data, 0, n);
+        // close the file stream
+        f.Close();
+        }
       }
 
     /// <summary>
