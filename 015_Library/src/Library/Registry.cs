@@ -111,7 +111,7 @@ namespace Library
               {
               pos_path += @"\";
               }
-            pos_path += RegKeyUtil.LocalName((RegistryKey)list_key[i]);
+            pos_path += ((RegistryKey)list_key[i]).Name.Substring(((RegistryKey)list_key[i - 1]).Name.Length + 1);
             }
           }
         return pos_path;
@@ -268,7 +268,7 @@ namespace Library
         // close and remove sub-key from list
         RegistryKey w_skey = (RegistryKey)list_key[w_last - 1];
         // remember name !!
-        string w_name = RegKeyUtil.LocalName(w_skey);
+        string w_name = w_skey.Name.Substring(((RegistryKey)list_key[w_last - 2]).Name.Length + 1);
         // remember if key is empty !!
         int w_score = w_skey.SubKeyCount + w_skey.ValueCount;
         // close sub-key !!
@@ -554,10 +554,10 @@ namespace Library
       foreach(string name in names)
         {
         // Without overwrite a value is copied only if the target has no value of that name; value
-        // kinds follow whatever GetValue returns.
+        // kinds are kept as in the source key.
         if ((overwrite)||(k_to.GetValue(name) == null))
           {
-          k_to.SetValue(name, k_from.GetValue(name));
+          k_to.SetValue(name, k_from.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames), k_from.GetValueKind(name));
           }
         }
       }
