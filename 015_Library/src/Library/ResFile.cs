@@ -181,10 +181,16 @@ namespace Library
       System.Xml.XmlDocument tmldoc = new System.Xml.XmlDocument();
       // With no resolver, external entities and DTDs are not fetched while loading.
       tmldoc.XmlResolver = null;
-      // If Load throws, the following Delete is skipped and the temporary file is left behind.
-      tmldoc.Load(temp);
-      // clean up temp file
-      System.IO.File.Delete(temp);
+      // The temporary file is deleted even if Load throws.
+      try
+        {
+        tmldoc.Load(temp);
+        }
+      finally
+        {
+        // clean up temp file
+        System.IO.File.Delete(temp);
+        }
       // return doc
       return tmldoc;
       }
@@ -241,9 +247,16 @@ namespace Library
       // Closing first lets SafeLoad open the file.
       f.Close();
       // load into Bitmap object
-      System.Drawing.Bitmap pict = Picture.SafeLoad(temp);
-      // clean up temp file
-      System.IO.File.Delete(temp);
+      System.Drawing.Bitmap pict;
+      try
+        {
+        pict = Picture.SafeLoad(temp);
+        }
+      finally
+        {
+        // clean up temp file
+        System.IO.File.Delete(temp);
+        }
       // return pict
       return pict;
       }
@@ -579,6 +592,7 @@ namespace Library
                   if (filedir.Compress != 0)
                     {
                     // A compressed middle archive cannot be searched by offset, so it is rejected.
+                    linkfp.Close();
                     throw new System.Exception(@"Library.ResLoad - Nested link """ + linkname + @""" cannot be compressed");
                     }
                   // get file bounds
@@ -599,7 +613,8 @@ namespace Library
             // A name missing from the directory is an error.
             if (slotmiss)
               {
-              // The stream is left open when this is thrown.
+              // The stream is closed before this is thrown.
+              linkfp.Close();
               throw new System.Exception(@"Library.ResLoad - Link """ + linkname + @""" not found");
 	            }
 	          }
