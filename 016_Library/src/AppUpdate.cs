@@ -245,8 +245,14 @@ Library
 
 					int		UpdaterSize	= (int) UpdaterFile.Length;
 					byte[] 	UpdaterData	= new byte[UpdaterSize];
-					UpdaterFile.Read(UpdaterData, 0, UpdaterSize);
-					UpdaterFile.Close();
+					try
+					{
+						UpdaterFile.Read(UpdaterData, 0, UpdaterSize);
+					}
+					finally
+					{
+						UpdaterFile.Close();
+					}
 
 					CRC32	Checker = new CRC32();
 					Checker.Start();
@@ -425,8 +431,14 @@ Library
 
 					ns_IO.FileStream UpdaterFile = new ns_IO.FileStream(UpdaterName, ns_IO.FileMode.Create, ns_IO.FileAccess.Write);
 
-					UpdaterFile.Write(ProgFile, 0, ProgSize);
-					UpdaterFile.Close();
+					try
+					{
+						UpdaterFile.Write(ProgFile, 0, ProgSize);
+					}
+					finally
+					{
+						UpdaterFile.Close();
+					}
 
 					ns_IO.File.SetCreationTime(UpdaterName, RemoteDate);
 					ns_IO.File.SetLastWriteTime(UpdaterName, RemoteDate);
