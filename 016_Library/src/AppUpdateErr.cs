@@ -127,6 +127,7 @@ Library
 
 				FormUpdateErrMessage	Window = new FormUpdateErrMessage(Title, Note, m);
 				Window.ShowDialog(owner);
+				Window.Dispose();
 			}
 
 			return R;
