@@ -44,6 +44,7 @@ namespace Library
             // Passing this form as owner makes the details dialog modal over it, and lets that
             // dialog's Load center on it.
             d.ShowDialog(this);
+            d.Dispose();
         }
 
         // The form is loading
