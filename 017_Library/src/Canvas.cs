@@ -660,7 +660,22 @@ public class Canvas
 			if (String.Compare(k, r.key, true) == 0)
 				{
 				r.Resolve(t);
+				foreach (MyRef o in unresolved)
+					{
+					if (o.word == r.word && o.index > r.index)
+						{
+						o.index += t.Length - r.length;
+						}
+					}
 				unresolved.RemoveAt(n);
+				if (words.Contains(r.word))
+					{
+					Bitmap   test  = new Bitmap(1, 1);
+					Graphics gtest = Graphics.FromImage(test);
+					r.word.sdraw   = TextSize(r.word.text, (MyFont)fonts[r.word.fnum], device.paper.ppi.Height, gtest);
+					gtest.Dispose();
+					test.Dispose();
+					}
 				}
 			}
 		}
@@ -789,6 +804,10 @@ public class Canvas
 			{
 			Bitmap image = Picture.SafeLoad(fname);
 			PutImage(px, py, sx, sy, image, cache);
+			if (((MyImage)images[images.Count - 1]).refer != -1)
+				{
+				image.Dispose();
+				}
 			}
 		else
 			{
@@ -808,6 +827,10 @@ public class Canvas
 			font.Dispose();
 			g.Dispose();
 			PutImage(px, py, sx, sy, test, cache);
+			if (((MyImage)images[images.Count - 1]).refer != -1)
+				{
+				test.Dispose();
+				}
 			}
 		}
 
@@ -852,7 +875,7 @@ public class Canvas
 			//
 			for (int j = 0; j < pick; j++)
 				{
-				if (((MyImage)images[j]).crc == test)
+				if (((MyImage)images[j]).crc == test && SameImage(((MyImage)images[j]).bshow, bshow))
 					{
 					image.refer     = j;
 					}
@@ -1892,9 +1915,14 @@ public class Canvas
 		string fname = Path.GetTempFileName();
 		RawFile.Write(fname, data);
 		//
-		FileIn(fname, append);
-		//
-		File.Delete(fname);
+		try
+			{
+			FileIn(fname, append);
+			}
+		finally
+			{
+			File.Delete(fname);
+			}
 		}
 
 	public void FileIn(string fname)
@@ -1929,6 +1957,8 @@ public class Canvas
 			//
 			// Verify & Skip Header
 			//
+			try
+				{
 			ch.Test(fs);
 			//
 			// Process File
@@ -2077,8 +2107,14 @@ public class Canvas
 						FileStream fi = new FileStream(image_name, FileMode.Create, FileAccess.Write);
 						fi.Write(b, 0, n);
 						fi.Close();
-						image.bshow = Picture.SafeLoad(image_name);
-						File.Delete(image_name);
+						try
+							{
+							image.bshow = Picture.SafeLoad(image_name);
+							}
+						finally
+							{
+							File.Delete(image_name);
+							}
 						}
 					images.Add(image);
 					state.page.Dirty(image.page, 2);
@@ -2106,8 +2142,14 @@ public class Canvas
 						FileStream fi = new FileStream(image_name, FileMode.Create, FileAccess.Write);
 						fi.Write(b, 0, n);
 						fi.Close();
-						item.bshow = Picture.SafeLoad(image_name);
-						File.Delete(image_name);
+						try
+							{
+							item.bshow = Picture.SafeLoad(image_name);
+							}
+						finally
+							{
+							File.Delete(image_name);
+							}
 						}
 					//
 					if (FindSigCap(item.name) != null)
@@ -2153,10 +2195,13 @@ public class Canvas
 					throw new Exception("Library.Canvas - Unknown record type in file \"" + fname + "\"");
 					}
 				} while (loop);
-			//
-			fs.Close();
-			gtest.Dispose();
-			test.Dispose();
+				}
+			finally
+				{
+				fs.Close();
+				gtest.Dispose();
+				test.Dispose();
+				}
 			}
 		else {
 			throw new Exception("Library.Canvas - File \"" + fname + "\" not found");
@@ -3308,7 +3353,7 @@ public class Canvas
 		Bitmap bshow		= new Bitmap(pixel.Width, pixel.Height);
 		Graphics g			= Graphics.FromImage(bshow);
 		//
-		g.FillRectangle(new SolidBrush(Color.White), 0, 0, pixel.Width, pixel.Height);
+		g.FillRectangle(Brushes.White, 0, 0, pixel.Width, pixel.Height);
 		g.SmoothingMode     = SmoothingMode.AntiAlias; 
 		g.InterpolationMode = InterpolationMode.HighQualityBilinear;
 		g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias; 
@@ -3469,6 +3514,13 @@ public class Canvas
 		return bshow;
 		}
 
+
+	private bool SameImage(Bitmap a, Bitmap b)
+		{
+		if (a == null || b == null) return false;
+		if (a == b) return true;
+		return Convert.ToBase64String(Imaging.MD5Hash(a)) == Convert.ToBase64String(Imaging.MD5Hash(b));
+		}
 
 	private MySigCap FindSigCap(string name)
 		{
@@ -3950,7 +4002,7 @@ public class Canvas
 						// Full justify (3) needs each word as its own object so TextJustify can
 						// spread them. Here the cursor only advances by the width of the
 						// separating spaces, and the new word is created below.
-						if (swit == 3)
+						if (swit == 3 || (stack.Count > 0 && words.Count <= ((MyTrans)stack.Peek()).num_words))
 							{
 							state.cursor.pdraw.X		+= add - sreal.Width;
 							}
@@ -4212,7 +4264,7 @@ public class Canvas
 							test.crc		= image.crc;
 							test.cache		= image.cache;
 							test.bshow		= image.bshow;
-							n_ok			= i;
+							n_ok			= i - 1;
 							}
 						}
 					else if (test.refer > it)
@@ -4707,7 +4759,7 @@ public class Canvas
 		//
 		if (c_dir.Length > 0)
 			{
-			string fname = c_dir + name;
+			string fname = Path.Combine(c_dir, name);
 			if (File.Exists(fname))
 				{
 				FileStream fi = new FileStream(fname, FileMode.Open, FileAccess.Read);
@@ -4724,7 +4776,7 @@ public class Canvas
 		{
 		if (c_dir.Length > 0)
 			{
-			string fname = c_dir + name;
+			string fname = Path.Combine(c_dir, name);
 			FileStream fi= new FileStream(fname, FileMode.Create, FileAccess.Write);
 			fi.Write(data, 0, data.Length); 
 			fi.Close();
