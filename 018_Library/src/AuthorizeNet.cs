@@ -109,10 +109,10 @@ namespace Library
 			f.Add("x_version", "3.1");
 			f.Add("x_type", "AUTH_CAPTURE");
 			f.Add("x_method", "CC");
-			f.Add("x_amount", TextForm.SetNoFormat(p_amount, 2));
+			f.Add("x_amount", TextForm.SetNoFormat(p_amount, 2, System.Globalization.CultureInfo.InvariantCulture.NumberFormat));
 			f.Add("x_card_num", CreditCardNumber.Collapse(p_card_number));
 			// Expiry is sent as two-digit month, slash, four-digit year.
-			f.Add("x_exp_date", p_card_expire.ToString("MM/yyyy"));
+			f.Add("x_exp_date", p_card_expire.ToString("MM'/'yyyy"));
 			f.Add("x_card_code", p_card_security);
 
 			if (p_is_test)
