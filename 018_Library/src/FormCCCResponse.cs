@@ -110,7 +110,7 @@ namespace Library
 			InitializeComponent();
 
 			AssemblyInfo a = new AssemblyInfo();
-			this.IName = a.RPath + "LibFormEditNotes.Init";
+			this.IName = a.RPath + "LibFormCCCResponse.Init";
 			this.Init = new InitFile();
 			this.TheSizer = new Sizer(this);
 			this.GrowRate = grow_rate;
