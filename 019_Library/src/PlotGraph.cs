@@ -1312,7 +1312,7 @@ namespace Library
 			PlotList clone = new PlotList();
 			foreach (PlotData data in List)
 			{
-				clone.List.Add(data.Clone());
+				clone.List.Add(data == null ? null : data.Clone());
 			}
 			clone.TheColor = TheColor;
 			clone.Alpha = Alpha;
@@ -1435,6 +1435,7 @@ namespace Library
 			PlotData clone = new PlotData();
 			clone.From = From;
 			clone.To = To;
+			clone.Path.Dispose();
 			clone.Path = (GraphicsPath)Path.Clone();
 			clone.Label = String.Copy(Label);
 			clone.Offset = new PointF(Offset.X,Offset.Y);
