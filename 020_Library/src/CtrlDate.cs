@@ -636,6 +636,7 @@ public class CtrlDate : Control
     if (this.TextDate.Text != text)
       {
 	this.TextDate.Text = text;
+	this.input_dirty = false;
 	this.TextDate.SelectAll ();
       }
   }
