@@ -506,6 +506,7 @@ namespace Library {
         ImageAttributes iA = new ImageAttributes();
         iA.SetColorMatrix(cM, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
         g_frame.DrawImage(img_tree, new Rectangle(0, 0, VSize.Width, VSize.Height), 0, 0, VSize.Width, VSize.Height, GraphicsUnit.Pixel, iA);
+        iA.Dispose();
         img_tree.Dispose();
       }
       g_frame.Dispose();
