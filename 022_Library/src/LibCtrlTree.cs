@@ -220,6 +220,7 @@ namespace Library {
 		/// </summary>
 		protected void HookOn(int index, CtrlTreeNode n){
 			if(n.the_parent != null){
+				if(object.ReferenceEquals(n.the_parent, this) && the_nodes.IndexOf(n) < index) index--;
 				n.the_parent.NodeRemove(n);
 			}
 			the_nodes.Insert(index, n);
@@ -1032,6 +1033,7 @@ namespace Library {
 					ImageAttributes the_image_attributes = new ImageAttributes();
 					the_image_attributes.SetColorMatrix(the_color_matrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 					g.DrawImage(my_image, new Rectangle(x_image, y_image, size_image.Width, size_image.Height), 0, 0, my_image.Width, my_image.Height, GraphicsUnit.Pixel, the_image_attributes);
+					the_image_attributes.Dispose();
 				}
 				// text if available
 				if(my_text.Length > 0){
