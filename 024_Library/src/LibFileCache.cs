@@ -181,13 +181,14 @@ namespace Library
                 if ( !match ) {
                     fileName = path + name + ".TMP";
                     try {
-                        // An empty file is created to reserve the name; if that fails the next
-                        // number is tried.
+                        // An empty file is created to reserve the name; if that fails because the
+                        // file exists, the next number is tried.
                         FileStream f = new FileStream( fileName, FileMode.Create, FileAccess.Write );
                         f.Close();
                     }
                     catch {
-                        continue;
+                        if ( File.Exists( fileName ) ) continue;
+                        fileName = string.Empty;
                     }
                     break;
                 }
