@@ -234,7 +234,9 @@ namespace Library {
 			}
 			VideoStop();
 			// Saved even on cancel, so the next Load selects this device again.
-			Init.TokenSet("DeviceName", DevName);
+			if (DevNum >= 0) {
+				Init.TokenSet("DeviceName", DevName);
+			}
 			Init.FormSave(this);
 			Init.FileSave(IName);
 		}
