@@ -766,6 +766,7 @@ namespace Library
 		public override bool Write(string name)
 			{
 			bool error = false;
+			System.Data.OleDb.OleDbConnection conn = null;
 
 			try
 			    {
@@ -783,7 +784,7 @@ namespace Library
 				string connstr =
 				        "Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" +
 				        name + "; Extended Properties=Excel 8.0;";
-			    System.Data.OleDb.OleDbConnection conn =
+			    conn =
 			        new System.Data.OleDb.OleDbConnection(connstr);
 				conn.Open();
 
@@ -837,6 +838,8 @@ namespace Library
 			catch
 			    {
 			    // Any failure, whether extracting, opening or inserting, makes Write return true.
+			    if(conn != null)
+			        conn.Close();
 			    error = true;
 			    }
 
