@@ -2,6 +2,7 @@
  * Writes and reads one display name of a language as a KeyName element with Key and Text
  * attributes.
  */
+using System.Security;
 using System.Xml;
 
 namespace Library
@@ -19,7 +20,7 @@ namespace Library
 		public string MarkupOut()
 		{
 			string s = string.Empty;
-			s += "\t\t<KeyName Key=\"" + this.key + "\" Text=\"" + this.text + "\"/>\r\n";
+			s += "\t\t<KeyName Key=\"" + SecurityElement.Escape(this.key) + "\" Text=\"" + SecurityElement.Escape(this.text) + "\"/>\r\n";
 			return s;
 		}
 
