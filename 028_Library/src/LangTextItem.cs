@@ -66,13 +66,13 @@ namespace Library
 					str = window.Title.ToString();
 				} else if (control is HeaderedContentControl) {
 					HeaderedContentControl hc_control = (HeaderedContentControl)control;
-					str = hc_control.Header.ToString();
+					str = (hc_control.Header ?? string.Empty).ToString();
 				} else if (control is ContentControl) {
 					ContentControl c_control = (ContentControl)control;
-					str = c_control.Content.ToString();
+					str = (c_control.Content ?? string.Empty).ToString();
 				} else if (control is HeaderedItemsControl) {
 					HeaderedItemsControl hi_control = (HeaderedItemsControl)control;
-					str = hi_control.Header.ToString();
+					str = (hi_control.Header ?? string.Empty).ToString();
 				} else if (control is TextBlock) {
 					TextBlock l_control = (TextBlock)control;
 					str = l_control.Text.ToString();
