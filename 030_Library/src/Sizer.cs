@@ -138,7 +138,10 @@ namespace Library
            {
               // A control added after scaling starts from its own current layout as home, then is
               // brought straight to the active rate. No FontList is given here, so it gets its own
-              // new Font.
+              // new Font. An inherited font is already scaled, so its home size is taken back to
+              // the unscaled one first.
+              if(object.ReferenceEquals(the_control.Font,the_control.Parent.Font))
+                 C.FSize/=MyGrowRate;
               C.Refont(MyGrowRate,null);
               C.Resize(MyGrowRate);
            }
