@@ -684,8 +684,8 @@ namespace Library
 									// Convert 'hh to pos
 									string hex = "0123456789abcdef";
 									pos = 0;
-									pos = (pos * 16) + hex.IndexOf((char)Data[dp++]);
-									pos = (pos * 16) + hex.IndexOf((char)Data[dp++]);
+									pos = (pos * 16) + hex.IndexOf(char.ToLower((char)Data[dp++]));
+									pos = (pos * 16) + hex.IndexOf(char.ToLower((char)Data[dp++]));
 									done = true;
 								}
 								else if (pos == '~')
@@ -1492,6 +1492,7 @@ namespace Library
 										path.AddEllipse(ax + style.draw.x_pos, ay + style.draw.y_pos, style.draw.x_size, style.draw.y_size);
 										path.Flatten();
 										Point[] points_1 = PathPoints(path);
+										path.Dispose();
 										canvas.PutPolygon(points_1, wide, bc, fc);
 										break;
 									case 4:
@@ -1749,8 +1750,8 @@ namespace Library
 						// Convert 'hh to pos
 						string hex = "0123456789abcdef";
 						int hv = 0;
-						hv = (hv * 16) + hex.IndexOf((char)data[dpos + 2]);
-						hv = (hv * 16) + hex.IndexOf((char)data[dpos + 3]);
+						hv = (hv * 16) + hex.IndexOf(char.ToLower((char)data[dpos + 2]));
+						hv = (hv * 16) + hex.IndexOf(char.ToLower((char)data[dpos + 3]));
 						result += (char)hv;
 						dpos++;
 						dpos++;
