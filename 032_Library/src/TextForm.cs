@@ -1048,8 +1048,17 @@ namespace Library
 			// This is a integer number to English words converter
 			string s = string.Empty;
 			// Millions recurse on the quotient, so 2,500,000 gives "Two Million Five Hundred
-			// Thousand"; negative input passes every test and reaches One[v] with a negative
-			// index, which throws.
+			// Thousand"; negative input is written as "Minus" followed by the words for its size.
+			if( v < 0 )
+			{
+				s = "Minus";
+				if( v < -999999 )
+				{
+					s += " " + Integer( -( v / 1000000 ) ) + " " + Million;
+					v %= 1000000;
+				}
+				v = -v;
+			}
 			if( v > 999999 )
 			{
 				s += ( s.Length > 0 ? " " : string.Empty ) + Integer( v / 1000000 ) + " " + Million;
@@ -1089,7 +1098,7 @@ namespace Library
 			// The cast truncates toward zero and throws OverflowException when the whole part is
 			// outside the int range.
 			int i = ( int )v;
-			t += Integer( i );
+			t += ( v < 0 && i == 0 ? "Minus " : string.Empty ) + Integer( i );
 			if( p > 0 )
 			{
 				// The fraction is cut, not rounded, to p digits and shown as a cheque-style
@@ -1098,7 +1107,7 @@ namespace Library
 				decimal e = ( decimal )Math.Pow( 10.0, p );
 				// PadLeft keeps leading zeros in the numerator, so 5.07 gives "07/100" rather than
 				// "7/100".
-				t = t + " and " + ( ( int )( d * e ) ).ToString().PadLeft( p, '0' ) + "/" + e.ToString();
+				t = t + " and " + ( ( int )Math.Abs( d * e ) ).ToString().PadLeft( p, '0' ) + "/" + e.ToString();
 			}
 			return( t );
 		}
