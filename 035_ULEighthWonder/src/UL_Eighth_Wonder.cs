@@ -494,10 +494,10 @@ namespace UL_Eighth_Wonder
                     PreNet = (decimal)0;
                     NowBeg = (decimal)0;
                     A1310 = (decimal)0;
-                    // The loop runs 14 times, once per year. At the end, PreNet holds the start of
-                    // the 14th year, and Net1, NowBeg and A1310 hold that year's closing balance,
-                    // interest and tax. With 5000 at a 3% net rate, Net1 is about 5000 × 1.03^14,
-                    // which is about 7562.
+                    // The loop runs 15 times, once per year. At the end, PreNet holds the start of
+                    // the 15th year, and Net1, NowBeg and A1310 hold that year's closing balance,
+                    // interest and tax. With 5000 at a 3% net rate, Net1 is about 5000 × 1.03^15,
+                    // which is about 7790.
                     do
                     {
                         PreNet = (decimal)Net1;
@@ -506,7 +506,7 @@ namespace UL_Eighth_Wonder
                         Net1 = (decimal)(PreNet + NowBeg - A1310);
                         n = n + 1;
                     }
-                    while (n < 14);
+                    while (n < 15);
                     Ytax = (decimal)A1310;
                     Yint = (decimal)NowBeg;
                     netbileave = (decimal)Net1;
@@ -966,6 +966,10 @@ namespace UL_Eighth_Wonder
                     DataBank["GCVLY"] = (object)Library.TextForm.SetDollar((ibg50), 0);
                     DataBank["CCVLY"] = (object)Library.TextForm.SetDollar((iba50), 0);
                     DataBank["LastYr"] = (object)("50");
+                       if ((iba50 < iba45) || (iba50 == (decimal)0))
+                       {
+                           DataBank["N50"] = (object)("15");
+                       }
                    }
 
           // DataIn is cleared and then refilled from the proposal. This keeps the solved face
@@ -994,7 +998,9 @@ namespace UL_Eighth_Wonder
             jnum = DataIna.GetInt32("AgeStop");
 
             Contract = new Library.Packet();
-            // The first name in the shared person packet is overwritten for this run.
+            // The first name is overwritten on a copy of the person packet for this run.
+            DataPersona = new Library.Packet();
+            DataPersona.Import(DataBank.GetPacket("DataPerson"));
             DataPersona["ClientNameFirst"] = (object)"John";
 
           Proposal = new Library.Packet();
