@@ -95,7 +95,7 @@ namespace UL_FamilyLifeInsurancePartnership
                     decimal iBalancePrior = 0;
                     decimal iGInt     = 0;
                     decimal iGTax     = 0;
-                    // The body runs 14 times. Afterwards iBalancePrior holds the balance before
+                    // The body runs 15 times. Afterwards iBalancePrior holds the balance before
                     // the last pass, and iGInt and iGTax hold that pass's interest and tax.
                     do
                     {
@@ -104,7 +104,7 @@ namespace UL_FamilyLifeInsurancePartnership
                         iGTax         = iGInt * iTB;
                         iBalance      = iBalancePrior + iGInt - iGTax;
                         iYear        += 1;
-                    } while (iYear < 14);
+                    } while (iYear < 15);
 
                     DataBank["Lump1"]  = TextForm.SetDollar(iLump, 0);
                     DataBank["Int1"]   = TextForm.SetReal  (iLump * iIRate, 0);
@@ -298,7 +298,8 @@ namespace UL_FamilyLifeInsurancePartnership
                     DataBank["MyText"] = sOut;
 
                     Packet pktProduct = DataBank.GetPacket("DataProduct");
-                    Packet pktData    = DataBank.GetPacket("DataPerson");
+                    Packet pktData    = new Packet();
+                    pktData.Import(DataBank.GetPacket("DataPerson"));
 
                     Packet pktIn      = DataBank.GetPacket("DataIn");
                     int iAgeS         = pktIn.GetInt32("AgeStart");
@@ -306,7 +307,7 @@ namespace UL_FamilyLifeInsurancePartnership
                     
                     Packet pktDataOut = new Packet();
 
-                    // This overwrites the client's first name in the shared DataPerson packet.
+                    // The first name is overwritten on a copy of the person packet for this run.
                     pktData["ClientNameFirst"] = "John";
 
                     Packet pktWork    = new Packet();
