@@ -112,6 +112,8 @@ public class ULPrint:Library.ProdPrint
     // Variables to dispose of
 
     ArrayList Temporary=new ArrayList();
+    try
+    {
 
     // Compose date from DataIn
 
@@ -1018,14 +1020,17 @@ public class ULPrint:Library.ProdPrint
     }
 
 
+    }
+    finally
+    {
     // Clean up temporary files
     
     int tc=Temporary.Count;
-    // Temp files are only deleted on normal completion. An exception earlier in the method leaves
-    // them on disk.
+    // Temp files are deleted whether the method completes normally or ends with an exception.
     for(int qt=0; qt<tc; qt++)
     {
       File.Delete((string)Temporary[qt]);
+    }
     }
 
 
