@@ -70,6 +70,8 @@ namespace ULWindow
                     }
                 }
 
+                File.Delete(temp_file);
+
                 // Names are joined and then split again, so a graph name that contains a comma
                 // would split into separate entries.
                 string[] glist=new string[0];
