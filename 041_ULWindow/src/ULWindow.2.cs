@@ -593,18 +593,23 @@ namespace ULWindow
             // Service mode sends the request to the remote engine with its URL, timeout, gate and
             // key. Otherwise the calculation object named by the profile's "ObjCalc" runs locally
             // with the progress meter.
-            if (p_mode == ProxyMode.Service)
+            try
             {
-                ProdCalcLoad.Service(this, p_setup, ServiceURL, ServiceTimeout, ServiceGate, ServiceKey, ProdIndex, DataPerson, AmountIn, AmountOut, find);
+                if (p_mode == ProxyMode.Service)
+                {
+                    ProdCalcLoad.Service(this, p_setup, ServiceURL, ServiceTimeout, ServiceGate, ServiceKey, ProdIndex, DataPerson, AmountIn, AmountOut, find);
+                }
+                else
+                {
+                    ProdCalcLoad.Invoke(RPath, Profile.GetString("ObjCalc"), Profile, DataPerson, AmountIn, AmountOut, find, pm.CallbackProgress);
+                }
             }
-            else
+            finally
             {
-                ProdCalcLoad.Invoke(RPath, Profile.GetString("ObjCalc"), Profile, DataPerson, AmountIn, AmountOut, find, pm.CallbackProgress);
+                // The meter and wait cursor are reset whether the calculation returns or throws.
+                pm.MeterOff();
+                Cursor = null;
             }
-            // The meter and wait cursor are reset only on normal return. An exception from the
-            // calculation leaves them in place.
-            pm.MeterOff();
-            Cursor = null;
             // The solved amount and option for each age replace the whole schedule, then
             // FixArrayDB and DoGuide run as after any other schedule change.
             for (int age = AgeStart; age < AgeStop; ++age)
@@ -861,15 +866,21 @@ namespace ULWindow
             PullAmountIn(false);
             AmountIn["Find"] = MP[AgeStart] * ModeFreq[MyConvert.ToInt32(DropPull(DropModePrem))];
             Cursor = Cursors.Wait;
-            if (p_mode == ProxyMode.Service)
+            try
             {
-                ProdCalcLoad.Service(this, p_setup, ServiceURL, ServiceTimeout, ServiceGate, ServiceKey, ProdIndex, DataPerson, AmountIn, AmountOut, "AmountFromTarget");
+                if (p_mode == ProxyMode.Service)
+                {
+                    ProdCalcLoad.Service(this, p_setup, ServiceURL, ServiceTimeout, ServiceGate, ServiceKey, ProdIndex, DataPerson, AmountIn, AmountOut, "AmountFromTarget");
+                }
+                else
+                {
+                    ProdCalcLoad.Invoke(RPath, Profile.GetString("ObjCalc"), Profile, DataPerson, AmountIn, AmountOut, "AmountFromTarget");
+                }
             }
-            else
+            finally
             {
-                ProdCalcLoad.Invoke(RPath, Profile.GetString("ObjCalc"), Profile, DataPerson, AmountIn, AmountOut, "AmountFromTarget");
+                Cursor = null;
             }
-            Cursor = null;
             for (int age = AgeStart; age < AgeStop; ++age)
             {
                 DBA[age] = AmountOut.GetDecimal("DBA", age);
@@ -891,16 +902,22 @@ namespace ULWindow
             Cursor = Cursors.Wait;
             PopupMeter pm;
             pm = new PopupMeter(UIThunk.WindowToForm(this), GetFontScale());
-            if (p_mode == ProxyMode.Service)
+            try
             {
-                ProdCalcLoad.Service(this, p_setup, ServiceURL, ServiceTimeout, ServiceGate, ServiceKey, ProdIndex, DataPerson, AmountIn, AmountOut, "AmountFromMaxLevel");
+                if (p_mode == ProxyMode.Service)
+                {
+                    ProdCalcLoad.Service(this, p_setup, ServiceURL, ServiceTimeout, ServiceGate, ServiceKey, ProdIndex, DataPerson, AmountIn, AmountOut, "AmountFromMaxLevel");
+                }
+                else
+                {
+                    ProdCalcLoad.Invoke(RPath, Profile.GetString("ObjCalc"), Profile, DataPerson, AmountIn, AmountOut, "AmountFromMaxLevel", pm.CallbackProgress);
+                }
             }
-            else
+            finally
             {
-                ProdCalcLoad.Invoke(RPath, Profile.GetString("ObjCalc"), Profile, DataPerson, AmountIn, AmountOut, "AmountFromMaxLevel", pm.CallbackProgress);
+                pm.MeterOff();
+                Cursor = null;
             }
-            pm.MeterOff();
-            Cursor = null;
             for (int age = AgeStart; age < AgeStop; ++age)
             {
                 DBA[age] = AmountOut.GetDecimal("DBA", age);
