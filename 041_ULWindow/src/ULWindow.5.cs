@@ -60,7 +60,7 @@ namespace ULWindow
 
 				foreach(decimal Unit in All)
 				{
-					decimal Bottom = ((int)(Min/Unit)+1)*Unit;
+					decimal Bottom = (Math.Truncate(Min/Unit)+1)*Unit;
 					// When the chosen size of (granularity being used here) exceeds
 					// the size of the range between Min and Max, slide from Min to Max.
 					if (Bottom < Max)
@@ -69,10 +69,10 @@ namespace ULWindow
 					// by 10^N.
 					// Find an even number greater than Min.
 					// Find an even number less than Max.
-					decimal Top = ((int)((Max - new decimal(.001))/Unit))*Unit;
+					decimal Top = Math.Truncate((Max - new decimal(.001))/Unit)*Unit;
 					if (Bottom < Top)
 					{
-					int Modes = (int)((Top - Bottom)/Unit) - 1;
+					int Modes = (int)Math.Min(Math.Truncate((Top - Bottom)/Unit), MaxElements) - 1;
 					// We have rounded clean values to work with, as probable goal quantities.
 					// However, these are only touchpoints on a longer trip. The user knows this,
 					// and has no appetite to wait for unnecessary stops on the way from Min to Max.
