@@ -106,7 +106,7 @@ namespace ULWindow
                     Library.MyMessageBox.Show(this, ErrorX, HeadingX, MessageBoxButton.OK, MessageBoxImage.Exclamation, FontScale, lang_document.DocumentElement);
                     e.Cancel = true;
                 }
-                else if (GroupAIRCoverage.IsEnabled == false)
+                else if (GroupAIRCoverage.IsEnabled == false || DropAIRClass.SelectedItem == null)
                 {
                     HeadingX = lang_table["ErrHeading"];
                     ErrorX = lang_table["ErrProduct"];
