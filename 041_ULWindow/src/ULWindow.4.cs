@@ -172,17 +172,23 @@ namespace ULWindow
               // Only the local call takes the progress callback. On the service route the meter is
               // still shown and then turned off.
               PopupMeter meter=new PopupMeter(UIThunk.WindowToForm(this),GetFontScale());
-              if( p_mode == ProxyMode.Service )
+              try
               {
-                ProdCalcLoad.Service(this,p_setup,ServiceURL,ServiceTimeout,ServiceGate,ServiceKey,ProdIndex,DataPerson,ComplyIn,ComplyOut,"GuidelineFind");
+                if( p_mode == ProxyMode.Service )
+                {
+                  ProdCalcLoad.Service(this,p_setup,ServiceURL,ServiceTimeout,ServiceGate,ServiceKey,ProdIndex,DataPerson,ComplyIn,ComplyOut,"GuidelineFind");
+                }
+                else
+                {
+                  ProdCalcLoad.Invoke(RPath,Profile.GetString("ObjCalc"),Profile,DataPerson,ComplyIn,ComplyOut,"GuidelineFind",
+                    new CallbackProdCalcProgress(meter.CallbackProgress));
+                }
               }
-              else
+              finally
               {
-                ProdCalcLoad.Invoke(RPath,Profile.GetString("ObjCalc"),Profile,DataPerson,ComplyIn,ComplyOut,"GuidelineFind",
-                  new CallbackProdCalcProgress(meter.CallbackProgress));
+                meter.MeterOff();
+                Cursor=null;
               }
-              meter.MeterOff();
-              Cursor=null;
 
               // The range is AgeStart up to AgeStop-1, the same half-open range used for the
               // ledger rows.
