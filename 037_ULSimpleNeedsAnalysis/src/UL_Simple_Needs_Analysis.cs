@@ -273,7 +273,8 @@ namespace UL_Simple_Needs_Analysis {
 					string Text3 = TextForm.SetDollar (DVal1,2);
 					DataBank ["MyText"] = Text3;
 					Packet PacketProduct7 = DataBank.GetPacket ("DataProduct");
-					Packet PacketPerson3 = DataBank.GetPacket ("DataPerson");
+					Packet PacketPerson3 = new Packet ();
+					PacketPerson3.Import (DataBank.GetPacket ("DataPerson"));
 					Packet PacketIn3 = DataBank.GetPacket ("DataIn");
 					int AgeStart3 = PacketIn3.GetInt32 ("AgeStart");
 					int AgeStop3 = PacketIn3.GetInt32 ("AgeStop");
