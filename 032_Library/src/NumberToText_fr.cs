@@ -22,10 +22,21 @@ namespace Library
 		{
 			// This is a integer number to French words converter
 			string s = string.Empty;
+			if( v < 0 )
+			{
+				s = "moins";
+				if( v < -999999 )
+				{
+					int m = -( v / 1000000 );
+					s += " " + Integer( m ) + " " + Million + ( m > 1 ? "s" : string.Empty );
+					v %= 1000000;
+				}
+				v = -v;
+			}
 			if( v > 999999 )
 			{
 				int m = v / 1000000;
-				s += Integer( m ) + " " + Million + ( m > 1 ? "s" : string.Empty );
+				s += ( s.Length > 0 ? " " : string.Empty ) + Integer( m ) + " " + Million + ( m > 1 ? "s" : string.Empty );
 				v %= 1000000;
 			}
 			if( v > 999 )
@@ -86,12 +97,12 @@ namespace Library
 		{
 			string t = string.Empty;
 			int i = ( int )v;
-			t += Integer( i );
+			t += ( v < 0 && i == 0 ? "moins " : string.Empty ) + Integer( i );
 			if( p > 0 )
 			{
 				decimal d = v - i;
 				decimal e = ( decimal )Math.Pow( 10.0, p );
-				t = t + " et " + ( ( int )( d * e ) ).ToString().PadLeft( p, '0' ) + "/" + e.ToString();
+				t = t + " et " + ( ( int )Math.Abs( d * e ) ).ToString().PadLeft( p, '0' ) + "/" + e.ToString();
 			}
 			return( t );
 		}
