@@ -3,6 +3,7 @@
  * reader's language.
  */
 using System.Collections;
+using System.Security;
 using System.Xml;
 
 namespace Library
@@ -21,7 +22,7 @@ namespace Library
 		public string MarkupOut()
 		{
 			string s = string.Empty;
-			s += "\t<KeyItem Key=\"" + this.key + "\">\r\n";
+			s += "\t<KeyItem Key=\"" + SecurityElement.Escape(this.key) + "\">\r\n";
 			foreach (LangKeyName name in this.names) {
 				s += name.MarkupOut();
 			}
