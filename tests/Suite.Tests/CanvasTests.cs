@@ -79,6 +79,24 @@ namespace Suite.Tests
             Assert.True(SameImage(c.Draw(2), back.Draw(2)));
             Assert.Equal(c.DataOut(), back.DataOut());
 
+            // Deleting the page whose image later pages share leaves them the picture.
+            Canvas shared = new Canvas();
+            shared.DrawResolution = 48;
+            Bitmap logo = new Bitmap(40, 20);
+            using (Graphics g = Graphics.FromImage(logo)) g.Clear(Color.Black);
+            for (int page = 1; page <= 3; page++)
+            {
+                if (page > 1) shared.NewPage();
+                shared.PutImage(1440, 1440, 2880, 1440, logo, false);
+            }
+            shared.Delete(1);
+            shared.FileOut(file);
+            back = new Canvas();
+            back.FileIn(file);
+            back.DrawResolution = 48;
+            Assert.True(DarkPixels(back.Draw(1)) > 0);
+            Assert.True(DarkPixels(back.Draw(2)) > 0);
+
             Directory.Delete(dir, true);
         }
 

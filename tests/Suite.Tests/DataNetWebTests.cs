@@ -282,6 +282,20 @@ public class TestContract : ContractPlugIn {
             // The receipt's number leads back to the transaction.
             DataNetCommon.DataNetBarcodeField field = admin.GetBarcodeField("t");
             Assert.Equal(credit.MyGuid, admin.QueryBarcode(field, credit["TransIdentity"].GetInt64(), store).MyGuid);
+
+            // A culture that writes dates with dots and decimals with a comma sends the same request.
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Packet again = Payment("4111111111111111", 100M);
+                admin.CardCapture("agent1", "USD", again);
+                Assert.Equal(2L, again.GetInt64("ClearedState"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

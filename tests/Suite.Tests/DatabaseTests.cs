@@ -102,7 +102,7 @@ namespace Suite.Tests
             long first = t2.Record;
             Assert.True(first > 0);
             TableLegacy extra = (TableLegacy)t2.Clone(true);
-            extra["NameLast"].MyData = "Smith";
+            extra["NameLast"].MyData = "Smith #2";
             extra["Age"].MyData = 30;
             db.Insert(extra, null);
 
@@ -147,6 +147,8 @@ namespace Suite.Tests
             ArrayList found = db.Query(t2, t2.WhereAll + " AND Age > 40", "NameLast");
             Assert.Single(found);
             Assert.Equal(first, ((TableLegacy)found[0]).Record);
+            // A '#' inside a quoted value stays as it is.
+            Assert.Equal(extra.Record, ((TableLegacy)Assert.Single(db.Query(t2, t2.WhereAll + " AND NameLast = 'Smith #2'", ""))).Record);
             Assert.Equal(2, db.Count("Client", "Record", t2.WhereAll));
 
             ArrayList list = db.List("Client", "Record", new[] { "NameFirst", "$NameLast", "#Age" }, t2.WhereAll, "Record");

@@ -90,6 +90,18 @@ namespace Suite.Tests
             Assert.Equal(new byte[] { 9 }, load.LoadByte(inner + "|B.bin"));
             Assert.Equal(text, load.LoadString(inner + "|A.Init"));
             Assert.Throws<Exception>(() => load.LoadByte(inner + "|C.bin"));
+
+            // This text compresses to codes whose end code follows a widening of the code size.
+            byte[] words = new byte[18935];
+            long x = 1;
+            for (int i = 0; i < words.Length; i++)
+            {
+                x = (x * 1103515245 + 12345) & 0x7fffffff;
+                words[i] = (byte)"abcd"[(int)((x >> 16) & 3)];
+            }
+            File.WriteAllBytes(Path.Combine(dir, "W.bin"), words);
+            res.Insert(inner, new string[] { "W.bin" }, ResCompress.Auto);
+            Assert.Equal(words, load.LoadByte(inner + "|W.bin"));
         }
     }
 }

@@ -70,6 +70,15 @@ namespace Suite.Tests
             Assert.Equal("ABC", System.Text.Encoding.ASCII.GetString(p.GetFile("Blob")));
             // Read over what the packet held: the markup's names join the others.
             Assert.Equal(new[] { "A", "Agent", "Blob", "State" }, p.ListValue());
+
+            // Values that are the markup's own signs are read back as values.
+            Packet signs = new Packet();
+            signs["Slash"] = "/";
+            signs["Equal"] = "=";
+            signs["Close"] = ">";
+            Packet back = new Packet();
+            back.MarkupIn("<Packet>" + signs.MarkupOut(false) + "</Packet>", "Packet");
+            Assert.Equal(new[] { "/", "=", ">" }, new[] { back.GetString("Slash"), back.GetString("Equal"), back.GetString("Close") });
         }
 
         [Fact]

@@ -150,10 +150,14 @@ namespace Suite.Tests
             bank["iRate"] = "4";
             Run("UL_Eighth_Wonder", bank, "CalcSavings");
             Assert.Equal(5150m, TextForm.GetDecimal(bank.GetString("Net1")));
+            // Year 15 is the fifteenth year of compounding.
+            Assert.Equal(7790m, TextForm.GetDecimal(bank.GetString("Net15")));
             Run("UL_Eighth_Wonder", bank, "Next");
             Assert.Equal("9", bank.GetString("N25"));
             Run("UL_Eighth_Wonder", bank, "CalcMAX");
             Assert.True(TextForm.GetDecimal(bank.GetString("FaceAmount1")) > 0);
+            Run("UL_Eighth_Wonder", bank, "AnyAction");
+            Assert.Equal("Ann", bank.GetPacket("DataPerson").GetString("ClientNameFirst"));
             Assert.True(TextForm.GetDecimal(bank.GetString("CCV20")) > TextForm.GetDecimal(bank.GetString("CCV10")));
         }
 
@@ -164,6 +168,8 @@ namespace Suite.Tests
             Run("UL_FamilyLifeInsurancePartnership", bank, "Setup");
             Run("UL_FamilyLifeInsurancePartnership", bank, "CalcSavings");
             Assert.Equal(25563m, TextForm.GetDecimal(bank.GetString("Net1")));
+            Assert.Equal(34137m, TextForm.GetDecimal(bank.GetString("Net14")));
+            Assert.Equal(34905m, TextForm.GetDecimal(bank.GetString("Net15")));
             Assert.Equal("2.25 %", bank.GetString("AT"));
 
             Run("UL_FamilyLifeInsurancePartnership", bank, "CalcMEC");

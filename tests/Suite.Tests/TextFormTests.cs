@@ -44,6 +44,8 @@ namespace Suite.Tests
         [InlineData("fr", 280000, "deux cent quatre-vingt mille")]
         [InlineData("fr", 1021, "mille vingt et un")]
         [InlineData("fr", 2000000, "deux millions")]
+        [InlineData("en-us", -5, "Minus Five")]
+        [InlineData("fr", -2000071, "moins deux millions soixante et onze")]
         public void NumbersBecomeWordsInTheKeysLanguage(string key, int value, string words)
         {
             Assert.Equal(words, NumberToText.FromLangKey(key).Integer(value));
