@@ -143,6 +143,7 @@ namespace LanlaLor {
       private void PushDetails_Click(object sender, System.EventArgs e) {
          FormDetails fd = new FormDetails(Details);
          fd.ShowDialog();
+         fd.Dispose();
       }
 
       private void PushClose_Click(object sender, System.EventArgs e) {
