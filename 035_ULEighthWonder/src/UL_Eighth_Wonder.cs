@@ -617,6 +617,8 @@ namespace UL_Eighth_Wonder
             // sum, it is solved from the yearly premium. With a lump sum, a yearly premium under
             // 100 and age 50 or under, it is solved from the lump sum. Every other case uses
             // GuidelineFind.
+            try
+            {
             if ((Prem > System.Convert.ToDecimal(0)) && (Para == System.Convert.ToDecimal(0)))
                {
                   Proposal["Find"] = (object)MP;
@@ -637,8 +639,11 @@ namespace UL_Eighth_Wonder
                       "GuidelineFind", new Library.CallbackProdCalcProgress(PopM.CallbackProgress));
                    }
               }
-
-            PopM.MeterOff();
+            }
+            finally
+            {
+                PopM.MeterOff();
+            }
             // The solved first-year benefit is cut to whole thousands, and then 1000 is added. For
             // example, 99,999.50 gives 100,000, and exactly 100,000 gives 101,000.
             Face = (decimal)(((int)(DataOutput.GetDecimal("DBA", inum) / 1000) + 1) * 1000);
@@ -1029,9 +1034,15 @@ namespace UL_Eighth_Wonder
             Proposal["Find"] = (Decimal)Para;
 
             PopM = new Library.PopupMeter(System.Windows.Forms.Form.ActiveForm);
-            Library.ProdCalcLoad.Invoke(RPath, oProfileCalc.GetString("ObjCalc"), oProfileCalc, DataPersona, Proposal, Contract,
-                "AmountFromMaxSingle", new Library.CallbackProdCalcProgress(PopM.CallbackProgress));
-            PopM.MeterOff();
+            try
+            {
+                Library.ProdCalcLoad.Invoke(RPath, oProfileCalc.GetString("ObjCalc"), oProfileCalc, DataPersona, Proposal, Contract,
+                    "AmountFromMaxSingle", new Library.CallbackProdCalcProgress(PopM.CallbackProgress));
+            }
+            finally
+            {
+                PopM.MeterOff();
+            }
 
             // The solved benefit and option are copied into the proposal for each age before
             // Guidelines and Values run on it.

@@ -179,6 +179,8 @@ namespace UL_FamilyLifeInsurancePartnership
                     // With chkMEC unchecked, DBO 2 is used and the amount is solved under
                     // "AmountFromTAMRA" with MEC disallowed. When checked, DBO 1 is used and the
                     // solve is "AmountFromMaxSingle" with MEC allowed.
+                    try
+                    {
                     if (!DataBank.GetBoolean("chkMEC"))
                     { // for MEC Target
                         pktWork["AllowMEC"] = false;
@@ -197,7 +199,11 @@ namespace UL_FamilyLifeInsurancePartnership
                         }
                         ProdCalcLoad.Invoke(RPath, ProfX.GetString("ObjCalc"), ProfX, pktData, pktWork, pktDataOut, "AmountFromMaxSingle", new CallbackProdCalcProgress(meter.CallbackProgress));
                     }
-                    meter.MeterOff();
+                    }
+                    finally
+                    {
+                        meter.MeterOff();
+                    }
 
                     decimal iA = pktDataOut.GetDecimal("DBA", iAgeS);
                     // This rounds the solved death benefit up to the next thousand, even when it
@@ -334,8 +340,14 @@ namespace UL_FamilyLifeInsurancePartnership
                     decimal iFIn       = 25000;
                     pktWork["Find"]    = iFIn;
                     PopupMeter meter = new PopupMeter(Form.ActiveForm);
-                    ProdCalcLoad.Invoke(RPath, ProfX.GetString("ObjCalc"), ProfX, pktData, pktWork, pktDataOut, "AmountFromMaxSingle", new CallbackProdCalcProgress(meter.CallbackProgress));
-                    meter.MeterOff();
+                    try
+                    {
+                        ProdCalcLoad.Invoke(RPath, ProfX.GetString("ObjCalc"), ProfX, pktData, pktWork, pktDataOut, "AmountFromMaxSingle", new CallbackProdCalcProgress(meter.CallbackProgress));
+                    }
+                    finally
+                    {
+                        meter.MeterOff();
+                    }
 
                     for (int iT = iAgeS; iT < iAgeL; iT++)
                     {

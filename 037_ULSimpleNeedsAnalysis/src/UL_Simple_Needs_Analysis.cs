@@ -299,9 +299,13 @@ namespace UL_Simple_Needs_Analysis {
 					decimal Find = 25000;
 					PacketParms3 ["Find"] = Find;
 					PopupMeter PM = new PopupMeter (Form.ActiveForm);
-					ProdCalcLoad.Invoke (RPath,PProf3.GetString ("ObjCalc"),PProf3,PacketPerson3,PacketParms3,PacketOut3,
-					 "AmountFromMaxSingle",new Library.CallbackProdCalcProgress (PM.CallbackProgress));
-					PM.MeterOff ();
+					try {
+						ProdCalcLoad.Invoke (RPath,PProf3.GetString ("ObjCalc"),PProf3,PacketPerson3,PacketParms3,PacketOut3,
+						 "AmountFromMaxSingle",new Library.CallbackProdCalcProgress (PM.CallbackProgress));
+					}
+					finally {
+						PM.MeterOff ();
+					}
 					for (int AgeX3 = AgeStart3; AgeX3 < AgeStop3; AgeX3 ++) {
 						// Copies the face amounts and options solved for each year into the input,
 						// so the guideline and value calls below use them.
