@@ -90,7 +90,7 @@ public class TestContract : ContractPlugIn {
 
             // The shipped archive's files, three of them pointed at this test's servers.
             ArrayList files = new ArrayList();
-            foreach (string f in Directory.GetFiles(ProgramFolder.Path + "../003_DataNetWeb/res/DataNetWeb"))
+            foreach (string f in Directory.GetFiles(ProgramFolder.Path + "../DataNetWeb/res/DataNetWeb"))
             {
                 if (Path.GetFileName(f) == "Store.Init") continue;
                 files.Add(Path.GetFileName(f));
