@@ -36,8 +36,8 @@ namespace ULWindow
                 int years=TextForm.GetInt32(TextCRYears.Text);
                 int yMin=1;
                 // The upper bound on years is the smaller of the years left until the rider's
-                // expiry age and the profile's own age limit. For example, an expiry of 25 with
-                // AgeStart 45 gives -20, so every entry fails unless mute is set.
+                // expiry age and the profile's own age limit. For example, an expiry age of 65 and
+                // a limit of 25 with AgeStart 45 give 20.
                 int yMax=Math.Min(
                     Profile.GetInt32("CR().Expire")-AgeStart,
                     Profile.GetInt32("CR().Age().Expire"));
