@@ -187,7 +187,7 @@ namespace UL_Eighth_Wonder
                             GRN = "0";
                         }
                     }
-                    DataBank["X"] = (object)(GRN); 
+                    DataBank["X"] = GRN; 
                     return;
                 case "Skip":
 
@@ -195,7 +195,7 @@ namespace UL_Eighth_Wonder
                     // value, which Setup sets to "1".
                     if (DataBank.GetInt32("chkJump") == 1)
                       {
-                        DataBank["Skip"] = (object)("Calc"); 
+                        DataBank["Skip"] = "Calc"; 
                     }
  
                     return;
@@ -207,50 +207,50 @@ namespace UL_Eighth_Wonder
 
                     // Every page number is reset to its default first. Then at most one of them is
                     // redirected to "15". This is why the defaults must come before the age test.
-                    DataBank["N25"] = (object)("9");
-                    DataBank["N30"] = (object)("10");
-                    DataBank["N35"] = (object)("11");
-                    DataBank["N40"] = (object)("12");
-                    DataBank["N45"] = (object)("13");
-                    DataBank["N50"] = (object)("14");
+                    DataBank["N25"] = "9";
+                    DataBank["N30"] = "10";
+                    DataBank["N35"] = "11";
+                    DataBank["N40"] = "12";
+                    DataBank["N45"] = "13";
+                    DataBank["N50"] = "14";
                     // The tests run from the oldest age down, and only the first match applies.
                     // For example, age 72 sets only N30. Age 50 or under keeps every default.
                     // CalcMAX may later set further N fields to "15" from the projected values.
                     CAge = PPerson.GetInt32("ClientAge"); 
                     if (CAge > 75)
                        {
-                           DataBank["N25"] = (object)("15"); 
+                           DataBank["N25"] = "15"; 
                     }
                     else
                       {
                            if (CAge > 70)
                               {
-                                   DataBank["N30"] = (object)("15");    
+                                   DataBank["N30"] = "15";    
                            }
                            else
                               {
                                   if (CAge > 65)
                                      {
-                                        DataBank["N35"] = (object)("15"); 
+                                        DataBank["N35"] = "15"; 
                                  }
                                  else
                                      {                            
   
                                         if (CAge > 60)
                                            {
-                                                DataBank["N40"] = (object)("15"); 
+                                                DataBank["N40"] = "15"; 
                                        }
                                        else
                                            {
                                               if (CAge > 55)
                                                  {
-                                                     DataBank["N45"] = (object)("15");
+                                                     DataBank["N45"] = "15";
                                             }
                                             else
                                                {
                                                 if (CAge > 50)
                                                  {
-                                                     DataBank["N50"] = (object)("15");
+                                                     DataBank["N50"] = "15";
                                                 }
                                             }
                                         }
@@ -269,15 +269,15 @@ namespace UL_Eighth_Wonder
                     DataProduct = DataBank.GetPacket("DataProduct");
                     // These are the report defaults shown before any calculation has run. The lump
                     // sums, rates and tax bracket are preset display text.
-                    DataBank["Skip"] = (object)("1"); 
-                    DataBank["LumpSum"] = (object)("0");
-                    DataBank["LumpSum2"] = (object)("$100");
-                    DataBank["LumpSum3"] = (object)("$100");
-                    DataBank["LumpSum4"] = (object)("$100");
-                    DataBank["iRate2"] = (object)("2%");
-                    DataBank["iRate3"] = (object)("3%");
-                    DataBank["iRate4"] = (object)("4%");
-                    DataBank["TB"] = (object)("25%");
+                    DataBank["Skip"] = "1"; 
+                    DataBank["LumpSum"] = "0";
+                    DataBank["LumpSum2"] = "$100";
+                    DataBank["LumpSum3"] = "$100";
+                    DataBank["LumpSum4"] = "$100";
+                    DataBank["iRate2"] = "2%";
+                    DataBank["iRate3"] = "3%";
+                    DataBank["iRate4"] = "4%";
+                    DataBank["TB"] = "25%";
                     // The arrays have 60 slots, but only indexes 0 to 50 are filled. Index n holds
                     // the value of 100 after n years.
                     V2 = new decimal[60];
@@ -293,42 +293,42 @@ namespace UL_Eighth_Wonder
                         // V3 is written as the full value. For example, after 10 years V2 is about
                         // 121.90, so V2_10 shows $21.90, and V3_10 shows about $134.39.
                         V2[l] = (V2[l - 1] * (decimal)(1.020));
-                        DataBank["V2_" + l.ToString()] = (object)Library.TextForm.SetDollar((V2[l] - V2[0]),2);
+                        DataBank["V2_" + l.ToString()] = Library.TextForm.SetDollar((V2[l] - V2[0]),2);
                         V3[l] = (V3[l - 1] * (decimal)(1.030));
-                        DataBank["V3_" + l.ToString()] = (object)Library.TextForm.SetDollar((V3[l]),2);
+                        DataBank["V3_" + l.ToString()] = Library.TextForm.SetDollar((V3[l]),2);
                         V4[l] = (V4[l - 1] * (decimal)(1.040));
-                        DataBank["V4_" + l.ToString()] = (object)Library.TextForm.SetDollar((V4[l] - V4[0]),2);
+                        DataBank["V4_" + l.ToString()] = Library.TextForm.SetDollar((V4[l] - V4[0]),2);
                     }
                         // These fields give the growth in the last ten years (year 40 to year 50)
                         // at each rate. This is where compounding shows most.
-                        DataBank["DV350"] = (object)Library.TextForm.SetDollar((V3[50] - V3[40]),2);
-                        DataBank["DV250"] = (object)Library.TextForm.SetDollar((V2[50] - V2[40]),2);
-                        DataBank["DV450"] = (object)Library.TextForm.SetDollar((V4[50] - V4[40]),2);
+                        DataBank["DV350"] = Library.TextForm.SetDollar((V3[50] - V3[40]),2);
+                        DataBank["DV250"] = Library.TextForm.SetDollar((V2[50] - V2[40]),2);
+                        DataBank["DV450"] = Library.TextForm.SetDollar((V4[50] - V4[40]),2);
  
                         // These fields give the gap between 4% and 2% growth at each decade. For
                         // example, at year 10 it is about 148.02 - 121.90 = 26.12.
-                        DataBank["DV4V210"] = (object)Library.TextForm.SetDollar((V4[10] - V2[10]),2);
-                        DataBank["DV4V220"] = (object)Library.TextForm.SetDollar((V4[20] - V2[20]),2);
-                        DataBank["DV4V230"] = (object)Library.TextForm.SetDollar((V4[30] - V2[30]),2);
-                        DataBank["DV4V240"] = (object)Library.TextForm.SetDollar((V4[40] - V2[40]),2);
-                        DataBank["DV4V250"] = (object)Library.TextForm.SetDollar((V4[50] - V2[50]),2);
+                        DataBank["DV4V210"] = Library.TextForm.SetDollar((V4[10] - V2[10]),2);
+                        DataBank["DV4V220"] = Library.TextForm.SetDollar((V4[20] - V2[20]),2);
+                        DataBank["DV4V230"] = Library.TextForm.SetDollar((V4[30] - V2[30]),2);
+                        DataBank["DV4V240"] = Library.TextForm.SetDollar((V4[40] - V2[40]),2);
+                        DataBank["DV4V250"] = Library.TextForm.SetDollar((V4[50] - V2[50]),2);
 
-                        DataBank["DateToday"] = (object)DataIn.GetDateTime("DateProposal").ToLongDateString().ToUpper();
+                        DataBank["DateToday"] = DataIn.GetDateTime("DateProposal").ToLongDateString().ToUpper();
        
-                        DataBank["AgentNameFull"] = (object)DataPerson.GetString("AgentName").ToUpper();
-                        DataBank["ClientNameFull"] = (object)DataPerson.GetString("ClientName").ToUpper();
-                       DataBank["CFirst"] = (object)DataPerson.GetString("ClientNameFirst").ToUpper();
+                        DataBank["AgentNameFull"] = DataPerson.GetString("AgentName").ToUpper();
+                        DataBank["ClientNameFull"] = DataPerson.GetString("ClientName").ToUpper();
+                       DataBank["CFirst"] = DataPerson.GetString("ClientNameFirst").ToUpper();
                         // ClientSex 0 is shown as male. Any other value is shown as female.
                         if (System.Convert.ToInt32(DataPerson.GetInt32("ClientSex")) == 0)
                            {
-                              DataBank["CSex"] = (object)("MALE"); 
+                              DataBank["CSex"] = "MALE"; 
                         }
                        else
                            {
-                              DataBank["CSex"] = (object)("FEMALE");
+                              DataBank["CSex"] = "FEMALE";
 
                        }
-                        DataBank["AA"] = (object)DataPerson.GetInt32("ClientAge").ToString();
+                        DataBank["AA"] = DataPerson.GetInt32("ClientAge").ToString();
 
                         class1 = DataIn.GetInt32("Class");
                        
@@ -336,33 +336,33 @@ namespace UL_Eighth_Wonder
                         // falls to nonsmoker preferred.
                         if (class1 == 0)
                             {
-                                DataBank["Class"] = (object)("SMOKER STANDARD");
+                                DataBank["Class"] = "SMOKER STANDARD";
                             }
                         else
                             {
                                 if (class1 == 1)
                                    {
-                                       DataBank["Class"] = (object)("NONSMOKER STANDARD");
+                                       DataBank["Class"] = "NONSMOKER STANDARD";
                             }
                             else
                                    {
-                                       DataBank["Class"] = (object)("NONSMOKER PREFERRED"); 
+                                       DataBank["Class"] = "NONSMOKER PREFERRED"; 
                                 }
                             }
 
-                        DataBank["Product"] = (object)DataProduct.GetString("ProductName").ToUpper();
+                        DataBank["Product"] = DataProduct.GetString("ProductName").ToUpper();
 
                         // A product of class UL takes priority over the TERM type test. If neither
                         // matches, ProductType is left unset.
                         if (DataProduct.GetString("ProductClass").ToUpper() == "UL")
                             {
-                                DataBank["ProductType"] = (object)("UNIVERSAL LIFE");
+                                DataBank["ProductType"] = "UNIVERSAL LIFE";
                             }
                         else
                             {                               
                                 if (DataProduct.GetString("ProductType").ToUpper() == "TERM")
                                     {
-                                        DataBank["ProductType"] = (object)("TERM LIFE INSURANCE");
+                                        DataBank["ProductType"] = "TERM LIFE INSURANCE";
                             }
                         }
 
@@ -370,29 +370,29 @@ namespace UL_Eighth_Wonder
                         // to 3 leaves both PremiumMode and PeriodicPremium unset.
                         if (DataIn.GetInt32("ModePrem") == 0)
                             {
-                                DataBank["PremiumMode"] = (object)("ANNUAL");
-                                DataBank["PeriodicPremium"] = (object)("5000");
+                                DataBank["PremiumMode"] = "ANNUAL";
+                                DataBank["PeriodicPremium"] = "5000";
                             }
                         else
                             {
                                 if (DataIn.GetInt32("ModePrem") == 1)
                                     {
-                                        DataBank["PremiumMode"] = (object)("SEMIANNUAL");
-                                        DataBank["PeriodicPremium"] = (object)("2500");
+                                        DataBank["PremiumMode"] = "SEMIANNUAL";
+                                        DataBank["PeriodicPremium"] = "2500";
                             }
                             else
                                 {
                                     if (DataIn.GetInt32("ModePrem") == 2)
                                         {
-                                            DataBank["PremiumMode"] = (object)("QUARTERLY");
-                                            DataBank["PeriodicPremium"] = (object)("1000");
+                                            DataBank["PremiumMode"] = "QUARTERLY";
+                                            DataBank["PeriodicPremium"] = "1000";
                                 }
                                 else
                                     {
                                         if (DataIn.GetInt32("ModePrem") == 3)
                                            {
-                                              DataBank["PremiumMode"] = (object)("MONTHLY");
-                                              DataBank["PeriodicPremium"] = (object)("500");
+                                              DataBank["PremiumMode"] = "MONTHLY";
+                                              DataBank["PeriodicPremium"] = "500";
                                     }
                                 }
                             }
@@ -427,38 +427,38 @@ namespace UL_Eighth_Wonder
                 // calculator is shown as "THREE".
                 BRBYears = (decimal)(DataOut.GetInt32("BRBYear") - 1);
 
-                DataBank["GRate"] = (object)Library.TextForm.SetPercent((decimal)(GRate), 2);
-                DataBank["CRate"] = (object)Library.TextForm.SetPercent((decimal)(IRate), 3);
-                DataBank["BRRate"] = (object)Library.TextForm.SetPercent((decimal)((IRate + BRBRate)), 3);
+                DataBank["GRate"] = Library.TextForm.SetPercent((decimal)(GRate), 2);
+                DataBank["CRate"] = Library.TextForm.SetPercent((decimal)(IRate), 3);
+                DataBank["BRRate"] = Library.TextForm.SetPercent((decimal)((IRate + BRBRate)), 3);
 
                  // Only 1 to 5 are spelled out. Any other count leaves BRBYear unset.
                  if (BRBYears == 1)
                      {
-                        DataBank["BRBYear"] = (object)("ONE");
+                        DataBank["BRBYear"] = "ONE";
                      }
                  else
                     {
                        if (BRBYears == 2)
                           {
-                             DataBank["BRBYear"] = (object)("TWO");
+                             DataBank["BRBYear"] = "TWO";
                        }
                        else
                           {
                              if (BRBYears == 3)
                              {
-                                  DataBank["BRBYear"] = (object)("THREE");
+                                  DataBank["BRBYear"] = "THREE";
                              }
                              else
                                  {
                                     if (BRBYears == 4)
                                     {
-                                        DataBank["BRBYear"] = (object)("FOUR");
+                                        DataBank["BRBYear"] = "FOUR";
                                     }
                                     else
                                         {
                                             if (BRBYears == 5)
                                             {
-                                                DataBank["BRBYear"] = (object)("FIVE");
+                                                DataBank["BRBYear"] = "FIVE";
                                     }
                                 }
                              }
@@ -510,15 +510,15 @@ namespace UL_Eighth_Wonder
                     Ytax = (decimal)A1310;
                     Yint = (decimal)NowBeg;
                     netbileave = (decimal)Net1;
-                    DataBank["Lump1"] = (object)Library.TextForm.SetDollar(LSum, 0);
-                    DataBank["Int1"] = (object)Library.TextForm.SetReal(Lump * iRate, 0);
-                    DataBank["Tax1"] = (object)Library.TextForm.SetReal(Lump * iRate * Para, 0);
-                    DataBank["Net1"] = (object)Library.TextForm.SetDollar(Int, 0);
-                    DataBank["Int15"] = (object)Library.TextForm.SetReal(Yint, 0);
-                    DataBank["Tax15"] = (object)Library.TextForm.SetReal(Ytax, 0);
-                    DataBank["Net14"] = (object)Library.TextForm.SetDollar(PreNet, 0);
-                    DataBank["Net15"] = (object)Library.TextForm.SetDollar(netbileave, 0);
-                    DataBank["AT"] = (object)Library.TextForm.SetPercent((Net) * 100, 2);
+                    DataBank["Lump1"] = Library.TextForm.SetDollar(LSum, 0);
+                    DataBank["Int1"] = Library.TextForm.SetReal(Lump * iRate, 0);
+                    DataBank["Tax1"] = Library.TextForm.SetReal(Lump * iRate * Para, 0);
+                    DataBank["Net1"] = Library.TextForm.SetDollar(Int, 0);
+                    DataBank["Int15"] = Library.TextForm.SetReal(Yint, 0);
+                    DataBank["Tax15"] = Library.TextForm.SetReal(Ytax, 0);
+                    DataBank["Net14"] = Library.TextForm.SetDollar(PreNet, 0);
+                    DataBank["Net15"] = Library.TextForm.SetDollar(netbileave, 0);
+                    DataBank["AT"] = Library.TextForm.SetPercent((Net) * 100, 2);
 
                     return; 
 
@@ -562,8 +562,8 @@ namespace UL_Eighth_Wonder
             Prem = Library.TextForm.GetDecimal(DataBank.GetString("PeriodicPremium"));
             // MP is the yearly premium. For example, 500 monthly gives 6000.
             MP = (decimal)(Prem * mfac[mode]);
-            DataBank["MPrem"] = (object)Library.TextForm.SetDollar((Prem), 2);
-            DataBank["LPrem"] = (object)Library.TextForm.SetDollar((Para), 0);
+            DataBank["MPrem"] = Library.TextForm.SetDollar((Prem), 2);
+            DataBank["LPrem"] = Library.TextForm.SetDollar((Para), 0);
 
             // Per-age arrays are filled from AgeStart up to but not including AgeStop. Later
             // lookups assume that values exist at AgeStart + year - 1.
@@ -597,22 +597,22 @@ namespace UL_Eighth_Wonder
             // under use option 2 and do not.
             if (inum > 50)
             {
-                Proposal["AllowMEC"] = (object)true;
+                Proposal["AllowMEC"] = true;
                 for (knum = inum; knum < jnum; knum++)
                 {
-                    Proposal["DBO", knum] = (object)1;
+                    Proposal["DBO", knum] = 1;
                 }
              }
              else
              {
-                 Proposal["AllowMEC"] = (object)false;
+                 Proposal["AllowMEC"] = false;
                  for (knum = inum; knum < jnum; knum++)
                  {
-                     Proposal["DBO", knum] = (object)2;
+                     Proposal["DBO", knum] = 2;
                  }
            }
 
-            Proposal["ComplyMode"] = (object)"1";
+            Proposal["ComplyMode"] = "1";
             // The face amount is solved in one of three ways. With a periodic premium and no lump
             // sum, it is solved from the yearly premium. With a lump sum, a yearly premium under
             // 100 and age 50 or under, it is solved from the lump sum. Every other case uses
@@ -621,7 +621,7 @@ namespace UL_Eighth_Wonder
             {
             if ((Prem > System.Convert.ToDecimal(0)) && (Para == System.Convert.ToDecimal(0)))
                {
-                  Proposal["Find"] = (object)MP;
+                  Proposal["Find"] = MP;
                  Library.ProdCalcLoad.Invoke(RPath, oProfileCalc.GetString("ObjCalc"), oProfileCalc, DataPersona, Proposal, DataOutput,
                     "AmountFromMaxLevel", new Library.CallbackProdCalcProgress(PopM.CallbackProgress));
              }
@@ -629,7 +629,7 @@ namespace UL_Eighth_Wonder
                {
                   if ((Para > System.Convert.ToDecimal(0)) && (MP < System.Convert.ToDecimal(100)) && (inum < 51))
                     {
-                       Proposal["Find"] = (object)Para;
+                       Proposal["Find"] = Para;
                        Library.ProdCalcLoad.Invoke(RPath, oProfileCalc.GetString("ObjCalc"), oProfileCalc, DataPersona, Proposal, DataOutput,
                        "AmountFromTAMRA", new Library.CallbackProdCalcProgress(PopM.CallbackProgress));
                    }
@@ -666,7 +666,7 @@ namespace UL_Eighth_Wonder
                     Proposal["DBA", knum] = (Decimal)Face;
                 }
 
-            DataBank["FaceAmount1"] = (object)Library.TextForm.SetDollar((Face), 0);
+            DataBank["FaceAmount1"] = Library.TextForm.SetDollar((Face), 0);
 
              // Guidelines must run on the rounded face first. A copy of its output is attached to
              // the proposal, because the Values run reuses DataOutput.
@@ -675,7 +675,7 @@ namespace UL_Eighth_Wonder
              Guidelines = new Library.Packet();
              Guidelines.Import(DataOutput);
              
-             Proposal["Guidelines"] = (object)Guidelines;
+             Proposal["Guidelines"] = Guidelines;
 
              Library.ProdCalcLoad.Invoke(RPath, oProfileCalc.GetString("ObjCalc"), oProfileCalc, DataPersona, Proposal, DataOutput, "Values");
 
@@ -689,10 +689,10 @@ namespace UL_Eighth_Wonder
             ibg5 = DataOutput.GetDecimal("GSV",(inum + 5 - 1));
             iba5 = DataOutput.GetDecimal("ISV",(inum + 5 - 1));
           
-              DataBank["PD5"] = (object)Library.TextForm.SetDollar((r5), 0);
-              DataBank["DB5"] = (object)Library.TextForm.SetDollar((dbr5), 0);
-              DataBank["GCV5"] = (object)Library.TextForm.SetDollar((ibg5), 0);
-              DataBank["CCV5"] = (object)Library.TextForm.SetDollar((iba5), 0);
+              DataBank["PD5"] = Library.TextForm.SetDollar((r5), 0);
+              DataBank["DB5"] = Library.TextForm.SetDollar((dbr5), 0);
+              DataBank["GCV5"] = Library.TextForm.SetDollar((ibg5), 0);
+              DataBank["CCV5"] = Library.TextForm.SetDollar((iba5), 0);
 
 //
              r10 = (MP * 10) + Para;	
@@ -710,17 +710,17 @@ namespace UL_Eighth_Wonder
                             // Zero or negative returns are shown as a flat "0.00%".
                             if (r > (decimal)(0))
                               {
-                                   DataBank["i10"] = (object)Library.TextForm.SetPercent(r, 2);
+                                   DataBank["i10"] = Library.TextForm.SetPercent(r, 2);
                               }
                               else
                                {
-                                   DataBank["i10"] = (object)("0.00%");
+                                   DataBank["i10"] = "0.00%";
                               }
 
-                DataBank["PD10"] = (object)Library.TextForm.SetDollar((r10),0);
-                DataBank["DB10"] = (object)Library.TextForm.SetDollar((dbr10),0);
-                DataBank["GCV10"] = (object)Library.TextForm.SetDollar((ibg10),0);
-                DataBank["CCV10"] = (object)Library.TextForm.SetDollar((iba10),0);
+                DataBank["PD10"] = Library.TextForm.SetDollar((r10),0);
+                DataBank["DB10"] = Library.TextForm.SetDollar((dbr10),0);
+                DataBank["GCV10"] = Library.TextForm.SetDollar((ibg10),0);
+                DataBank["CCV10"] = Library.TextForm.SetDollar((iba10),0);
 
                 r15 = (MP * 15) + Para;
                 dbr15 = (decimal)DataOutput.GetDecimal("IDB",(inum + 15 - 1));
@@ -730,18 +730,18 @@ namespace UL_Eighth_Wonder
                 numyrs = 15 * mfac[mode];
                 //
                 r = (decimal)Library.Financial.I((double)iba15, (double)Para, (double)Prem, numyrs, false) * mfac[mode] * 100;
-                DataBank["PD15"] = (object)Library.TextForm.SetDollar((r15),0);
-                DataBank["DB15"] = (object)Library.TextForm.SetDollar((dbr15),0);
+                DataBank["PD15"] = Library.TextForm.SetDollar((r15),0);
+                DataBank["DB15"] = Library.TextForm.SetDollar((dbr15),0);
                 if (r > (decimal)0)
                 {
-                    DataBank["i15"] = (object)Library.TextForm.SetPercent(r, 2);
+                    DataBank["i15"] = Library.TextForm.SetPercent(r, 2);
                 }
                 else
                 {
-                    DataBank["i15"] = (object)("0.00%");
+                    DataBank["i15"] = "0.00%";
                 }
-                DataBank["GCV15"] = (object)Library.TextForm.SetDollar((ibg15),0);
-                DataBank["CCV15"] = (object)Library.TextForm.SetDollar((iba15),0);
+                DataBank["GCV15"] = Library.TextForm.SetDollar((ibg15),0);
+                DataBank["CCV15"] = Library.TextForm.SetDollar((iba15),0);
 
 //
                 r20 = (MP * 20) + Para;	
@@ -757,22 +757,22 @@ namespace UL_Eighth_Wonder
 
                 if (r > 0)
                     {
-                        DataBank["i20"] = (object)Library.TextForm.SetPercent(r, 2);
+                        DataBank["i20"] = Library.TextForm.SetPercent(r, 2);
                     }
                     else
                     {
-                        DataBank["i20"] = (object)("0.00%");
+                        DataBank["i20"] = "0.00%";
                     }
 
-                DataBank["PD20"] = (object)Library.TextForm.SetDollar((r20),0);
-                DataBank["DB20"] = (object)Library.TextForm.SetDollar((dbr20),0);
-                DataBank["GCV20"] = (object)Library.TextForm.SetDollar((ibg20),0);
-                DataBank["CCV20"] = (object)Library.TextForm.SetDollar((iba20),0);
+                DataBank["PD20"] = Library.TextForm.SetDollar((r20),0);
+                DataBank["DB20"] = Library.TextForm.SetDollar((dbr20),0);
+                DataBank["GCV20"] = Library.TextForm.SetDollar((ibg20),0);
+                DataBank["CCV20"] = Library.TextForm.SetDollar((iba20),0);
                 // GCVLY, CCVLY and LastYr are overwritten by each later block that passes its age
                 // test. They end up holding the last year that can be shown.
-                DataBank["GCVLY"] = (object)Library.TextForm.SetDollar((ibg20),0);
-                DataBank["CCVLY"] = (object)Library.TextForm.SetDollar((iba20),0);
-                DataBank["LastYr"] = (object)("20");
+                DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg20),0);
+                DataBank["CCVLY"] = Library.TextForm.SetDollar((iba20),0);
+                DataBank["LastYr"] = "20";
 
                 r25 = (MP * 25) + Para;
                 dbr25 = (decimal)DataOutput.GetDecimal("IDB", (inum + 25 - 1));
@@ -788,27 +788,27 @@ namespace UL_Eighth_Wonder
                 // is computed either way but is only used here.
                 if (inum < 76)
                     {
-                    DataBank["PD25"] = (object)Library.TextForm.SetDollar((r25), 0);
-                    DataBank["DB25"] = (object)Library.TextForm.SetDollar((dbr25), 0);
+                    DataBank["PD25"] = Library.TextForm.SetDollar((r25), 0);
+                    DataBank["DB25"] = Library.TextForm.SetDollar((dbr25), 0);
                         if (r > (decimal)0)
                         {
-                            DataBank["i25"] = (object)Library.TextForm.SetPercent(r, 2);
+                            DataBank["i25"] = Library.TextForm.SetPercent(r, 2);
                         }
                         else
                         {
-                            DataBank["i25"] = (object)("0.00%");
+                            DataBank["i25"] = "0.00%";
                         }
-                    DataBank["GCV25"] = (object)Library.TextForm.SetDollar((ibg25), 0);
-                    DataBank["CCV25"] = (object)Library.TextForm.SetDollar((iba25), 0);
-                    DataBank["GCVLY"] = (object)Library.TextForm.SetDollar((ibg25), 0);
-                    DataBank["CCVLY"] = (object)Library.TextForm.SetDollar((iba25), 0);
-                    DataBank["LastYr"] = (object)("25");
+                    DataBank["GCV25"] = Library.TextForm.SetDollar((ibg25), 0);
+                    DataBank["CCV25"] = Library.TextForm.SetDollar((iba25), 0);
+                    DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg25), 0);
+                    DataBank["CCVLY"] = Library.TextForm.SetDollar((iba25), 0);
+                    DataBank["LastYr"] = "25";
                         // If the current value falls below the one five years earlier, or is zero,
                         // the page for this year is redirected to "15". The same test repeats for
                         // each later year.
                         if ((iba25 < iba20) || (iba25 == (decimal)0)) //  debug for old ul
                         {
-                            DataBank["N25"] = (object)("15");
+                            DataBank["N25"] = "15";
                         }
                  }
 
@@ -823,24 +823,24 @@ namespace UL_Eighth_Wonder
 
                if (inum < 71)
                    {
-                    DataBank["PD30"] = (object)Library.TextForm.SetDollar((r30), 0);
-                    DataBank["DB30"] = (object)Library.TextForm.SetDollar((dbr30), 0);
+                    DataBank["PD30"] = Library.TextForm.SetDollar((r30), 0);
+                    DataBank["DB30"] = Library.TextForm.SetDollar((dbr30), 0);
                        if (r > 0)
                        {
-                           DataBank["i30"] = (object)Library.TextForm.SetPercent(r, 2);
+                           DataBank["i30"] = Library.TextForm.SetPercent(r, 2);
                        }
                        else
                        {
-                           DataBank["i30"] = (object)("0.00%");
+                           DataBank["i30"] = "0.00%";
                        }
-                    DataBank["GCV30"] = (object)Library.TextForm.SetDollar((ibg30), 0);
-                    DataBank["CCV30"] = (object)Library.TextForm.SetDollar((iba30), 0);
-                    DataBank["GCVLY"] = (object)Library.TextForm.SetDollar((ibg30), 0);
-                    DataBank["CCVLY"] = (object)Library.TextForm.SetDollar((iba30), 0);
-                    DataBank["LastYr"] = (object)("30");
+                    DataBank["GCV30"] = Library.TextForm.SetDollar((ibg30), 0);
+                    DataBank["CCV30"] = Library.TextForm.SetDollar((iba30), 0);
+                    DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg30), 0);
+                    DataBank["CCVLY"] = Library.TextForm.SetDollar((iba30), 0);
+                    DataBank["LastYr"] = "30";
                        if ((iba30 < iba25) || (iba30 == (decimal)0))
                        {
-                           DataBank["N30"] = (object)("15");
+                           DataBank["N30"] = "15";
                        }
                   }
 //
@@ -855,24 +855,24 @@ namespace UL_Eighth_Wonder
 
                    if (inum < 66)
                     {
-                    DataBank["PD35"] = (object)Library.TextForm.SetDollar((r35), 0);
-                    DataBank["DB35"] = (object)Library.TextForm.SetDollar((dbr35), 0);
+                    DataBank["PD35"] = Library.TextForm.SetDollar((r35), 0);
+                    DataBank["DB35"] = Library.TextForm.SetDollar((dbr35), 0);
                        if (r > 0)
                        {
-                           DataBank["i35"] = (object)Library.TextForm.SetPercent(r, 2);
+                           DataBank["i35"] = Library.TextForm.SetPercent(r, 2);
                        }
                        else
                        {
-                           DataBank["i35"] = (object)("0.00%");
+                           DataBank["i35"] = "0.00%";
                        }
-                    DataBank["GCV35"] = (object)Library.TextForm.SetDollar((ibg35), 0);
-                    DataBank["CCV35"] = (object)Library.TextForm.SetDollar((iba35), 0);
-                    DataBank["GCVLY"] = (object)Library.TextForm.SetDollar((ibg35), 0);
-                    DataBank["CCVLY"] = (object)Library.TextForm.SetDollar((iba35), 0);
-                    DataBank["LastYr"] = (object)("35");
+                    DataBank["GCV35"] = Library.TextForm.SetDollar((ibg35), 0);
+                    DataBank["CCV35"] = Library.TextForm.SetDollar((iba35), 0);
+                    DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg35), 0);
+                    DataBank["CCVLY"] = Library.TextForm.SetDollar((iba35), 0);
+                    DataBank["LastYr"] = "35";
                        if ((iba35 < iba30) || (iba35 == (decimal)0))
                        {
-                           DataBank["N35"] = (object)("15");
+                           DataBank["N35"] = "15";
                        }
                }
 
@@ -889,24 +889,24 @@ namespace UL_Eighth_Wonder
 
                    if (inum < 61)
                     {
-                    DataBank["PD40"] = (object)Library.TextForm.SetDollar((r40), 0);
-                    DataBank["DB40"] = (object)Library.TextForm.SetDollar((dbr40), 0);
+                    DataBank["PD40"] = Library.TextForm.SetDollar((r40), 0);
+                    DataBank["DB40"] = Library.TextForm.SetDollar((dbr40), 0);
                        if (r > 0)
                        {
-                           DataBank["i40"] = (object)Library.TextForm.SetPercent(r, 2);
+                           DataBank["i40"] = Library.TextForm.SetPercent(r, 2);
                        }
                        else
                        {
-                           DataBank["i40"] = (object)("0.00%");
+                           DataBank["i40"] = "0.00%";
                        }
-                    DataBank["GCV40"] = (object)Library.TextForm.SetDollar((ibg40), 0);
-                    DataBank["CCV40"] = (object)Library.TextForm.SetDollar((iba40), 0);
-                    DataBank["GCVLY"] = (object)Library.TextForm.SetDollar((ibg40), 0);
-                    DataBank["CCVLY"] = (object)Library.TextForm.SetDollar((iba40), 0);
-                    DataBank["LastYr"] = (object)("40");
+                    DataBank["GCV40"] = Library.TextForm.SetDollar((ibg40), 0);
+                    DataBank["CCV40"] = Library.TextForm.SetDollar((iba40), 0);
+                    DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg40), 0);
+                    DataBank["CCVLY"] = Library.TextForm.SetDollar((iba40), 0);
+                    DataBank["LastYr"] = "40";
                        if ((iba40 < iba35) || (iba40 == (decimal)0))
                        {
-                           DataBank["N40"] = (object)("15");
+                           DataBank["N40"] = "15";
                        }
                 }
 
@@ -923,24 +923,24 @@ namespace UL_Eighth_Wonder
 
                    if (inum < 56)
                     {
-                    DataBank["PD45"] = (object)Library.TextForm.SetDollar((r45), 0);
-                    DataBank["DB45"] = (object)Library.TextForm.SetDollar((dbr45), 0);
+                    DataBank["PD45"] = Library.TextForm.SetDollar((r45), 0);
+                    DataBank["DB45"] = Library.TextForm.SetDollar((dbr45), 0);
                        if (r > 0)
                        {
-                           DataBank["i45"] = (object)Library.TextForm.SetPercent(r, 2);
+                           DataBank["i45"] = Library.TextForm.SetPercent(r, 2);
                        }
                        else
                        {
-                           DataBank["i45"] = (object)("0.00%");
+                           DataBank["i45"] = "0.00%";
                        }
-                    DataBank["GCV45"] = (object)Library.TextForm.SetDollar((ibg45), 0);
-                    DataBank["CCV45"] = (object)Library.TextForm.SetDollar((iba45), 0);
-                    DataBank["GCVLY"] = (object)Library.TextForm.SetDollar((ibg45), 0);
-                    DataBank["CCVLY"] = (object)Library.TextForm.SetDollar((iba45), 0);
-                    DataBank["LastYr"] = (object)("45");
+                    DataBank["GCV45"] = Library.TextForm.SetDollar((ibg45), 0);
+                    DataBank["CCV45"] = Library.TextForm.SetDollar((iba45), 0);
+                    DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg45), 0);
+                    DataBank["CCVLY"] = Library.TextForm.SetDollar((iba45), 0);
+                    DataBank["LastYr"] = "45";
                        if ((iba45 < iba40) || (iba45 == (decimal)0))
                        {
-                           DataBank["N45"] = (object)("15");
+                           DataBank["N45"] = "15";
                        }
                 }
 //
@@ -956,24 +956,24 @@ namespace UL_Eighth_Wonder
 
                    if (inum < 51)
                     {
-                    DataBank["PD50"] = (object)Library.TextForm.SetDollar((r50), 0);
-                    DataBank["DB50"] = (object)Library.TextForm.SetDollar((dbr50), 0);
+                    DataBank["PD50"] = Library.TextForm.SetDollar((r50), 0);
+                    DataBank["DB50"] = Library.TextForm.SetDollar((dbr50), 0);
                        if (r > 0)
                        {
-                           DataBank["i50"] = (object)Library.TextForm.SetPercent(r, 2);
+                           DataBank["i50"] = Library.TextForm.SetPercent(r, 2);
                        }
                        else
                        {
-                           DataBank["i50"] = (object)("0.00%");
+                           DataBank["i50"] = "0.00%";
                        }
-                    DataBank["GCV50"] = (object)Library.TextForm.SetDollar((ibg50), 0);
-                    DataBank["CCV50"] = (object)Library.TextForm.SetDollar((iba50), 0);
-                    DataBank["GCVLY"] = (object)Library.TextForm.SetDollar((ibg50), 0);
-                    DataBank["CCVLY"] = (object)Library.TextForm.SetDollar((iba50), 0);
-                    DataBank["LastYr"] = (object)("50");
+                    DataBank["GCV50"] = Library.TextForm.SetDollar((ibg50), 0);
+                    DataBank["CCV50"] = Library.TextForm.SetDollar((iba50), 0);
+                    DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg50), 0);
+                    DataBank["CCVLY"] = Library.TextForm.SetDollar((iba50), 0);
+                    DataBank["LastYr"] = "50";
                        if ((iba50 < iba45) || (iba50 == (decimal)0))
                        {
-                           DataBank["N50"] = (object)("15");
+                           DataBank["N50"] = "15";
                        }
                    }
 
@@ -993,7 +993,7 @@ namespace UL_Eighth_Wonder
                     MyNum = DataBank.GetDecimal("MyNumber"); 
                     MyText = Library.TextForm.SetDollar((MyNum),2);
 
-                    DataBank["MyText"] = (object)MyText;
+                    DataBank["MyText"] = MyText;
 
             DataProducta = DataBank.GetPacket("DataProduct");
             DataPersona = DataBank.GetPacket("DataPerson");
@@ -1006,11 +1006,11 @@ namespace UL_Eighth_Wonder
             // The first name is overwritten on a copy of the person packet for this run.
             DataPersona = new Library.Packet();
             DataPersona.Import(DataBank.GetPacket("DataPerson"));
-            DataPersona["ClientNameFirst"] = (object)"John";
+            DataPersona["ClientNameFirst"] = "John";
 
           Proposal = new Library.Packet();
           Proposal.Import(DataIna);
-          Proposal["AllowMEC"] = (object)true;
+          Proposal["AllowMEC"] = true;
 
             oProfileCalc = new Library.ProdProfile();
             ProductPath = string.Concat(RPath, @"Product_UL.NETRes");
@@ -1059,7 +1059,7 @@ namespace UL_Eighth_Wonder
           // Contract packet.
           Guidelines = new Library.Packet();
           Guidelines.Import(Contract);
-          Proposal["Guidelines"] = (object)Guidelines;
+          Proposal["Guidelines"] = Guidelines;
                   Library.ProdCalcLoad.Invoke(RPath, oProfileCalc.GetString("ObjCalc"), oProfileCalc, DataPersona, Proposal, Contract, "Values");
 
 
