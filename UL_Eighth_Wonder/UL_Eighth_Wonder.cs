@@ -65,7 +65,7 @@ namespace UL_Eighth_Wonder
             int n;
             decimal PreNet;
             decimal NowBeg;
-            decimal A1310;
+            decimal NowTax;
             decimal Ytax;
             decimal Yint;
             decimal netbileave;
@@ -473,12 +473,12 @@ namespace UL_Eighth_Wonder
                     // The lump sum is raised to a floor of 5000, so zero, blank or small entries
                     // all show the 5000 example.
                     LSum = Library.TextForm.GetDecimal(DataBank.GetString("LumpSum"));
-                    if ((Decimal)LSum < (Decimal)5000)
+                    if (LSum < (Decimal)5000)
                         {
                             LSum = (Decimal)(5000);
                         }
                        
-                    Lump = (Decimal)LSum;
+                    Lump = LSum;
                     // The rate and the tax bracket are entered as percents and turned into
                     // fractions here. For example, "4" becomes 0.04.
                     iRate = Library.TextForm.GetDecimal(DataBank.GetString("iRate")) * (decimal)(.01);
@@ -490,26 +490,26 @@ namespace UL_Eighth_Wonder
                     // = 0.03, shown as 3.00% in AT.
                     Net = (decimal)(iRate * (1 - Para));
                     n = 0;
-                    Net1 = (decimal)Lump;
-                    PreNet = (decimal)0;
-                    NowBeg = (decimal)0;
-                    A1310 = (decimal)0;
+                    Net1 = Lump;
+                    PreNet = 0;
+                    NowBeg = 0;
+                    NowTax = 0;
                     // The loop runs 15 times, once per year. At the end, PreNet holds the start of
-                    // the 15th year, and Net1, NowBeg and A1310 hold that year's closing balance,
+                    // the 15th year, and Net1, NowBeg and NowTax hold that year's closing balance,
                     // interest and tax. With 5000 at a 3% net rate, Net1 is about 5000 × 1.03^15,
                     // which is about 7790.
                     do
                     {
-                        PreNet = (decimal)Net1;
-                        NowBeg = (decimal)Net1 * iRate;
-                        A1310 = (decimal)NowBeg * Para;
-                        Net1 = (decimal)(PreNet + NowBeg - A1310);
+                        PreNet = Net1;
+                        NowBeg = Net1 * iRate;
+                        NowTax = NowBeg * Para;
+                        Net1 = (decimal)(PreNet + NowBeg - NowTax);
                         n = n + 1;
                     }
                     while (n < 15);
-                    Ytax = (decimal)A1310;
-                    Yint = (decimal)NowBeg;
-                    netbileave = (decimal)Net1;
+                    Ytax = NowTax;
+                    Yint = NowBeg;
+                    netbileave = Net1;
                     DataBank["Lump1"] = Library.TextForm.SetDollar(LSum, 0);
                     DataBank["Int1"] = Library.TextForm.SetReal(Lump * iRate, 0);
                     DataBank["Tax1"] = Library.TextForm.SetReal(Lump * iRate * Para, 0);
@@ -582,12 +582,12 @@ namespace UL_Eighth_Wonder
             }
 
             // Premium holds the lump sum, while MP per age holds the periodic premium.
-            Proposal["Premium"] = (Decimal)Para;
+            Proposal["Premium"] = Para;
 
 
             for (knum = inum; knum < jnum; knum++)
             {
-                    Proposal["MP", knum] = (Decimal)Prem;
+                    Proposal["MP", knum] = Prem;
                     Proposal["MW", knum] = (decimal)0;
             }
 
@@ -663,7 +663,7 @@ namespace UL_Eighth_Wonder
             // face and not at the raw solve.
             for (knum = inum; knum < jnum; knum++)
                 {
-                    Proposal["DBA", knum] = (Decimal)Face;
+                    Proposal["DBA", knum] = Face;
                 }
 
             DataBank["FaceAmount1"] = Library.TextForm.SetDollar((Face), 0);
@@ -732,7 +732,7 @@ namespace UL_Eighth_Wonder
                 r = (decimal)Library.Financial.I((double)iba15, (double)Para, (double)Prem, numyrs, false) * mfac[mode] * 100;
                 DataBank["PD15"] = Library.TextForm.SetDollar((r15),0);
                 DataBank["DB15"] = Library.TextForm.SetDollar((dbr15),0);
-                if (r > (decimal)0)
+                if (r > 0)
                 {
                     DataBank["i15"] = Library.TextForm.SetPercent(r, 2);
                 }
@@ -790,7 +790,7 @@ namespace UL_Eighth_Wonder
                     {
                     DataBank["PD25"] = Library.TextForm.SetDollar((r25), 0);
                     DataBank["DB25"] = Library.TextForm.SetDollar((dbr25), 0);
-                        if (r > (decimal)0)
+                        if (r > 0)
                         {
                             DataBank["i25"] = Library.TextForm.SetPercent(r, 2);
                         }
@@ -806,7 +806,7 @@ namespace UL_Eighth_Wonder
                         // If the current value falls below the one five years earlier, or is zero,
                         // the page for this year is redirected to "15". The same test repeats for
                         // each later year.
-                        if ((iba25 < iba20) || (iba25 == (decimal)0)) //  debug for old ul
+                        if ((iba25 < iba20) || (iba25 == 0)) //  debug for old ul
                         {
                             DataBank["N25"] = "15";
                         }
@@ -838,7 +838,7 @@ namespace UL_Eighth_Wonder
                     DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg30), 0);
                     DataBank["CCVLY"] = Library.TextForm.SetDollar((iba30), 0);
                     DataBank["LastYr"] = "30";
-                       if ((iba30 < iba25) || (iba30 == (decimal)0))
+                       if ((iba30 < iba25) || (iba30 == 0))
                        {
                            DataBank["N30"] = "15";
                        }
@@ -870,7 +870,7 @@ namespace UL_Eighth_Wonder
                     DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg35), 0);
                     DataBank["CCVLY"] = Library.TextForm.SetDollar((iba35), 0);
                     DataBank["LastYr"] = "35";
-                       if ((iba35 < iba30) || (iba35 == (decimal)0))
+                       if ((iba35 < iba30) || (iba35 == 0))
                        {
                            DataBank["N35"] = "15";
                        }
@@ -904,7 +904,7 @@ namespace UL_Eighth_Wonder
                     DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg40), 0);
                     DataBank["CCVLY"] = Library.TextForm.SetDollar((iba40), 0);
                     DataBank["LastYr"] = "40";
-                       if ((iba40 < iba35) || (iba40 == (decimal)0))
+                       if ((iba40 < iba35) || (iba40 == 0))
                        {
                            DataBank["N40"] = "15";
                        }
@@ -938,7 +938,7 @@ namespace UL_Eighth_Wonder
                     DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg45), 0);
                     DataBank["CCVLY"] = Library.TextForm.SetDollar((iba45), 0);
                     DataBank["LastYr"] = "45";
-                       if ((iba45 < iba40) || (iba45 == (decimal)0))
+                       if ((iba45 < iba40) || (iba45 == 0))
                        {
                            DataBank["N45"] = "15";
                        }
@@ -971,7 +971,7 @@ namespace UL_Eighth_Wonder
                     DataBank["GCVLY"] = Library.TextForm.SetDollar((ibg50), 0);
                     DataBank["CCVLY"] = Library.TextForm.SetDollar((iba50), 0);
                     DataBank["LastYr"] = "50";
-                       if ((iba50 < iba45) || (iba50 == (decimal)0))
+                       if ((iba50 < iba45) || (iba50 == 0))
                        {
                            DataBank["N50"] = "15";
                        }
@@ -1031,7 +1031,7 @@ namespace UL_Eighth_Wonder
             // The face is solved from a fixed single premium of 25,000. The lump sum on the form
             // is not used here.
             Para = (Decimal)(25000); 
-            Proposal["Find"] = (Decimal)Para;
+            Proposal["Find"] = Para;
 
             PopM = new Library.PopupMeter(System.Windows.Forms.Form.ActiveForm);
             try
