@@ -2138,18 +2138,7 @@ public class Canvas
 						{
 						b						= ReadBlock(fs, n);
 						//
-						string image_name = Path.GetTempFileName();
-						FileStream fi = new FileStream(image_name, FileMode.Create, FileAccess.Write);
-						fi.Write(b, 0, n);
-						fi.Close();
-						try
-							{
-							item.bshow = Picture.SafeLoad(image_name);
-							}
-						finally
-							{
-							File.Delete(image_name);
-							}
+						item.bshow = Picture.FromByte(b);
 						}
 					//
 					if (FindSigCap(item.name) != null)
