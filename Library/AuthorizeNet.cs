@@ -32,6 +32,9 @@ namespace Library
 			// Sent as x_delim_char and also used to split the reply, so both uses must stay the
 			// same character.
 			char field_delim = ',';
+			// Sent as x_encap_char: the gateway wraps each reply field in it, so a comma inside a
+			// field (a city such as "Washington, D.C.") does not split that field.
+			char field_encap = '"';
 
 			InitFile init_auth = init;
 
@@ -158,6 +161,7 @@ namespace Library
 			// depends on.
 			f.Add("x_delim_data", "TRUE");
 			f.Add("x_delim_char", new String(field_delim, 1));
+			f.Add("x_encap_char", new String(field_encap, 1));
 			f.Add("x_relay_response", "FALSE");
 
 			// Send POST
@@ -195,8 +199,9 @@ namespace Library
 
 			string content = raw_response;
 			// Reply fields are positional and indexes up to 51 are read, so a reply with fewer
-			// than 52 fields throws IndexOutOfRangeException and the payment stays unchanged.
-			string[] field = content.Split(new char[] { field_delim });
+			// than 52 fields throws IndexOutOfRangeException and the payment stays unchanged. The
+			// first and last characters are the encapsulation of the first and last fields.
+			string[] field = content.Substring(1, content.Length - 2).Split(new string[] { new String(new char[] { field_encap, field_delim, field_encap }) }, StringSplitOptions.None);
 
 			StringBuilder sb = new StringBuilder();
 

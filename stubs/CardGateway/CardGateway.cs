@@ -2,9 +2,10 @@
  * Stand-in for the card gateway that Library.AuthorizeNet.Capture posts to: takes the
  * authorize-and-capture form post (x_login, x_tran_key, x_amount, x_card_num, x_exp_date,
  * x_card_code, the cardholder fields) over HTTP on 127.0.0.1 and answers one comma-delimited line
- * of 52 fields at the positions Capture reads (1 response code, 3 reason code, 4 reason text,
- * 5 authorization code, 6 AVS, 7 transaction ID, 10 amount, 11 method, 12 type, 14-22 the
- * cardholder fields echoed, 39 card code response, 51 masked account number, 52 card type).
+ * of 52 fields, each wrapped in the x_encap_char that the post names, at the positions Capture
+ * reads (1 response code, 3 reason code, 4 reason text, 5 authorization code, 6 AVS, 7 transaction
+ * ID, 10 amount, 11 method, 12 type, 14-22 the cardholder fields echoed, 39 card code response,
+ * 51 masked account number, 52 card type).
  * Response code 1 approves, 2 declines, 3 is an error:
  *   error    login or transaction key not the ones given (--login), amount not above 0, card number
  *            failing the Luhn check, card expired
@@ -121,8 +122,8 @@ namespace Stubs
             r[38] = string.IsNullOrEmpty(f["x_card_code"]) ? "P" : "M";
             r[50] = "XXXX" + ((number.Length >= 4) ? number.Substring(number.Length - 4) : number);
             r[51] = CardType(number);
-            for (int i = 0; i < r.Length; i++) r[i] = r[i].Replace(',', ' ');
-            return string.Join(",", r);
+            string encap = f["x_encap_char"] ?? string.Empty;
+            return encap + string.Join(encap + "," + encap, r) + encap;
         }
 
         static bool Luhn(string number)

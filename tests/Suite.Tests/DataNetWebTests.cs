@@ -283,14 +283,17 @@ public class TestContract : ContractPlugIn {
             DataNetCommon.DataNetBarcodeField field = admin.GetBarcodeField("t");
             Assert.Equal(credit.MyGuid, admin.QueryBarcode(field, credit["TransIdentity"].GetInt64(), store).MyGuid);
 
-            // A culture that writes dates with dots and decimals with a comma sends the same request.
+            // A culture that writes dates with dots and decimals with a comma sends the same request, and
+            // a comma in the city stays within its reply field.
             System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
                 Packet again = Payment("4111111111111111", 100M);
+                again.GetPacket("DataCardholder")["City"] = "Washington, D.C.";
                 admin.CardCapture("agent1", "USD", again);
                 Assert.Equal(2L, again.GetInt64("ClearedState"));
+                Assert.EndsWith(" Visa\r\n", again.GetString("ClearedCapture"));
             }
             finally
             {
