@@ -812,9 +812,19 @@ public class Canvas
 		else
 			{
 			// A missing file is replaced by a grey box showing the file name, sized from the
-			// requested twips at 96 dpi. A zero size here would give an empty bitmap.
+			// requested twips at 96 dpi. A zero size, the natural size of a file that is not
+			// there, fits the box to the name.
 			int    x    = (sx * 96) / 1440;
 			int    y    = (sy * 96) / 1440;
+			if (x == 0 || y == 0)
+				{
+				using (Font name = new Font("Microsoft Sans Serif", (float)12, FontStyle.Regular, GraphicsUnit.Pixel))
+					{
+					Size fit = TextRenderer.MeasureText(fname, name);
+					if (x == 0) x = fit.Width + 8;
+					if (y == 0) y = fit.Height + 8;
+					}
+				}
 			Bitmap test = new Bitmap(x, y);
 			Graphics g  = Graphics.FromImage(test);
 			g.FillRectangle(Brushes.LightGray, 0, 0, x, y);

@@ -97,6 +97,11 @@ namespace Suite.Tests
             Assert.True(DarkPixels(back.Draw(1)) > 0);
             Assert.True(DarkPixels(back.Draw(2)) > 0);
 
+            // A template's missing image at its natural size (zero) shows a box with the name.
+            shared.NewPage();
+            shared.PutText("{Image,1440,1440,0,0,missing.png,False}");
+            Assert.True(DarkPixels(shared.Draw(shared.PageTotal)) > 0);
+
             Directory.Delete(dir, true);
         }
 
