@@ -2030,9 +2030,8 @@ namespace ULCalc
 						t_age = DataIn.GetInt32("TargAge");
 						if (t_age<0)
 						{
-							// Unlike the other actions, a negative TargAge here subtracts an extra
-							// year.
-							t_age = AgeStart + t_age*-1 - 1;
+							// A negative TargAge counts years from issue, as in the other actions.
+							t_age = AgeStart + t_age*-1;
 						} // End of if statement
 						if (t_age<AgeStart+1 || t_age>AgeStop)
 						{

@@ -230,6 +230,8 @@ namespace Suite.Tests
 
             decimal face = Calc(person, din, "AmountWhereMaxCoversFind").GetDecimal("DBA", 45);
             Assert.True(face > 50000m, "face " + face);
+            din["TargAge"] = -20;  // 20 years from issue: age 65 again
+            Assert.Equal(face, Calc(person, din, "AmountWhereMaxCoversFind").GetDecimal("DBA", 45));
 
             Packet at = In(1, face, 3);
             Packet g = WithGuidelines(person, at);
