@@ -1,3 +1,5 @@
+using System.Security.Cryptography;
+
 namespace Library
 {
   /// <summary>
@@ -64,8 +66,10 @@ namespace Library
             if ( UseCredential )
             {
               CredUser = MyConvert.ToString( work.Key.GetValue( @"CredUser" ) );
-              // The password is stored and read as plain registry text.
-              CredPass = MyConvert.ToString( work.Key.GetValue( @"CredPass" ) );
+              // The password is stored encrypted for this user; plain text from an older save is
+              // read as it is.
+              object pass = work.Key.GetValue( @"CredPass" );
+              CredPass = pass is byte[] ? System.Text.Encoding.UTF8.GetString( ProtectedData.Unprotect( (byte[]) pass, null, DataProtectionScope.CurrentUser ) ) : MyConvert.ToString( pass );
               
               UseDomain = MyConvert.ToBoolean( work.Key.GetValue( @"UseDomain" ) );
               
@@ -107,7 +111,7 @@ namespace Library
             if (UseCredential)
             {
               work.Key.SetValue( @"CredUser", CredUser );
-              work.Key.SetValue( @"CredPass", CredPass );
+              work.Key.SetValue( @"CredPass", ProtectedData.Protect( System.Text.Encoding.UTF8.GetBytes( CredPass ), null, DataProtectionScope.CurrentUser ) );
               
               work.Key.SetValue( @"UseDomain", UseDomain );
 

@@ -27,6 +27,23 @@ namespace Suite.Tests
                 LangManager.PullControl(held.Document.DocumentElement, shown);
                 Assert.Equal("Proxyserver", shown.Text);
             });
+
+            // The dialog's settings are saved with the password encrypted, not as plain text.
+            ProxyParamUser user = new ProxyParamUser();
+            user.UseProxy = user.UseCredential = true;
+            user.ProxyHost = "proxy.example";
+            user.ProxyPort = 3128;
+            user.CredUser = "ann";
+            user.CredPass = "Secret-1";
+            user.Write();
+            WorkRegKey key = new WorkRegKey(WorkRegType.User, WorkRegMode.ReadOnly);
+            Assert.True(WorkReg.KeyRoot(key) && key.StepIn("Proxy"));
+            Assert.IsType<byte[]>(key.Key.GetValue("CredPass"));
+            key.Close();
+            ProxyParamUser back = new ProxyParamUser();
+            back.Read();
+            Assert.Equal("Secret-1", back.CredPass);
+            new ProxyParamUser().Write();
         }
     }
 }
