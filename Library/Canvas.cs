@@ -816,20 +816,17 @@ public class Canvas
 			// there, fits the box to the name.
 			int    x    = (sx * 96) / 1440;
 			int    y    = (sy * 96) / 1440;
+			Font font   = new Font("Microsoft Sans Serif", (float)12, FontStyle.Regular, GraphicsUnit.Pixel);
 			if (x == 0 || y == 0)
 				{
-				using (Font name = new Font("Microsoft Sans Serif", (float)12, FontStyle.Regular, GraphicsUnit.Pixel))
-					{
-					Size fit = TextRenderer.MeasureText(fname, name);
-					if (x == 0) x = fit.Width + 8;
-					if (y == 0) y = fit.Height + 8;
-					}
+				Size fit = TextRenderer.MeasureText(fname, font);
+				if (x == 0) x = fit.Width + 8;
+				if (y == 0) y = fit.Height + 8;
 				}
 			Bitmap test = new Bitmap(x, y);
 			Graphics g  = Graphics.FromImage(test);
 			g.FillRectangle(Brushes.LightGray, 0, 0, x, y);
 			g.DrawRectangle(Pens.DarkGray, 0, 0, x, y);
-			Font font   = new Font("Microsoft Sans Serif", (float)12, FontStyle.Regular, GraphicsUnit.Pixel);
 			Size size   = g.MeasureString(fname, font).ToSize();
 			int dx      = (x - size.Width) / 2;
 			int dy      = (y - size.Height) / 2;
